@@ -1,0 +1,23 @@
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Markup;
+using WAFramework;
+using WAFramework.Utility;
+
+namespace NovaPDFComponent.AdvancedOptionsComponentNamespace
+{
+    /// <summary>
+    /// Interaction logic for OptimizeTextAtom.xaml
+    /// </summary>
+    public partial class OptimizeTextAtom : Atom
+	{
+        /// <summary>
+        /// The checkbox binds two-way to OptimizeTextView on the DataContext, which is expected to
+        /// be the component.
+        /// </summary>
+        public OptimizeTextAtom()
+        {
+            InitializeComponent();
+        }
+    }
+}

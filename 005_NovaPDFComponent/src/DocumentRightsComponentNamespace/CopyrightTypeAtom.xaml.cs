@@ -1,0 +1,25 @@
+using System.Windows;
+using System.Windows.Controls;
+using ControlLibrary;
+using PDFFactoryControlPanel;
+using NovaPDFPrinterFactory;
+using WAFramework;
+
+namespace NovaPDFComponent.DocumentRightsComponentNamespace
+{
+    /// <summary>
+    /// Interaction logic for CopyrightTypeAtom.xaml
+    /// </summary>
+    public partial class CopyrightTypeAtom : Atom
+    {
+        #region Constructors (1)
+
+        public CopyrightTypeAtom()
+        {
+            // Builds StatusComboBox from the XAML; the code sets no items on it.
+            InitializeComponent();
+        }
+
+        #endregion Constructors
+    }
+}

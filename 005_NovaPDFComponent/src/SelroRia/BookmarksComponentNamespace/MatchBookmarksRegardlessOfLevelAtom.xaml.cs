@@ -1,0 +1,16 @@
+using WAFramework;
+
+namespace SelroRia.BookmarksComponentNamespace
+{
+    public partial class MatchBookmarksRegardlessOfLevelAtom : Atom
+    {
+        /// <summary>
+        /// Single checkbox for MatchBookmarksRegardlessOfLevel; no code-behind logic.
+        /// </summary>
+        public MatchBookmarksRegardlessOfLevelAtom()
+        {
+            InitializeComponent();
+        }
+    }
+
+}

@@ -1,0 +1,16 @@
+using WAFramework;
+
+namespace SelroRia.BookmarksComponentNamespace
+{
+    public partial class OpenToLevelAtom : Atom
+    {
+        /// <summary>
+        /// Spin box for the level the bookmark tree opens to; no code-behind logic.
+        /// </summary>
+        public OpenToLevelAtom()
+        {
+            InitializeComponent();
+        }
+    }
+
+}

@@ -1,0 +1,22 @@
+using System.Windows;
+using System.Windows.Controls;
+using WAFramework;
+
+namespace SelroRia.ImageConversionComponentNamespace
+{
+    /// <summary>
+    /// Interaction logic for ConvertHighColorImagesAtom.xaml
+    /// </summary>
+    public partial class ConvertHighColorImagesAtom : Atom
+    {
+        /// <summary>
+        /// All controls come from the XAML and there is no code-behind logic, so data wiring is set
+        /// up from outside.
+        /// </summary>
+        public ConvertHighColorImagesAtom()
+            : base()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,22 @@
+using System.Windows;
+using System.Windows.Controls;
+using WAFramework;
+
+namespace SelroRia.ImageConversionComponentNamespace
+{
+    /// <summary>
+    /// Interaction logic for ConvertIndexedImagesAtom.xaml
+    /// </summary>
+    public partial class ConvertIndexedImagesAtom : Atom
+    {
+        /// <summary>
+        /// All controls come from the XAML and there is no code-behind logic, so data wiring is set
+        /// up from outside.
+        /// </summary>
+        public ConvertIndexedImagesAtom()
+            : base()
+        {
+            InitializeComponent();
+        }
+    }
+}
