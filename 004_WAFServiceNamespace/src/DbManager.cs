@@ -6,7 +6,6 @@ using System.ServiceModel;
 
 
 using ServiceClient;
-using WafService;
 
 using System.Data.SQLite;
 namespace WAFServiceNamespace
@@ -35,14 +34,14 @@ namespace WAFServiceNamespace
             connectionString += Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) +
                 @"\Softland\novaPDF " + Assembly.GetEntryAssembly().GetName().Version.Major + @"\"+ oemID + @"\"+ oemID + @".prf;Version=3;New=False;Compress=True;";
 
-            Utils.WriteLog(LogRegistryMonitor.LogModules, LogRegistryMonitor.ModuleID, LogRegistryMonitor.IsEnabled, Utils.LogClient,
+            Utils.WriteLog(WafService.LogRegistryMonitor.LogModules, WafService.LogRegistryMonitor.ModuleID, WafService.LogRegistryMonitor.IsEnabled, Utils.LogClient,
                  Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(),
                  "TRACE", "CreateConnection: Before creating connection to " + connectionString);
 
             // The connection is only constructed, not opened; callers open and dispose it.
-            var con = new SQLiteConnection(connectionString);
+            var con = new SQLiteConnection(connectionString.Replace('\\', Path.DirectorySeparatorChar));
 
-            Utils.WriteLog(LogRegistryMonitor.LogModules, LogRegistryMonitor.ModuleID, LogRegistryMonitor.IsEnabled, Utils.LogClient,
+            Utils.WriteLog(WafService.LogRegistryMonitor.LogModules, WafService.LogRegistryMonitor.ModuleID, WafService.LogRegistryMonitor.IsEnabled, Utils.LogClient,
                  Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(),
                  "TRACE", "CreateConnection: After creating connection to " + connectionString);
 
@@ -57,7 +56,7 @@ namespace WAFServiceNamespace
             // Same folder rule as CreateConnection, with the .mon file.
             connectionString += Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) +
                @"\Softland\novaPDF " + Assembly.GetEntryAssembly().GetName().Version.Major + @"\" + oemID + @"\" + oemID + @".mon;Version=3;New=False;Compress=True;";
-            return new SQLiteConnection(connectionString);
+            return new SQLiteConnection(connectionString.Replace('\\', Path.DirectorySeparatorChar));
 
         }
 
@@ -69,7 +68,7 @@ namespace WAFServiceNamespace
             // The path is appended unquoted, so a path containing ';' splits into extra connection
             // string keywords.
             connectionString += path + ";Version=3;New=False;Compress=True;";
-            return new SQLiteConnection(connectionString);
+            return new SQLiteConnection(connectionString.Replace('\\', Path.DirectorySeparatorChar));
 
         }
 
@@ -83,7 +82,7 @@ namespace WAFServiceNamespace
             // Same folder rule as CreateConnection, with the .tel file.
             connectionString += Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) +
                @"\Softland\novaPDF " + Assembly.GetEntryAssembly().GetName().Version.Major + @"\" + oemID+ @"\" + oemID + @".tel;Version=3;New=False;Compress=True;";
-            return new SQLiteConnection(connectionString);
+            return new SQLiteConnection(connectionString.Replace('\\', Path.DirectorySeparatorChar));
 
         }
 
@@ -96,8 +95,8 @@ namespace WAFServiceNamespace
             // Must build the same path as CreateConnection, or this check and the opened file can
             // disagree; it only tests for the .prf file, not the .mon or .tel files.
             if (!File.Exists
-                (Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) +
-               @"\Softland\novaPDF " + Assembly.GetEntryAssembly().GetName().Version.Major + @"\" + oemID + @"\" +  oemID + @".prf"))
+                ((Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) +
+               @"\Softland\novaPDF " + Assembly.GetEntryAssembly().GetName().Version.Major + @"\" + oemID + @"\" +  oemID + @".prf").Replace('\\', Path.DirectorySeparatorChar)))
                 return true;
             return false;
         }

@@ -952,7 +952,7 @@ public class Licensing
     {
         Utils.WriteLog(logModules, moduleID, isEnabled, Utils.LogClient, Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "AddStartDate: Begining");
         String error = "";
-        String colName = (int)startDateType == (int)StartDateType.Manual ? "ManualActivationStartDate" : "ReactivationStartDate";
+        String colName = (int)startDateType == (int)StartDateType.ManualActivation ? "ManualActivationStartDate" : "ReactivationStartDate";
         try
         {
             using (SQLiteConnection cnn = DbManager.CreateConnection(oemID))

@@ -3,7 +3,6 @@ using System.Collections.ObjectModel;
 using System.Data.SQLite;
 using System.IO;
 using ServiceClient;
-using WAFServicePlugin.InvisiblePrinterProfile;
 
 namespace WAFServiceNamespace
 {

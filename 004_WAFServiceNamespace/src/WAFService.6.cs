@@ -1,5 +1,4 @@
 using ServiceClient;
-using ServiceClient.GenericServices;
 using System;
 using System.Collections.Generic;
 using System.IO;

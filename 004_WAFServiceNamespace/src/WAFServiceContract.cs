@@ -3,9 +3,7 @@ using System.ServiceModel;
 using System.Security.Principal;
 using System.Collections.ObjectModel;
 using System.Collections.Generic;
-using ServiceClient.WAF;
 using System.IO.MemoryMappedFiles;
-using OpsCore;
 using System.Linq;
 
 namespace WAFServiceNamespace

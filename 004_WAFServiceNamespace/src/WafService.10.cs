@@ -5,18 +5,8 @@ using System.Data.SQLite;
 using System.Diagnostics;
 using System.ServiceModel;
 
-using BRARETEC.Collections;
-using BRARETEC.Data;
-using BRARETEC.Schema;
-using BRARETEC.Schema.Cookbook;
-using BRARETEC.Serialization;
 using ServiceClient;
-using ServiceClient.DbStructs;
-using ServiceClient.EventArgsDataTypes;
-using WAFServicePlugin.Serialization;
 
-using WAFShared;
-using WAFShared.Serialization;
 
 namespace WAFServiceNamespace
 {

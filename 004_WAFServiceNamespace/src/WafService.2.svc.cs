@@ -10,7 +10,6 @@ using System.Data.SqlClient;
 using System.IO;
 using System.Linq;
 using System.ServiceModel;
-using ConfigControls;
 using ServiceClient;
 
 namespace WAFServiceNamespace
