@@ -10,7 +10,7 @@ namespace NovaPDFComponent.ActionComponentNamespace
     /// Settings page for one post-processing action. Its View properties mirror the fields of
     /// ActionPreset through InternalLoadData and InternalStoreData.
     /// </summary>
-    public class ActionComponent : Component
+    public class ActionComponent : WAFramework.Component
     {
         #region ComponentViews
 

@@ -10,7 +10,7 @@ namespace NovaPDFComponent.AdvancedOptionsComponentNamespace
     /// AdvancedOptionsPreset and is copied in by InternalLoadData and back out by
     /// InternalStoreData, so the page edits a working copy rather than the preset itself.
     /// </summary>
-    public class AdvancedOptionsComponent : Component
+    public class AdvancedOptionsComponent : WAFramework.Component
     {
         #region ComponentViews
 

@@ -1,7 +1,6 @@
 using System;
 using System.Windows;
 using System.Windows.Controls;
-using WAFramework.Utility;
 using System.Windows.Markup;
 using WAFramework;
 

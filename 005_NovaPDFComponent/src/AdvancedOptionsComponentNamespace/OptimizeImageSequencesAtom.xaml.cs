@@ -2,7 +2,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Markup;
 using WAFramework;
-using WAFramework.Utility;
 
 namespace NovaPDFComponent.AdvancedOptionsComponentNamespace
 {

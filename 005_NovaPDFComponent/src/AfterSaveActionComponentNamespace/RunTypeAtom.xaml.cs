@@ -1,7 +1,6 @@
 using System.Windows.Controls;
 using System.Windows.Forms;
 using WAFramework;
-using NovaPDFUtils.Win32;
 
 namespace NovaPDFComponent.AfterSaveActionComponentNamespace
 {

@@ -21,4 +21,37 @@ namespace NovaPDFComponent.BordersComponentNamespace
         Centimeter,
         Inch
     }
+
+    /// <summary>Border drawn around links: style, width and colour ("#AARRGGBB").</summary>
+    [Serializable]
+    public class BordersPreset : WAFramework.Preset
+    {
+        // A new GUID: no component of this area was in the tree.
+        public static readonly Guid ComponentGuid = new Guid("{3F1E5B7A-9C2D-4E8F-B6A1-0D4C7E2F9A53}");
+
+        public BordersPreset()
+        {
+            Component = ComponentGuid;
+        }
+
+        public BordersPreset(WAFramework.Preset fromPreset) : base(fromPreset)
+        {
+            Component = ComponentGuid;
+            BordersPreset p = fromPreset as BordersPreset;
+            BorderStyle = p.BorderStyle;
+            BorderWidth = p.BorderWidth;
+            BorderColor = p.BorderColor;
+        }
+
+        public override void Default()
+        {
+            BorderStyle = BorderStyle.Solid;
+            BorderWidth = 1;
+            BorderColor = "#FF000000";
+        }
+
+        public BorderStyle BorderStyle { get; set; }
+        public double BorderWidth { get; set; }
+        public string BorderColor { get; set; }
+    }
 }

@@ -7,7 +7,7 @@ namespace NovaPDFComponent.DocumentInfoComponentNamespace
 {
     //The DocumentInfoComponent class extends the Component abstract class.
 
-    public class DocumentInfoComponent : Component
+    public class DocumentInfoComponent : WAFramework.Component
     {
         //The constructor sets the component unique identification number (see WAFramework.Component.GUID)
         public DocumentInfoComponent()

@@ -1,8 +1,5 @@
 using System.Windows;
 using System.Windows.Controls;
-using ControlLibrary;
-using PDFFactoryControlPanel;
-using NovaPDFPrinterFactory;
 using WAFramework;
 
 namespace NovaPDFComponent.DocumentRightsComponentNamespace

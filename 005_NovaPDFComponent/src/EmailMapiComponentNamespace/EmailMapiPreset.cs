@@ -4,7 +4,6 @@ using System.Windows.Controls;
 using System.Xml.Serialization;
 using NovaPDFUtils;
 using WAFramework;
-using NovaPDFComponent.Properties;
 
 namespace NovaPDFComponent.EmailMapiComponentNamespace
 {

@@ -2,7 +2,6 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using NovaPDFUtils;
-using NovaPDFComponent.Properties;
 using System.Xml.Serialization;
 using System.Net.Mime;
 

@@ -5,7 +5,6 @@ using CustomControls;
 using ServiceClient;
 using NovaPDFUtils.NovaUtil;
 using System.IO;
-using NovaPDFComponent.EmailOAuthPresetNamespace;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -248,7 +247,7 @@ namespace NovaPDFComponent.EmailOAuthComponentNamespace
             {
                 MessageBoxWindow messageBoxWindow = new MessageBoxWindow(MessageBoxWindow.MessageType.Warning, MessageBoxWindow.BoxType.Ok)
                 {
-                    MessageText = (component.CurrentPreset as EmailOAuthPreset).AccountType == EmailOAuthPreset.Account.ReuseAccount ? resources["EmptyAccountToAddressError"].ToString() : resources["EmptyToAddressError"].ToString(),
+                    MessageText = (component.CurrentPreset as EmailOAuthPreset).AccountType == AccountUsageType.DifferentAccountReuse ? resources["EmptyAccountToAddressError"].ToString() : resources["EmptyToAddressError"].ToString(),
                     MessageCaption = mainWindow.Title,
                     Owner = mainWindow,
                     WindowStartupLocation = WindowStartupLocation.CenterOwner,

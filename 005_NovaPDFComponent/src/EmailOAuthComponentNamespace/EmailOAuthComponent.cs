@@ -17,6 +17,8 @@ namespace NovaPDFComponent.EmailOAuthComponentNamespace
     /// </summary>
     public class EmailOAuthComponent : WAFramework.Component
     {
+        /// <summary>Logging settings; the atoms log through it.</summary>
+        public ServiceClient.LogRegistryMonitor logMonitor = new ServiceClient.LogRegistryMonitor();
         /// <summary>
         /// Static, so each new component replaces the dictionary shared by all instances.
         /// </summary>

@@ -3,7 +3,6 @@ using System.Windows;
 using WAFramework;
 using ServiceClient;
 using NovaPDFUtils.NovaUtil;
-using NovaPDFComponent.EmailOAuthPresetNamespace;
 using System;
 
 namespace NovaPDFComponent.EmailOAuthComponentNamespace

@@ -4,7 +4,6 @@ using System.Windows.Controls;
 using NovaPDFUtils;
 using NovaPDFUtils.NovaUtil;
 using NovaPDFComponent;
-using NovaPDFComponent.ToPDFNamespace;
 using WAFramework;
 
 namespace NovaPDFComponent.EmailOutlookComponentNamespace

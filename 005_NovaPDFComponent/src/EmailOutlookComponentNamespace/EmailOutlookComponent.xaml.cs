@@ -16,6 +16,8 @@ namespace NovaPDFComponent.EmailOutlookComponentNamespace
     /// </summary>
     public class EmailOutlookComponent : Component
     {
+        /// <summary>Logging settings; the atoms log through it.</summary>
+        public ServiceClient.LogRegistryMonitor logMonitor = new ServiceClient.LogRegistryMonitor();
         public EmailOutlookComponent() : base()
         {
             // Must equal the Component Guid set in EmailOutlookPreset, which ties stored presets

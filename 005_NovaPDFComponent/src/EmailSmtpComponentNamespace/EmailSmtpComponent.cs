@@ -17,7 +17,7 @@ namespace NovaPDFComponent.EmailSmtpComponentNamespace
 	/// <summary>
 	/// Interface Logic for Email SMTP Server Component plugin
 	/// </summary>
-	public class EmailSmtpComponent : Component
+	public class EmailSmtpComponent : WAFramework.Component
 	{
 		/// <summary>
 		/// Predefined SMTP servers in a dictionary (name of server, predefined settings for the server)

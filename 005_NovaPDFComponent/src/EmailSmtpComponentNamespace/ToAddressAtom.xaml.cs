@@ -3,7 +3,6 @@ using System.Windows;
 using System.Windows.Controls;
 using NovaPDFUtils;
 using NovaPDFUtils.NovaUtil;
-using NovaPDFComponent.ToPDFNamespace;
 using WAFramework;
 
 namespace NovaPDFComponent.EmailSmtpComponentNamespace

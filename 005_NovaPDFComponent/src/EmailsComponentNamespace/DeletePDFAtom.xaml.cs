@@ -4,8 +4,6 @@ using System.Windows.Controls;
 using System.Windows.Threading;
 using NovaPDFUtils.AutoCompletion;
 using NovaPDFUtils;
-using NovaPDFUtils.Common;
-using NovaPDFUtils.NovaCustomControls;
 using WAFramework;
 
 namespace NovaPDFComponent.EmailsComponentNamespace

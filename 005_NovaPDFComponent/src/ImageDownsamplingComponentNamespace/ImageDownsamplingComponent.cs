@@ -1,7 +1,6 @@
 using System.Windows;
 using System;
 using System.Collections.Generic;
-using NovaPDFComponent.Common;
 using WAFramework;
 using NovaPDFUtils;
 using NovaPDFUtils.NovaUtil;

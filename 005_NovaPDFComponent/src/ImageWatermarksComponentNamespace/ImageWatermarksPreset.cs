@@ -64,7 +64,7 @@ namespace NovaPDFComponent.ImageWatermarksComponentNamespace
         /// </summary>
         public override void Default()
         {
-            Location = NovaUtil.LocationType.TopLeft;
+            Location = NovaUtil.LocationType.Desktop;
             ImageFile = "default.png";
             UserName = "";
             Password = "";

@@ -2853,14 +2853,14 @@ namespace NovaPDFComponent.LayoutComponentNamespace
                     // are exchanged there.
                     if (quadrant == 1 || quadrant == 3)
                     {
-                        diffAnchorTop = Convertors.GetAnchorUpdate(0, 1, 0, 0, diffX, diffY, angleRadians);
-                        diffAnchorRight = Convertors.GetAnchorUpdate(0, 0, 1, 0, diffX, diffY, angleRadians);
+                        diffAnchorTop = Utils.GetAnchorUpdate(0, 1, 0, 0, diffX, diffY, angleRadians);
+                        diffAnchorRight = Utils.GetAnchorUpdate(0, 0, 1, 0, diffX, diffY, angleRadians);
                     }
                     else
                         if (quadrant == 2 || quadrant == 4)
                         {
-                            diffAnchorTop = Convertors.GetAnchorUpdate(0, 0, 1, 0, diffX, diffY, angleRadians);
-                            diffAnchorRight = Convertors.GetAnchorUpdate(0, 1, 0, 0, diffX, diffY, angleRadians);
+                            diffAnchorTop = Utils.GetAnchorUpdate(0, 0, 1, 0, diffX, diffY, angleRadians);
+                            diffAnchorRight = Utils.GetAnchorUpdate(0, 1, 0, 0, diffX, diffY, angleRadians);
                         }
                     // A checked top and bottom pair is moved by the vertical extent change, so the
                     // pair follows the new size.
@@ -2990,13 +2990,13 @@ namespace NovaPDFComponent.LayoutComponentNamespace
 
                     if (quadrant == 1 || quadrant == 3)
                     {
-                        diffAnchorLeft = Convertors.GetAnchorUpdate(0, 0, 0, -1, diffX, diffY, angleRadians);
-                        diffAnchorRight = Convertors.GetAnchorUpdate(1, 0, 0, 0, diffX, diffY, angleRadians);
+                        diffAnchorLeft = Utils.GetAnchorUpdate(0, 0, 0, -1, diffX, diffY, angleRadians);
+                        diffAnchorRight = Utils.GetAnchorUpdate(1, 0, 0, 0, diffX, diffY, angleRadians);
                     }
                     else if (quadrant == 2 || quadrant == 4)
                     {
-                        diffAnchorLeft = Convertors.GetAnchorUpdate(1, 0, 0, 0, diffX, diffY, angleRadians);
-                        diffAnchorRight = Convertors.GetAnchorUpdate(0, 0, 0, -1, diffX, diffY, angleRadians);
+                        diffAnchorLeft = Utils.GetAnchorUpdate(1, 0, 0, 0, diffX, diffY, angleRadians);
+                        diffAnchorRight = Utils.GetAnchorUpdate(0, 0, 0, -1, diffX, diffY, angleRadians);
                     }
 
                     // A checked left and right pair is moved by the horizontal extent change.
@@ -3132,13 +3132,13 @@ namespace NovaPDFComponent.LayoutComponentNamespace
 
                     if (quadrant == 1 || quadrant == 3)
                     {
-                        diffAnchorTop = Convertors.GetAnchorUpdate(0, 0, 1, 0, diffX, diffY, angleRadians);
-                        diffAnchorRight = Convertors.GetAnchorUpdate(0, 1, 0, 0, diffX, diffY, angleRadians);
+                        diffAnchorTop = Utils.GetAnchorUpdate(0, 0, 1, 0, diffX, diffY, angleRadians);
+                        diffAnchorRight = Utils.GetAnchorUpdate(0, 1, 0, 0, diffX, diffY, angleRadians);
                     }
                     else if (quadrant == 2 || quadrant == 4)
                     {
-                        diffAnchorTop = Convertors.GetAnchorUpdate(0, 1, 0, 0, diffX, diffY, angleRadians);
-                        diffAnchorRight = Convertors.GetAnchorUpdate(0, 0, 1, 0, diffX, diffY, angleRadians);
+                        diffAnchorTop = Utils.GetAnchorUpdate(0, 1, 0, 0, diffX, diffY, angleRadians);
+                        diffAnchorRight = Utils.GetAnchorUpdate(0, 0, 1, 0, diffX, diffY, angleRadians);
                     }
                     if (TopAnchorCheckView && BottomAnchorCheckView)
                     {
@@ -3250,13 +3250,13 @@ namespace NovaPDFComponent.LayoutComponentNamespace
 
                     if (quadrant == 1 || quadrant == 3)
                     {
-                        diffAnchorLeft = Convertors.GetAnchorUpdate(1, 0, 0, 0, diffX, diffY, angleRadians);
-                        diffAnchorRight = Convertors.GetAnchorUpdate(0, 0, 0, -1, diffX, diffY, angleRadians);
+                        diffAnchorLeft = Utils.GetAnchorUpdate(1, 0, 0, 0, diffX, diffY, angleRadians);
+                        diffAnchorRight = Utils.GetAnchorUpdate(0, 0, 0, -1, diffX, diffY, angleRadians);
                     }
                     else if (quadrant == 2 || quadrant == 4)
                     {
-                        diffAnchorLeft = Convertors.GetAnchorUpdate(0, 0, 0, -1, diffX, diffY, angleRadians);
-                        diffAnchorRight = Convertors.GetAnchorUpdate(1, 0, 0, 0, diffX, diffY, angleRadians);
+                        diffAnchorLeft = Utils.GetAnchorUpdate(0, 0, 0, -1, diffX, diffY, angleRadians);
+                        diffAnchorRight = Utils.GetAnchorUpdate(1, 0, 0, 0, diffX, diffY, angleRadians);
                     }
 
                     if (LeftAnchorCheckView && RightAnchorCheckView)

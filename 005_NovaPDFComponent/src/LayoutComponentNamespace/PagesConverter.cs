@@ -25,7 +25,6 @@ namespace NovaPDFComponent.LayoutComponentNamespace
 
                 //visibility for PagesComboBox
                 if ((parameter as string).Equals("Pages") && ( pagesType == PagesType.All 
-                                            || pagesType == PagesType.AllOdd 
                                             || pagesType == PagesType.Last 
                                             || pagesType == PagesType.Odd 
                                             || pagesType == PagesType.Even

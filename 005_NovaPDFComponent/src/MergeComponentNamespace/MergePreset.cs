@@ -63,7 +63,7 @@ namespace NovaPDFComponent.MergeComponentNamespace
 			this.PDFPassword = String.Empty;
 			this.Username = String.Empty;
 			this.Password = String.Empty;
-			this.Location = NovaPDFUtils.NovaUtil.LocationType.LocationLocal;
+			this.Location = NovaPDFUtils.NovaUtil.LocationType.Desktop;
 		}
 
 		#region Properties concernings merge

@@ -6,13 +6,6 @@ using System.Windows.Threading;
 using System.ServiceModel;
 using System.Xml.Serialization;
 using System.Windows.Media.Animation;
-using NovaPDFUtils.Condition;
-using NovaPDFUtils.Predicate;
-using NovaPDFUtils.Validation;
-using NovaPDFUtils.Closure;
-using NovaPDFUtils.Enumeration;
-using NovaPDFUtils.Transformer;
-using NovaPDFComponent.ServiceClient;
 
 namespace NovaPDFComponent.MetadataComponentNamespace
 {

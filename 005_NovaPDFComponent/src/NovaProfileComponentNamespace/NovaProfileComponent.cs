@@ -13,7 +13,7 @@ namespace NovaPDFComponent.NovaProfileComponentNamespace
     /// properties and InternalStoreData copies them back. Passwords are plain text in the view but
     /// stored encrypted in the preset.
     /// </summary>
-    public class NovaProfileComponent : Component
+    public class NovaProfileComponent : WAFramework.Component
     {
         //For Resources in XAML
         private ResourceDictionary _resources;

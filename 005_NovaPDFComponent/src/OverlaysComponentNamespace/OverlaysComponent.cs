@@ -15,7 +15,6 @@ using ServiceClient;
 
 using NovaPDFUtils;
 using NovaPDFUtils.NovaUtil;
-using NovaPDFUtils.NovaCustomControls;
 
 using CryptUtil;
 #endregion

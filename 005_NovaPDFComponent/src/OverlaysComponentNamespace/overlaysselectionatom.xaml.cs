@@ -89,7 +89,7 @@ namespace NovaPDFComponent.OverlaysComponentNamespace
         /// </summary>
         public override void Default()
         {
-            Location = NovaUtil.LocationType.Background;
+            Location = NovaUtil.LocationType.Desktop;
             OverlayFile = "";
             UserName = "";
             Password = "";

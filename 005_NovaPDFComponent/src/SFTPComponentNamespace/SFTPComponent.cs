@@ -17,7 +17,7 @@ namespace NovaPDFComponent.SFTPComponentNamespace
     /// and SFTPPreset holds the stored ones. The two are synced only through InternalLoadData and
     /// InternalStoreData.
     /// </summary>
-    public class SFTPComponent : Component
+    public class SFTPComponent : WAFramework.Component
     {
         /// <summary>
         /// Loaded once in the constructor and kept for the component's lifetime.

@@ -29,17 +29,17 @@ namespace NovaPDFComponent.SaveOptionsComponentNamespace
                     // catch falls back to the Personal folder.
                     switch ((DataContext as SaveOptionsComponent).SelectedFolderTypeView)
                     {
-                        case SaveOptionsComponent.FolderType.SameAsDocument:
+                        case (int)FolderTypes.CurrentFolder:
                             {
                                 folderDialog.SelectedPath = Environment.GetFolderPath(Environment.SpecialFolder.Personal);
                                 break;
                             }
-                        case SaveOptionsComponent.FolderType.AlwaysAsk:
+                        case (int)FolderTypes.LastFolder:
                             {
                                 folderDialog.SelectedPath = Environment.GetFolderPath(Environment.SpecialFolder.Personal);
                                 break;
                             }
-                        case SaveOptionsComponent.FolderType.MacroBased:
+                        case (int)FolderTypes.CustomFolder:
                             {
                                 try
                                 {
@@ -73,7 +73,7 @@ namespace NovaPDFComponent.SaveOptionsComponentNamespace
                                 }
                                 break;
                             }
-                        case SaveOptionsComponent.FolderType.SingleFolder:
+                        case (int)FolderTypes.DocumentsFolder:
                             {
                                 folderDialog.SelectedPath = Environment.GetFolderPath(Environment.SpecialFolder.Personal);
                                 break;

@@ -820,7 +820,7 @@ namespace NovaPDFComponent.SaveOptionsComponentNamespace
 
             SelectedFolderType = 0;
 
-            Location = LocationType.RootDocuments;
+            Location = LocationType.Desktop;
         }
 
         #region Properties

@@ -6,7 +6,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Xml.Serialization;
-using NovaPDFComponent.Utils;
 using NovaPDFUtils;
 using WAFramework;
 
@@ -160,7 +159,7 @@ namespace NovaPDFComponent.SaveRulesComponentNamespace
         }
     }
 
-    public class SaveRulesComponent : Component
+    public class SaveRulesComponent : WAFramework.Component
     {
         private ObservableCollection<RuleDefinition> _rulesView;
         private RuleDefinition _selectedRuleView;

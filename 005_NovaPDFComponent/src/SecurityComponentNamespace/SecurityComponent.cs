@@ -3,7 +3,6 @@ using System.Globalization;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
-using NovaPDFComponent.Utils;
 using NovaPDFUtils;
 using WAFramework;
 

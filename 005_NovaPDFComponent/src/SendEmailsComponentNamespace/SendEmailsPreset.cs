@@ -34,4 +34,7 @@ namespace NovaPDFComponent.SendEmailsComponentNamespace
             set { _sendAction = value;}
         }
 	}
+
+    /// <summary>How the test e-mail goes out: opened in or sent by the default mail program, or sent by SMTP.</summary>
+    public enum SendEmailsAction { OpenDefaultClient, SendDefaultClient, SendSMTP }
 }

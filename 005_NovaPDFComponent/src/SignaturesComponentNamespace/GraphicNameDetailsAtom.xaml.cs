@@ -3,7 +3,6 @@ namespace NovaPDFComponent.SignaturesComponentNamespace
     using System.Windows;
     using System.Windows.Controls;
 
-    using NovaPDFComponentNamespaces;
 
     using WAFramework;
 

@@ -1,6 +1,5 @@
 using CustomControls;
 using NovaPDFUtils;
-using NovaPDFUtils.NovaDocs;
 using NovaPDFUtils.NovaUtil;
 using System;
 using System.Collections.Generic;
@@ -16,7 +15,6 @@ using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using WAFramework;
 using ServiceClient;
-using static NovaPDFUtils.BaseComponentData;
 using CryptUtil;
 
 namespace NovaPDFComponent.SignaturesComponentNamespace

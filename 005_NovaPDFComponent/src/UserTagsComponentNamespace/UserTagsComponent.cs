@@ -9,7 +9,6 @@ namespace NovaPDFComponent.UserTagsComponentNamespace
     using System.Windows.Data;
     using System.Windows.Input;
 
-    using NovaPDFComponent.NovaPDFComponentNamespace;
     using CustomControls;
 
     using WAFramework;

@@ -7,7 +7,6 @@ namespace NovaPDFComponent.ViewerOptionsComponentNamespace
     using WAFramework;
     using CustomControls;
     using NovaPDFUtils;
-    using NovaPDFComponent.NovaPDFComponentNamespace;
 
     public partial class ViewerOptionsSelectionAtom : Atom
     {

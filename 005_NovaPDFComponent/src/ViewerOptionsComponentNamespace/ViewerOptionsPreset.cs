@@ -3,7 +3,6 @@ namespace NovaPDFComponent.ViewerOptionsComponentNamespace
     using System;
     using System.Windows;
     using System.Windows.Markup;
-    using NovaPDFComponent.NovaPDFComponentNamespace;
     using NovaPDFUtils;
     using System.Windows.Controls;
     using WAFramework;

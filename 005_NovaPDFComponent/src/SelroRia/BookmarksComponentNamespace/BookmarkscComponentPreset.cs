@@ -3,7 +3,7 @@ using System.Windows;
 using System.Collections.Generic;
 using WAFramework;
 
-namespace SelroRia.BookmarksComponentNamespace
+namespace NovaPDFComponent.BookmarksComponentNamespace
 {
     /// <summary>
     /// Serializable so presets can be stored. The copy constructor below must list every field, or
@@ -14,7 +14,7 @@ namespace SelroRia.BookmarksComponentNamespace
     {
         public bool DetectFont;
         public string FontName;
-        public IxleFenUtils.NovaUtil.FontType FontType;
+        public NovaPDFUtils.NovaUtil.FontType FontType;
 
         public bool DetectSize;
         /// <summary>
@@ -39,7 +39,7 @@ namespace SelroRia.BookmarksComponentNamespace
         {
             DetectFont = true;
             FontName = "Arial";
-            FontType = IxleFenUtils.NovaUtil.FontType.StandardType;
+            FontType = NovaPDFUtils.NovaUtil.FontType.StandardType;
 
             DetectSize = true;
             DetectionSize = 16;

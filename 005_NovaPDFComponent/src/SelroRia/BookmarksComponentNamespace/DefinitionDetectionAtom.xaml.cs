@@ -2,7 +2,7 @@ using System.Windows;
 using System.Windows.Controls;
 using WAFramework;
 
-namespace SelroRia.BookmarksComponentNamespace
+namespace NovaPDFComponent.BookmarksComponentNamespace
 {
     public partial class DefinitionDetectionAtom : Atom
     {

@@ -1,7 +1,7 @@
 using System.Windows.Controls;
 using WAFramework;
 
-namespace SelroRia.BookmarksComponentNamespace
+namespace NovaPDFComponent.BookmarksComponentNamespace
 {
     public partial class DefinitionLevelAtom : Atom
     {

@@ -1,8 +1,8 @@
 using System.Windows;
 using WAFramework;
-using SelroRia.BookmarksComponentNamespace.BookmarkDefinition;
+using NovaPDFComponent.BookmarksComponentNamespace.BookmarkDefinition;
 
-namespace SelroRia.BookmarksComponentNamespace
+namespace NovaPDFComponent.BookmarksComponentNamespace
 {
     public partial class HeadingDefinitionsAtom : Atom
     {

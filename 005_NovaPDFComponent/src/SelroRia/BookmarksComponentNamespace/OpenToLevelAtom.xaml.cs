@@ -1,6 +1,6 @@
 using WAFramework;
 
-namespace SelroRia.BookmarksComponentNamespace
+namespace NovaPDFComponent.BookmarksComponentNamespace
 {
     public partial class OpenToLevelAtom : Atom
     {

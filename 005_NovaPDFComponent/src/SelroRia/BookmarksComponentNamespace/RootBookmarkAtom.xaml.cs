@@ -2,10 +2,10 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using WAFramework;
-using IxleFenUtils.AutoCompletion;
+using NovaPDFUtils.AutoCompletion;
 using System.Windows.Input;
 
-namespace SelroRia.BookmarksComponentNamespace
+namespace NovaPDFComponent.BookmarksComponentNamespace
 {
     /// <summary>
     /// Interaction logic for RootBookmarkAtom.xaml
@@ -23,7 +23,7 @@ namespace SelroRia.BookmarksComponentNamespace
             // only once.
             if (BookmarksRootMacroButton.ContextMenu == null)
             {
-                IxleFenUtils.NovaUtil.MacroContextMenu contextMenu = new IxleFenUtils.NovaUtil.MacroContextMenu
+                NovaPDFUtils.NovaUtil.MacroContextMenu contextMenu = new NovaPDFUtils.NovaUtil.MacroContextMenu
                 {
                     PageIndexVisibility = Visibility.Collapsed,
                     PageCountVisibility = Visibility.Collapsed,

@@ -3,14 +3,12 @@ using System.Windows.Controls.Primitives;
 using System;
 using System.Windows.Controls;
 using System.Windows.Media.Animation;
-using IxleFenUtils;
-using IxleFenUtils.NovaUtil;
-using Com.Nova.Plugins.Dialogs;
+using NovaPDFUtils;
+using NovaPDFUtils.NovaUtil;
 using Microsoft.Win32;
 using System.Windows.Interop;
-using Com.Nova.Plugins;
 
-namespace SelroRia.EmailMapiComponentNamespace
+namespace NovaPDFComponent.EmailMapiComponentNamespace
 {
   public partial class SubjectAtom : WAFramework.Atom
   {
@@ -25,7 +23,7 @@ namespace SelroRia.EmailMapiComponentNamespace
     {
       if (this.MAPISubjectMacroButton.ContextMenu == null)
       {
-        IxleFenUtils.NovaUtil.MacroContextMenu macroContextMenu = new IxleFenUtils.NovaUtil.MacroContextMenu()
+        NovaPDFUtils.NovaUtil.MacroContextMenu macroContextMenu = new NovaPDFUtils.NovaUtil.MacroContextMenu()
         {
           PageIndexVisibility = Visibility.Collapsed,
           PageCountVisibility = Visibility.Collapsed,

@@ -2,7 +2,7 @@ using System.Windows;
 using System.Windows.Controls;
 using WAFramework;
 
-namespace SelroRia.ImageConversionComponentNamespace
+namespace NovaPDFComponent.ImageConversionComponentNamespace
 {
     /// <summary>
     /// Interaction logic for ConvertTextAndGraphicsAtom.xaml

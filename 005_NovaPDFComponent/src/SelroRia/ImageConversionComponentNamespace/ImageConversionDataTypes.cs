@@ -3,7 +3,7 @@ using System.Linq;
 using System.Windows.Data;
 using WAFramework;
 
-namespace SelroRia.ImageConversionComponentNamespace
+namespace NovaPDFComponent.ImageConversionComponentNamespace
 {
     /// <summary>
     /// Binds an int choice to a group of radio buttons; ConverterParameter holds the int each

@@ -2,7 +2,7 @@ using System;
 using System.Linq;
 using WAFramework;
 
-namespace SelroRia.ImageDownsamplingComponentNamespace
+namespace NovaPDFComponent.ImageDownsamplingComponentNamespace
 {
     /// <summary>
     /// Holds preset settings for image downsampling.

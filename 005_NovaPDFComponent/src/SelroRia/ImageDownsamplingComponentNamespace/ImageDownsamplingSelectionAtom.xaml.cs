@@ -3,7 +3,7 @@ using System.Windows;
 using System.Windows.Controls;
 using WAFramework;
 
-namespace SelroRia.ImageDownsamplingComponentNamespace
+namespace NovaPDFComponent.ImageDownsamplingComponentNamespace
 {
     public partial class ImageDownsamplingSelectionAtom : Atom
     {

@@ -6,12 +6,12 @@ using System.Windows.Controls;
 using System.Windows.Data;
 using System.Windows.Documents;
 using WAFramework;
-using IxleFenUtils;
-using IxleFenUtils.NovaUtil;
+using NovaPDFUtils;
+using NovaPDFUtils.NovaUtil;
 using System.Globalization;
 using CryptUtil;
 
-namespace SelroRia.SecurityComponentNamespace
+namespace NovaPDFComponent.SecurityComponentNamespace
 {
     /// <summary>
     /// Settings panel for PDF encryption. The encryption levels offered depend on HasAESFeature and
@@ -34,7 +34,7 @@ namespace SelroRia.SecurityComponentNamespace
             // This GUID must match the one assigned in the SecurityPreset constructors, because
             // that is what ties the preset to this component.
             GUID = new Guid("{A517BBBB-65B2-48c2-BD56-D98B619AF04D}");
-            _resources = new System.Windows.ResourceDictionary() { Source = new Uri("/SelroRia;component/SecurityComponent/securityresources.xaml", UriKind.Relative) };
+            _resources = new System.Windows.ResourceDictionary() { Source = new Uri("/NovaPDFComponent;component/SecurityComponent/securityresources.xaml", UriKind.Relative) };
 
             HasAESFeature = false;
             Has40And128BitFeature = false;

@@ -1,0 +1,53 @@
+using System.Windows;
+using System.Windows.Controls;
+
+namespace WAFramework
+{
+    /// <summary>What the program's restrictions allow for an atom.</summary>
+    public class AtomBehavior
+    {
+        public bool IsVisible { get; set; } = true;
+        public bool IsAvailable { get; set; } = true;
+        public bool IsCollapsable { get; set; }
+    }
+
+    /// <summary>One piece of a settings page; its DataContext is the page's Component.</summary>
+    public class Atom : UserControl
+    {
+        public AtomBehavior Behavior { get; set; } = new AtomBehavior();
+
+        public void Show(bool show)
+        {
+            Visibility = show ? Visibility.Visible : Visibility.Collapsed;
+        }
+
+        public virtual void Enable(bool enable)
+        {
+            IsEnabled = enable;
+        }
+
+        /// <summary>Hides a collapsible, visible atom when its group is collapsed, shows it when expanded.</summary>
+        public void Collapse(bool collapse)
+        {
+            if (Behavior.IsCollapsable && Behavior.IsVisible)
+                Show(!collapse);
+        }
+
+        public virtual void FocusDefault()
+        {
+            Focus();
+        }
+    }
+
+    public class ExpandClickEventArgs : RoutedEventArgs
+    {
+        public ExpandClickEventArgs(RoutedEvent routedEvent, bool isExpanded) : base(routedEvent)
+        {
+            IsExpanded = isExpanded;
+        }
+
+        public bool IsExpanded { get; private set; }
+    }
+
+    public delegate void ExpandClickEventHandler(object sender, ExpandClickEventArgs e);
+}
