@@ -4,36 +4,67 @@ using System.IO;
 using System.IO.Compression;
 using System.Linq;
 using System.Reflection;
+using System.Text;
 using CryptUtil;
+using Org.BouncyCastle.Crypto;
+using Org.BouncyCastle.Crypto.Parameters;
+using Org.BouncyCastle.Security;
 
 namespace Ops
 {
+    /// <summary>
+    /// The OEM's installation files, in %ProgramData%\Prilaria\&lt;product&gt; &lt;major&gt;\&lt;oem&gt;:
+    /// <list type="bullet">
+    /// <item>&lt;oem&gt;.lic, the licence, and &lt;oem&gt;.act, the activation: the maker's signed files.
+    /// UTF-16 text of two lines: "SLIC#01" + Base64 of the UTF-8 body, then Base64 of the body's
+    /// SHA1withRSA signature. The body is "KEY=value" lines (sections "[…]" and ";" comments are
+    /// skipped): licence keys (KLK, KLT, KTR, KOV, KRC, KPV, KMI, pdf… features) in the licence,
+    /// StickerCode, HWIDKey, Registration…, RecurrentCheck, GracePeriod, ActivateBefore and
+    /// ActivationDate in the activation.</item>
+    /// <item>&lt;oem&gt;.ctm, the customization (not signed): UTF-16 text "NCTM#01" +
+    /// NovaCryptUtil.EncryptString of its "KEY=value" lines with FILE_ENCRYPTION_PASSWORD.</item>
+    /// </list>
+    /// </summary>
     public static partial class UtilOps
     {
+        public const string SIGNED_START_NUMBER = "SLIC#01";
+        public const string CTM_START_NUMBER = "NCTM#01";
+
+        public enum ValidKeyResultEnum
+        {
+            ValidKey,
+            InvalidHWIDKey,
+            InvalidKey,
+            BlackListedLicenceKey
+        }
+
+        /// <summary>The product folders, %ProgramData%\Prilaria\&lt;product&gt; &lt;major&gt;, of the entry program's major version.</summary>
+        private static IEnumerable<string> GetProductFolders()
+        {
+            string company = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "Prilaria");
+            Assembly entry = Assembly.GetEntryAssembly() ?? Assembly.GetExecutingAssembly();
+            string major = " " + entry.GetName().Version.Major;
+            if (!Directory.Exists(company))
+                return Enumerable.Empty<string>();
+            return Directory.GetDirectories(company).Where(d => d.EndsWith(major, StringComparison.Ordinal)).OrderBy(d => d, StringComparer.Ordinal);
+        }
+
         /// <summary>
         /// The OEM's data folder: %ProgramData%\Prilaria\&lt;product&gt; &lt;major&gt;\&lt;oem&gt;, where
         /// &lt;major&gt; is the entry program's major version. Null when no product folder holds the OEM.
         /// </summary>
         public static string GetOemFolder(string oemID)
         {
-            string company = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "Prilaria");
-            Assembly entry = Assembly.GetEntryAssembly() ?? Assembly.GetExecutingAssembly();
-            string major = " " + entry.GetName().Version.Major;
-            if (string.IsNullOrEmpty(oemID) || !Directory.Exists(company))
+            if (string.IsNullOrEmpty(oemID))
                 return null;
-            return Directory.GetDirectories(company)
-                .Where(d => d.EndsWith(major, StringComparison.Ordinal))
-                .Select(d => Path.Combine(d, oemID))
-                .FirstOrDefault(Directory.Exists);
+            return GetProductFolders().Select(d => Path.Combine(d, oemID)).FirstOrDefault(Directory.Exists);
         }
 
-        /// <summary>The file of the OEM's data folder that holds the keys of the given kind.</summary>
-        public static string GetFilePath(string oemID, FileType type)
+        /// <summary>The file of the OEM's data folder (or of the given folder) that holds the keys of the given kind.</summary>
+        public static string GetFilePath(string oemID, FileType type, string folder = null)
         {
-            string folder = GetOemFolder(oemID);
-            if (folder == null || type == FileType.NoFile)
-                return null;
-            return Path.Combine(folder, oemID + GetExtension(type));
+            folder = folder ?? GetOemFolder(oemID);
+            return folder == null ? null : Path.Combine(folder, oemID + GetExtension(type));
         }
 
         private static string GetExtension(FileType type)
@@ -58,37 +89,79 @@ namespace Ops
         }
 
         /// <summary>
-        /// Reads a key of the OEM's installation files. The customization file (.ctm) is
-        /// "NCFG#01" + the encrypted "key=value" lines. The licence and activation files are the
-        /// maker's signed files: their keys are read only after the signature is verified against
-        /// the maker's public key, so without that key they give nothing. Returns "" when the key
-        /// is missing.
+        /// Reads a key of the OEM's installation files; "" when no file holds it. The kind names the
+        /// file looked in first; the licence and the activation are then both searched, so a key is
+        /// found whichever of the two holds it. The customization file is read only for FileType.CTM.
+        /// Signed files give their keys only when the signature verifies against the maker's key
+        /// (Cryptography.DecodeRSAPublicKey), so without it they give nothing. folder is the folder
+        /// holding the OEM's files (a remote client's copy) instead of the OEM's data folder. The
+        /// last argument is the callers' call shape: every read verifies the signature.
         /// </summary>
-        public static string GetKey(string oemID, string key, FileType type = FileType.CTM, string path = null, bool decrypt = true)
+        public static string GetKey(string oemID, string key, FileType type = FileType.License, string folder = null, bool flag = true)
         {
-            string file = path ?? GetFilePath(oemID, type);
-            if (file == null || !File.Exists(file))
-                return string.Empty;
-            Dictionary<string, string> keys = type == FileType.CTM ? ReadCustomization(File.ReadAllText(file)) : ReadSigned(file);
+            List<FileType> kinds = new List<FileType>();
+            if (type == FileType.CTM)
+                kinds.Add(FileType.CTM);
+            kinds.AddRange(GetExtension(type) == ".act" ? new[] { FileType.Activation, FileType.License } : new[] { FileType.License, FileType.Activation });
+            foreach (FileType kind in kinds)
+            {
+                string value;
+                if (ReadKeys(GetFilePath(oemID, kind, folder), kind == FileType.CTM).TryGetValue(key, out value))
+                    return value;
+            }
+            return string.Empty;
+        }
+
+        /// <summary>GetKey for the keys named by an enumeration (e.g. ActivationKeyType): the member's name is the key.</summary>
+        public static string GetKey(string oemID, Enum key, FileType type = FileType.License, string folder = null, bool flag = true)
+        {
+            return GetKey(oemID, key.ToString(), type, folder, flag);
+        }
+
+        /// <summary>Reads a key of the signed licence file at path (e.g. one the user chose); "" when it does not verify.</summary>
+        public static string GetKeyFromCustomPath(string key, string path)
+        {
             string value;
-            return keys.TryGetValue(key, out value) ? value : string.Empty;
+            return ReadKeys(path, false).TryGetValue(key, out value) ? value : string.Empty;
         }
 
-        private static Dictionary<string, string> ReadCustomization(string content)
+        private static Dictionary<string, string> ReadKeys(string file, bool customization)
         {
-            string text = content.StartsWith(CFGCodes.CFG_START_NUMBER, StringComparison.Ordinal)
-                ? NovaCryptUtil.DecryptString(content.Substring(CFGCodes.CFG_START_NUMBER.Length), NovaCryptUtil.FILE_ENCRYPTION_PASSWORD)
-                : string.Empty;
-            return ParseKeys(text);
+            if (file == null || !File.Exists(file))
+                return new Dictionary<string, string>();
+            return customization ? ReadCustomization(file) : ReadSigned(file);
         }
 
+        private static Dictionary<string, string> ReadCustomization(string file)
+        {
+            string content = File.ReadAllText(file, Encoding.Unicode);
+            if (!content.StartsWith(CTM_START_NUMBER, StringComparison.Ordinal))
+                return new Dictionary<string, string>();
+            return ParseKeys(NovaCryptUtil.DecryptString(content.Substring(CTM_START_NUMBER.Length), NovaCryptUtil.FILE_ENCRYPTION_PASSWORD));
+        }
+
+        /// <summary>The keys of a signed file, or none when its form or its signature is not right.</summary>
         private static Dictionary<string, string> ReadSigned(string file)
         {
-            // The maker's public key is not part of this build (Cryptography.PublicKey is null),
-            // so no signed file is accepted.
-            if (Cryptography.PublicKey == null)
-                return new Dictionary<string, string>();
-            return ParseKeys(File.ReadAllText(file));
+            try
+            {
+                string[] lines = File.ReadAllLines(file, Encoding.Unicode);
+                RsaKeyParameters publicKey = Cryptography.DecodeRSAPublicKey();
+                if (publicKey != null && lines.Length >= 2 && lines[0].StartsWith(SIGNED_START_NUMBER, StringComparison.Ordinal))
+                {
+                    byte[] body = Convert.FromBase64String(lines[0].Substring(SIGNED_START_NUMBER.Length));
+                    byte[] signature = Convert.FromBase64String(lines[1]);
+                    ISigner signer = SignerUtilities.GetSigner("Sha1WithRSAEncryption");
+                    signer.Init(false, publicKey);
+                    signer.BlockUpdate(body, 0, body.Length);
+                    if (signer.VerifySignature(signature))
+                        return ParseKeys(Encoding.UTF8.GetString(body));
+                }
+            }
+            catch (FormatException)
+            {
+            }
+            return new Dictionary<string, string>();
         }
 
         private static Dictionary<string, string> ParseKeys(string text)
@@ -97,10 +170,59 @@ namespace Ops
             foreach (string line in text.Split(new[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries))
             {
                 int index = line.IndexOf('=');
-                if (index > 0)
+                if (index > 0 && !line.StartsWith(";"))
                     keys[line.Substring(0, index).Trim()] = line.Substring(index + 1).Trim();
             }
             return keys;
+        }
+
+        /// <summary>The activation file verifies and was issued for the licence's product key.</summary>
+        public static bool ValidActivationLicense(string oemID, string folder = null)
+        {
+            string sticker;
+            return ReadKeys(GetFilePath(oemID, FileType.Activation, folder), false).TryGetValue(ActivationCodes.STICKER_CODE, out sticker)
+                && sticker.Length > 0 && sticker == GetKey(oemID, "KLK", FileType.License, folder);
+        }
+
+        /// <summary>
+        /// The licence verifies and its product key is not black-listed: the number formed by the
+        /// key's digits lies in none of the ranges [first, second] of BlackListClass.Keys.
+        /// </summary>
+        public static bool ValidBlackListLicense(string oemID, string folder = null)
+        {
+            string key = GetKey(oemID, "KLK", FileType.License, folder);
+            if (key.Length == 0)
+                return false;
+            long number;
+            if (!long.TryParse(new string(key.Where(char.IsDigit).ToArray()), out number))
+                return true;
+            return !BlackListClass.Keys.Any(range => number >= range.first && number <= range.second);
+        }
+
+        /// <summary>
+        /// Copies the licence that the installation put beside the programs (&lt;oem&gt;.lic in the
+        /// entry program's folder) into the OEM's data folder when that folder lacks it or holds an
+        /// older one. Failures leave the files as they are.
+        /// </summary>
+        public static void TryCopyLicFile(string productName, string oemID)
+        {
+            try
+            {
+                Assembly entry = Assembly.GetEntryAssembly() ?? Assembly.GetExecutingAssembly();
+                string source = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, oemID + ".lic");
+                string folder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "Prilaria",
+                    productName + " " + entry.GetName().Version.Major, oemID);
+                string target = Path.Combine(folder, oemID + ".lic");
+                if (File.Exists(source) && Directory.Exists(folder)
+                    && (!File.Exists(target) || File.GetLastWriteTimeUtc(source) > File.GetLastWriteTimeUtc(target)))
+                    File.Copy(source, target, true);
+            }
+            catch (IOException)
+            {
+            }
+            catch (UnauthorizedAccessException)
+            {
+            }
         }
 
         /// <summary>
