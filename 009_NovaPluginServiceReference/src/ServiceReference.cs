@@ -1,4 +1,4 @@
-namespace NovaPlugin.ServiceReference {
+namespace ServiceClient.WAFService {
     using System.Runtime.Serialization;
     using System;
 
@@ -40,19 +40,19 @@ namespace NovaPlugin.ServiceReference {
             return base.Channel.GetAdminPassword(oemID);
         }
         
-        public string ResetFactory(string oemID) {
-            return base.Channel.ResetFactory(oemID);
+        public string ResetFactory(string oemID, bool deleteTokens) {
+            return base.Channel.ResetFactory(oemID, deleteTokens);
         }
         
         public void ExecuteSpecialOp(SpecialOpInput input) {
             base.Channel.ExecuteSpecialOp(input);
         }
         
-        public string GetPresetsUsedByOtherUsers(User user, string oemID) {
+        public System.Collections.ObjectModel.Collection<string> GetPresetsUsedByOtherUsers(User user, string oemID) {
             return base.Channel.GetPresetsUsedByOtherUsers(user, oemID);
         }
         
-        public string ResetDefaults(User user, string usedPresetsList, string oemID) {
+        public string ResetDefaults(User user, System.Collections.ObjectModel.Collection<string> usedPresetsList, string oemID) {
             return base.Channel.ResetDefaults(user, usedPresetsList, oemID);
         }
         
@@ -200,8 +200,8 @@ namespace NovaPlugin.ServiceReference {
             return base.Channel.IsTrialDataAdded(oemID);
         }
         
-        public Licences GetLicencesData(string oemID, OwnerType ownerType, string productName) {
-            return base.Channel.GetLicencesData(oemID, ownerType, productName);
+        public Licences GetLicencesData(string oemID, OwnerType ownerType, string productName, bool checkUsedLicenses) {
+            return base.Channel.GetLicencesData(oemID, ownerType, productName, checkUsedLicenses);
         }
         
         public string SaveLicencesData(string oemID, Licences licences, OwnerType ownerType) {
@@ -236,8 +236,8 @@ namespace NovaPlugin.ServiceReference {
             base.Channel.StopConcurentLicences(oemID, ownerType, owners);
         }
         
-        public void UpdateTimeslots(string oemID, OwnerType ownerType, System.Collections.ObjectModel.Collection<string> owners, int newTimeslot) {
-            base.Channel.UpdateTimeslots(oemID, ownerType, owners, newTimeslot);
+        public void UpdateTimeslots(string oemID, OwnerType ownerType, System.Collections.ObjectModel.Collection<LicenceData> owners) {
+            base.Channel.UpdateTimeslots(oemID, ownerType, owners);
         }
         
         public System.Collections.ObjectModel.Collection<ConcurentLicense> GetConcurentLicencesData(string oemID, OwnerType ownerType) {
@@ -288,16 +288,16 @@ namespace NovaPlugin.ServiceReference {
             return base.Channel.UpdateActiveProfilePrinterData(printer, activeProfile, oemID);
         }
         
-        public string UpdateFlagsPrinterData(string printer, bool allowPrivateProfiles, bool showSelectProfile, bool allowHideDialog, bool openInAdminMode, bool hideVendorPresets, string oemID) {
-            return base.Channel.UpdateFlagsPrinterData(printer, allowPrivateProfiles, showSelectProfile, allowHideDialog, openInAdminMode, hideVendorPresets, oemID);
+        public string UpdateFlagsPrinterData(string printer, bool allowPrivateProfiles, bool showSelectProfile, bool allowHideDialog, string oemID) {
+            return base.Channel.UpdateFlagsPrinterData(printer, allowPrivateProfiles, showSelectProfile, allowHideDialog, oemID);
         }
         
         public string CheckPrintersConsistencyData(System.Collections.ObjectModel.Collection<string> printersList, string oemID) {
             return base.Channel.CheckPrintersConsistencyData(printersList, oemID);
         }
         
-        public string DeletePrinterActiveProfileData(string printer, string oemID, System.Nullable<bool> allowPrivateProfiles, System.Nullable<bool> showSelectProfile, System.Nullable<bool> allowHideDialog, System.Nullable<bool> openInAdminMode, System.Nullable<bool> hideVendorPresets) {
-            return base.Channel.DeletePrinterActiveProfileData(printer, oemID, allowPrivateProfiles, showSelectProfile, allowHideDialog, openInAdminMode, hideVendorPresets);
+        public string DeletePrinterActiveProfileData(string printer, string oemID, System.Nullable<bool> allowPrivateProfiles, System.Nullable<bool> showSelectProfile, System.Nullable<bool> allowHideDialog) {
+            return base.Channel.DeletePrinterActiveProfileData(printer, oemID, allowPrivateProfiles, showSelectProfile, allowHideDialog);
         }
         
         public System.Collections.ObjectModel.Collection<string> GetPrintersForActiveProfile(string activeProfile, string oemID) {
@@ -464,8 +464,8 @@ namespace NovaPlugin.ServiceReference {
             return base.Channel.GetAllUsers(dbPath);
         }
         
-        public string ResetFactoryCustomPath(string dbPath) {
-            return base.Channel.ResetFactoryCustomPath(dbPath);
+        public string ResetFactoryCustomPath(string dbPath, bool deleteTokens) {
+            return base.Channel.ResetFactoryCustomPath(dbPath, deleteTokens);
         }
         
         public User GetUserCustomPath(System.Guid id, string dbPath) {
@@ -534,6 +534,30 @@ namespace NovaPlugin.ServiceReference {
         
         public System.Nullable<System.Collections.Generic.KeyValuePair<string, string>> GetLocalMachineTelemetrySettings(string oemID, string sendTelemetry, string lastInstallSendTelemetry, string productName) {
             return base.Channel.GetLocalMachineTelemetrySettings(oemID, sendTelemetry, lastInstallSendTelemetry, productName);
+        }
+        
+        public int GetTrialQuantity(string oemID) {
+            return base.Channel.GetTrialQuantity(oemID);
+        }
+        
+        public GeneralSettings GetGeneralSettings(string oemID) {
+            return base.Channel.GetGeneralSettings(oemID);
+        }
+        
+        public void SetPresetTokens(string oemID, System.Guid presetGuid, string accessToken, string refreshToken) {
+            base.Channel.SetPresetTokens(oemID, presetGuid, accessToken, refreshToken);
+        }
+        
+        public System.Nullable<System.Collections.Generic.KeyValuePair<string, string>> GetPresetTokens(string oemID, System.Guid presetGuid) {
+            return base.Channel.GetPresetTokens(oemID, presetGuid);
+        }
+        
+        public System.Collections.ObjectModel.Collection<TokenData> GetAllTokensCustomPath(string dbPath) {
+            return base.Channel.GetAllTokensCustomPath(dbPath);
+        }
+        
+        public void SaveTokens(string oemID, System.Collections.ObjectModel.Collection<TokenData> tokens) {
+            base.Channel.SaveTokens(oemID, tokens);
         }
     }
 
