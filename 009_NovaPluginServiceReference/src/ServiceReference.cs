@@ -14,6 +14,7 @@ namespace ServiceClient.WAFService {
         
         public WAFServiceContractClient(string endpointConfigurationName) : 
                 base(endpointConfigurationName) {
+            Endpoint.Address = LocalService.Complete(Endpoint.Address);
         }
         
         public WAFServiceContractClient(string endpointConfigurationName, string remoteAddress) : 
