@@ -7,7 +7,6 @@ using System.Windows.Forms;
 using System.Reflection;
 using Microsoft.Win32;
 using System.Diagnostics;
-using PrilaRia.Telemetry;
 using CryptUtil;
 using System.Windows.Media;
 using ServiceClient.ActivationWebService;
@@ -210,7 +209,7 @@ namespace Ops
                 {
                     UtilOps.AddRegistryInfo("LastAnnouncementsCheck",
                         NovaCryptUtil.EncryptString(DateTime.Now.ToFileTimeUtc().ToString(),
-                        NovaCryptUtil.STRING_ENCRYPTION_PASSWORD));
+                        NovaCryptUtil.FILE_ENCRYPTION_PASSWORD));
                 }
             }
         }

@@ -5,7 +5,6 @@ using System.Windows.Media;
 using System.ServiceModel;
 using System.ServiceModel.Channels;
 using ServiceClient.WAFService;
-using PrilaRia.Telemetry;
 using CustomControls;
 using Microsoft.Win32;
 using System.Reflection;
@@ -84,7 +83,7 @@ namespace Ops
         private void OpenHelp()
         {
             string hlpFile = System.Environment.GetFolderPath(System.Environment.SpecialFolder.CommonApplicationData) +
-                @"\Softland\" + productName + " " + Assembly.GetEntryAssembly().GetName().Version.Major.ToString() + @"\" + oemID + @"\" + oemID + ".chm";
+                @"\Prilaria\" + productName + " " + Assembly.GetEntryAssembly().GetName().Version.Major.ToString() + @"\" + oemID + @"\" + oemID + ".chm";
             int helpTopic = 1610;
             System.Windows.Forms.Help.ShowHelp(null, hlpFile, System.Windows.Forms.HelpNavigator.TopicId, helpTopic.ToString());
         }

@@ -61,10 +61,10 @@ namespace Ops
             return !string.IsNullOrEmpty(productKey) && GetEncryptedRegistryInfo(REGISTRATION) == productKey;
         }
 
-        /// <summary>A value of the registration in the registry (e.g. RegistrationRegInfo.Prolongations), named as the member.</summary>
-        public static string GetRegInfoFromRegistry(Enum info)
+        /// <summary>A value of the registration in the registry (RegistrationRegInfo.Prolongations, .InstallationStart).</summary>
+        public static string GetRegInfoFromRegistry(string name)
         {
-            return GetEncryptedRegistryInfo(info.ToString());
+            return GetEncryptedRegistryInfo(name);
         }
 
         /// <summary>The installation's own id ("InstallId"); made and stored on first use when create is set, else "" until then.</summary>

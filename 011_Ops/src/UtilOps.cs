@@ -22,7 +22,9 @@ namespace Ops
     /// StickerCode, HWIDKey, Registration…, RecurrentCheck, GracePeriod, ActivateBefore and
     /// ActivationDate in the activation.</item>
     /// <item>&lt;oem&gt;.ctm, the customization (not signed): UTF-16 text "NCTM#01" +
-    /// NovaCryptUtil.EncryptString of its "KEY=value" lines with FILE_ENCRYPTION_PASSWORD.</item>
+    /// NovaCryptUtil.EncryptString of its "KEY=value" lines with FILE_ENCRYPTION_PASSWORD.
+    /// &lt;oem&gt;.cfg, the application and company of an OEM or SDK edition (CFGCodes), has the same
+    /// form with the header "NCFG#01".</item>
     /// </list>
     /// </summary>
     public static partial class UtilOps
@@ -106,38 +108,33 @@ namespace Ops
             foreach (FileType kind in kinds)
             {
                 string value;
-                if (ReadKeys(GetFilePath(oemID, kind, folder), kind == FileType.CTM).TryGetValue(key, out value))
+                if (ReadKeys(GetFilePath(oemID, kind, folder), kind == FileType.CTM ? CTM_START_NUMBER : null).TryGetValue(key, out value))
                     return value;
             }
             return string.Empty;
-        }
-
-        /// <summary>GetKey for the keys named by an enumeration (e.g. ActivationKeyType): the member's name is the key.</summary>
-        public static string GetKey(string oemID, Enum key, FileType type = FileType.License, string folder = null, bool flag = true)
-        {
-            return GetKey(oemID, key.ToString(), type, folder, flag);
         }
 
         /// <summary>Reads a key of the signed licence file at path (e.g. one the user chose); "" when it does not verify.</summary>
         public static string GetKeyFromCustomPath(string key, string path)
         {
             string value;
-            return ReadKeys(path, false).TryGetValue(key, out value) ? value : string.Empty;
+            return ReadKeys(path, null).TryGetValue(key, out value) ? value : string.Empty;
         }
 
-        private static Dictionary<string, string> ReadKeys(string file, bool customization)
+        /// <summary>
+        /// The keys of a file: a signed one when header is null, else one of the encrypted form
+        /// (header + the encrypted lines, e.g. the customization). None when it is missing or not right.
+        /// </summary>
+        internal static Dictionary<string, string> ReadKeys(string file, string header)
         {
             if (file == null || !File.Exists(file))
                 return new Dictionary<string, string>();
-            return customization ? ReadCustomization(file) : ReadSigned(file);
-        }
-
-        private static Dictionary<string, string> ReadCustomization(string file)
-        {
+            if (header == null)
+                return ReadSigned(file);
             string content = File.ReadAllText(file, Encoding.Unicode);
-            if (!content.StartsWith(CTM_START_NUMBER, StringComparison.Ordinal))
+            if (!content.StartsWith(header, StringComparison.Ordinal))
                 return new Dictionary<string, string>();
-            return ParseKeys(NovaCryptUtil.DecryptString(content.Substring(CTM_START_NUMBER.Length), NovaCryptUtil.FILE_ENCRYPTION_PASSWORD));
+            return ParseKeys(NovaCryptUtil.DecryptString(content.Substring(header.Length), NovaCryptUtil.FILE_ENCRYPTION_PASSWORD));
         }
 
         /// <summary>The keys of a signed file, or none when its form or its signature is not right.</summary>
@@ -180,7 +177,7 @@ namespace Ops
         public static bool ValidActivationLicense(string oemID, string folder = null)
         {
             string sticker;
-            return ReadKeys(GetFilePath(oemID, FileType.Activation, folder), false).TryGetValue(ActivationCodes.STICKER_CODE, out sticker)
+            return ReadKeys(GetFilePath(oemID, FileType.Activation, folder), null).TryGetValue(ActivationCodes.STICKER_CODE, out sticker)
                 && sticker.Length > 0 && sticker == GetKey(oemID, "KLK", FileType.License, folder);
         }
 
