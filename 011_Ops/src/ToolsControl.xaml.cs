@@ -21,7 +21,7 @@ namespace Ops
         }
 
         public static readonly DependencyProperty PrintersProperty =
-            DependencyProperty.Register("Printers", typeof(ObservableCollection<string>), typeof(ToolsControl), new PropertyMetadata(new ObservableCollection<string>()));
+            DependencyProperty.Register("Printers", typeof(ObservableCollection<string>), typeof(ToolsControl));
         public static readonly DependencyProperty SelectedPrinterProperty =
             DependencyProperty.Register("SelectedPrinter", typeof(string), typeof(ToolsControl), new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault));
 
@@ -52,6 +52,7 @@ namespace Ops
         public ToolsControl()
         {
             InitializeComponent();
+            Printers = new ObservableCollection<string>();
         }
 
         private void PreferencesButton_Click(object sender, RoutedEventArgs e)
