@@ -16,7 +16,9 @@ namespace GoogleAnalytics
     {
         WAFServiceContract client;
 
-        readonly string URL = "https://www.google-analytics.com/batch";
+        // The collector's batch endpoint; the appSettings key AnalyticsCollectorURL of the program's
+        // .config replaces it (runs and tests point it at the local stand-in).
+        readonly string URL = System.Configuration.ConfigurationManager.AppSettings["AnalyticsCollectorURL"] ?? "https://www.google-analytics.com/batch";
         readonly string PROTOCOL_VERSION = "1";
         readonly string ANONYMIZE_IP = "1";
         string USER_AGENT = null;
