@@ -1,4 +1,5 @@
--- <oem>.mon: the print jobs that the printers record.
+-- <oem>.mon: the print jobs that the printers record. EntryIndex is the rowid that StartJob returns;
+-- an unfinished job has an empty StopTime and an unarchived one Archived '0', as the filters expect.
 CREATE TABLE IF NOT EXISTS Monitor (
     EntryIndex integer PRIMARY KEY AUTOINCREMENT,
     Job nvarchar(50),
@@ -9,7 +10,7 @@ CREATE TABLE IF NOT EXISTS Monitor (
     Computer nvarchar(255),
     DocName nvarchar(1024),
     StartTime nvarchar(50),
-    StopTime nvarchar(50),
+    StopTime nvarchar(50) DEFAULT '',
     PDFPath nvarchar(1024),
     Status nvarchar(10),
     ProfileName nvarchar(255),
@@ -20,7 +21,7 @@ CREATE TABLE IF NOT EXISTS Monitor (
     StartPrinting nvarchar(50),
     StopPrinting nvarchar(50),
     Archived nvarchar(10) DEFAULT '0',
-    History nvarchar(10) DEFAULT '0',
+    History text,
     Connection nvarchar(100));
 CREATE TABLE IF NOT EXISTS DatabaseInfo (
     Name nvarchar(50) PRIMARY KEY,

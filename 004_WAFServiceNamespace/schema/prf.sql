@@ -40,7 +40,7 @@ CREATE TABLE IF NOT EXISTS License (
     ReactivationStartDate nvarchar(50),
     UnblockingEndDate nvarchar(50));
 CREATE TABLE IF NOT EXISTS LicenseInfo (
-    Machine nvarchar(255) PRIMARY KEY,
+    Machine nvarchar(255) PRIMARY KEY COLLATE NOCASE,
     Licensed nvarchar(10),
     Disabled nvarchar(10),
     Changes nvarchar(10),
@@ -52,7 +52,7 @@ CREATE TABLE IF NOT EXISTS LicenseInfo (
     FriendlyName nvarchar(255),
     Operations nvarchar(255));
 CREATE TABLE IF NOT EXISTS LicenseUserInfo (
-    User nvarchar(255) PRIMARY KEY,
+    User nvarchar(255) PRIMARY KEY COLLATE NOCASE,
     Licensed nvarchar(10),
     Disabled nvarchar(10),
     Changes nvarchar(10),

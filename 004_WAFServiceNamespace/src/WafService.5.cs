@@ -75,14 +75,14 @@ namespace WAFServiceNamespace
 
         /// <summary>
         /// Both paths go through Path.GetFullPath, so ".." segments and relative parts are resolved
-        /// before the compare. Each side gets exactly one trailing backslash. Without it,
+        /// before the compare. Each side gets exactly one trailing separator. Without it,
         /// "...\oem1" would count as inside "...\oem10". A path equal to the folder itself also
         /// counts as inside. The compare ignores case, as Windows paths do.
         /// </summary>
         private static bool IsInsideFolder(string path, string folder)
         {
-            string fullFolder = Path.GetFullPath(folder).TrimEnd('\\') + "\\";
-            string fullPath = Path.GetFullPath(path).TrimEnd('\\') + "\\";
+            string fullFolder = Path.GetFullPath(folder).TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar;
+            string fullPath = Path.GetFullPath(path).TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar;
             return fullPath.StartsWith(fullFolder, StringComparison.OrdinalIgnoreCase);
         }
 
@@ -268,7 +268,8 @@ namespace WAFServiceNamespace
         {
             Utils.WriteLog(LogRegistryMonitor.LogModules, LogRegistryMonitor.ModuleID, LogRegistryMonitor.IsEnabled, Utils.LogClient, Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "GetGUIArchiveCRC32: Before ComputeCRC32 call");
 
-            return ComputeCRC32(GetGuiArchive().Data);
+            Blob archive = GetGuiArchive();
+            return archive != null ? ComputeCRC32(archive.Data) : 0;
         }
         #endregion
 
@@ -286,7 +287,7 @@ namespace WAFServiceNamespace
 
         public string AddDefaultLicenseData(string oemID)
         {
-            return AddDefaultLicenseData(oemID);
+            return Licensing.AddDefaultLicenseData(oemID, LogRegistryMonitor.LogModules, LogRegistryMonitor.ModuleID, LogRegistryMonitor.IsEnabled, 10);
         }
 
         public string SaveLicencesData(string oemID, Licences licences, OwnerType ownerType)

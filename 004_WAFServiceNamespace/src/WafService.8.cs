@@ -37,6 +37,7 @@ namespace WAFServiceNamespace
                         {
                             cmd.CommandText = "select History from Monitor where EntryIndex='" + jobIndex.ToString() + "'";  
                             var reader = cmd.ExecuteReader();
+                            reader.Read();
                             // Append the existing data to the new, but add a ! inbetween so the StatusApplication can parse and show it properly
                             string existingHistory = reader[0] != null && reader[0].ToString() != String.Empty ? reader[0].ToString() : String.Empty;
                             if (existingHistory == String.Empty)
@@ -110,7 +111,7 @@ namespace WAFServiceNamespace
                             {
                                 cmd.CommandText = "select StartPrinting from Monitor where EntryIndex='" + jobIndex.ToString() + "'";
                                 var reader = cmd.ExecuteReader();
-                                if (reader.HasRows == true)
+                                if (reader.Read())
                                 {
                                     // StartPrinting is written only while it is empty. Repeated
                                     // status 2 reports keep the first time the printer accepted
@@ -126,7 +127,7 @@ namespace WAFServiceNamespace
                             {
                                 cmd.CommandText = "select StopPrinting, StartPrinting from Monitor where EntryIndex='" + jobIndex.ToString() + "'";
                                 var reader = cmd.ExecuteReader();
-                                if (reader.HasRows == true)
+                                if (reader.Read())
                                 {
                                     string stopPrintingTime = reader[0].ToString();
                                     string startPrintingTime = reader[1].ToString(); // Avoid drivers that doesn't support printed information
@@ -150,6 +151,7 @@ namespace WAFServiceNamespace
                                 // UpdateJobErrorInfo does.
                                 cmd.CommandText = "select History from Monitor where EntryIndex='" + jobIndex.ToString() + "'";
                                 var reader = cmd.ExecuteReader();
+                                reader.Read();
                                 string existingHistory = reader[0] != null && reader[0].ToString() != String.Empty ? reader[0].ToString() : String.Empty;
                                 // The rewritten value is what goes into the Status column below. A
                                 // job that already has History is stored as 10, never 7.
@@ -530,6 +532,7 @@ namespace WAFServiceNamespace
                             {
                                 // A conversion failure is logged and leaves returnValue at -1. The
                                 // reader is closed in the finally block either way.
+                                reader.Read();
                                 returnValue = Convert.ToInt32(reader[0].ToString());
                             }
                             catch (Exception errorMessage)
