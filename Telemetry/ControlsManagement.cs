@@ -12,7 +12,8 @@ namespace Telemetry
 {
     /// <summary>
     /// Records what the user does in a program's windows (clicks, check boxes, selections, menu
-    /// items, dialogs saved or cancelled, the program closed) as paths
+    /// items, dialogs saved or cancelled, the program closed, and what the program does for the
+    /// user) as paths
     /// "/program/window/control/action[/additional info…]" with their time, and hands them to the
     /// WAF service's telemetry store of the main window's OEM (AddTelemetryData), from where the
     /// analytics program sends them. Nothing is recorded while sending is off or while the program
@@ -26,7 +27,6 @@ namespace Telemetry
         private readonly bool storeEachAction;
         private bool sending;
         private readonly Collection<KeyValuePair<string, DateTime>> pending = new Collection<KeyValuePair<string, DateTime>>();
-        private readonly Dictionary<object, string> specialNames = new Dictionary<object, string>();
         private readonly ConditionalWeakTable<object, string> contextMenuInfo = new ConditionalWeakTable<object, string>();
         private object lastEvent;
 
@@ -96,10 +96,10 @@ namespace Telemetry
             Record(NameOf(FindWindowParent(checkBox)), checkBox.Name, value);
         }
 
-        /// <summary>Records clicks on <paramref name="button"/> under <paramref name="name"/> instead of the button's name.</summary>
+        /// <summary>Records an action the program does for the user, such as the scheduled update check, as if <paramref name="button"/> had done it.</summary>
         public void AddSpecial(Window window, Button button, string name)
         {
-            specialNames[button] = name;
+            Record(NameOf(window), NameOf(button), name);
         }
 
         /// <summary>The window that holds the element, or null while it is in none.</summary>
@@ -149,11 +149,8 @@ namespace Telemetry
             if (e == lastEvent)
                 return;
             lastEvent = e;
-            string control;
-            if (!specialNames.TryGetValue(e.OriginalSource, out control))
-                control = NameOf(e.OriginalSource as FrameworkElement);
             var toggle = e.OriginalSource as ToggleButton;
-            Record(NameOf(sender as FrameworkElement), control, toggle == null ? "Click" : (toggle.IsChecked == true ? "true" : "false"));
+            Record(NameOf(sender as FrameworkElement), NameOf(e.OriginalSource as FrameworkElement), toggle == null ? "Click" : (toggle.IsChecked == true ? "true" : "false"));
         }
 
         private void OnSelectionChanged(object sender, SelectionChangedEventArgs e)
