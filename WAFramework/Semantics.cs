@@ -2,7 +2,8 @@ namespace WAFramework
 {
     /// <summary>
     /// Names of the links between presets (Preset.References keys, stored with each link) and the
-    /// segments of the semantic paths of the program's restriction tree.
+    /// segments of the semantic paths of the program's restriction tree. Same names as the
+    /// service's 004_WAFServiceNamespace/semantics.txt.
     /// </summary>
     public static class Semantics
     {
@@ -14,10 +15,10 @@ namespace WAFramework
         public const string OPEN = "open";
         public const string COPY = "copy";
         public const string DELETE = "delete";
-        public const string MAPI = "mapi";
-        public const string SMTP = "smtp";
-        public const string OAUTH = "oauth";
-        public const string OUTLOOK = "outlook";
+        public const string MAPI = "email mapi";
+        public const string SMTP = "email smtp";
+        public const string OAUTH = "email oauth";
+        public const string OUTLOOK = "email outlook";
         public const string FTP = "ftp";
         public const string SFTP = "sftp";
         public const string MERGE = "merge";
@@ -26,16 +27,16 @@ namespace WAFramework
         public const string SAVE_RULES = "save rules";
         public const string USER_TAGS = "user tags";
         public const string DOCUMENT_INFO = "document info";
-        public const string VIEWER_OPTION = "viewer options";
-        public const string ADVANCED_OPTION = "advanced options";
+        public const string VIEWER_OPTION = "viewer option";
+        public const string ADVANCED_OPTION = "advanced option";
         public const string CONTENT_COMPRESSION = "content compression";
         public const string IMAGE_CONVERSION = "image conversion";
         public const string IMAGE_DOWNSAMPLING = "image downsampling";
-        public const string FONT = "fonts";
+        public const string FONT = "font";
         public const string SECURITY = "security";
         public const string BOOKMARKS = "bookmarks";
-        public const string LINK = "links";
-        public const string BORDER = "borders";
+        public const string LINK = "link";
+        public const string BORDER = "border";
         public const string SIGNATURE = "signature";
         public const string IMAGE_WATERMARK = "image watermark";
         public const string TEXT_WATERMARK = "text watermark";
