@@ -87,8 +87,10 @@ namespace UpdateApplication
             BuildVersion = version.Build.ToString();
             
             // This may replace oemID with the CMI value from the file, so every later lookup uses
-            // that value rather than the command-line one.
-            LoadCTMData();
+            // that value rather than the command-line one. Without /oem there is no file to read, and
+            // Application_Startup ends the program.
+            if (oemID != null)
+                LoadCTMData();
             string lang = Ops.UtilOps.GetKey(oemID, "KLG", Ops.FileType.CTM);
             UtilOps.SetLanguage(oemID, "resources.xaml",lang);
 

@@ -301,7 +301,7 @@ namespace UpdateApplication
         private void OpenHelp()
         {
             string helpFile = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData)
-                + @"\Prilaria\novaPDF " + Assembly.GetEntryAssembly().GetName().Version.Major + "\\" + oemID + @"\" + oemID + ".ctm";
+                + @"\Prilaria\novaPDF " + Assembly.GetEntryAssembly().GetName().Version.Major + "\\" + oemID + @"\" + oemID + ".chm";
 
             int topicID = 1527;
 
@@ -975,7 +975,7 @@ namespace UpdateApplication
 
         private void Button_Click(object sender, RoutedEventArgs e)
         {
-            Environment.Exit(0);
+            Close();
         }
 
         private void Window_Closing(object sender, System.ComponentModel.CancelEventArgs e)
