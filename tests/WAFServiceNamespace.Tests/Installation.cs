@@ -18,15 +18,13 @@ namespace WAFServiceNamespace.Tests
             ((AppDomainSetup)setup.GetValue(AppDomain.CurrentDomain)).ConfigurationFile = typeof(Installation).Assembly.Location + ".config";
         }
 
-        private static int created;
-
-        /// <summary>
-        /// Creates the databases of an OEM id not used before in this run (the service leaves some
-        /// connections to be closed by the finalizer) and returns the id.
-        /// </summary>
+        /// <summary>Creates the OEM's databases anew and returns the OEM id.</summary>
         public static string Fresh(string name)
         {
-            string oemID = "Test" + name + ++created;
+            string oemID = "Test" + name;
+            // The service leaves some readers to the finalizer, and they keep their database open.
+            GC.Collect();
+            GC.WaitForPendingFinalizers();
             string prf = CreateDatabases.Program.Create(oemID);
             foreach (string extension in new[] { ".prf", ".mon", ".tel" })
                 File.Delete(Path.ChangeExtension(prf, extension));
