@@ -80,7 +80,7 @@ namespace NovaPDFComponent.LayoutComponentNamespace
             TempInitialBoundingWidth = layoutsPreset.TempInitialBoundingWidth;
             TempInitialBoundingHeight = layoutsPreset.TempInitialBoundingHeight;
 
-            // WidthHeightSet is not copied here, so the copy keeps its field default of false.
+            WidthHeightSet = layoutsPreset.WidthHeightSet;
             Orientation = layoutsPreset.Orientation;
         }
 
@@ -386,7 +386,7 @@ namespace NovaPDFComponent.LayoutComponentNamespace
         }
 
         /// <summary>
-        /// Set to false by Default, but not carried over by the copy constructor.
+        /// Set to false by Default.
         /// </summary>
         public bool WidthHeightSet
         {

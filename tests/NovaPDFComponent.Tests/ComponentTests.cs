@@ -1,0 +1,79 @@
+using System.Collections.Generic;
+using CryptUtil;
+using NovaPDFComponent.AfterSaveActionComponentNamespace;
+using NovaPDFComponent.LayoutComponentNamespace;
+using NovaPDFUtils.NovaUtil;
+using WAFramework;
+using Xunit;
+
+namespace NovaPDFComponent.Tests
+{
+    /// <summary>How the program drives a settings page: load a preset, edit views, store back.</summary>
+    public class ComponentTests
+    {
+        [Fact]
+        public void Page_loads_the_preset_and_stores_each_edit_between_the_modify_events()
+        {
+            AfterSaveActionComponent page = new AfterSaveActionComponent();
+            page.InitView();
+            AfterSaveActionPreset preset = (AfterSaveActionPreset)page.CreateDefaultPresetInstance();
+            preset.ApplicationFile = "viewer.exe";
+            preset.Password = NovaCryptUtil.EncryptString("secret", NovaCryptUtil.STRING_ENCRYPTION_PASSWORD);
+            preset.Metadata.Name = "Open in viewer";
+            List<string> events = new List<string>();
+            page.PreModifyEvent += () => events.Add("pre");
+            page.PostModifyEvent += () => events.Add("post");
+
+            page.CurrentPreset = preset;
+
+            Assert.Equal("viewer.exe", page.ApplicationFileView);
+            Assert.Equal("secret", page.PasswordView);
+            Assert.Equal("Open in viewer", page.PresetNameView);
+            Assert.Empty(events);
+
+            page.PasswordView = "changed";
+            page.PresetNameView = "Renamed";
+
+            Assert.Equal(new[] { "pre", "post", "pre", "post" }, events);
+            Assert.NotEqual("changed", preset.Password);
+            Assert.Equal("changed", NovaCryptUtil.DecryptString(preset.Password, NovaCryptUtil.STRING_ENCRYPTION_PASSWORD));
+            Assert.Equal("Renamed", preset.Metadata.Name);
+
+            page.StoreEnabled = false;
+            page.ApplicationFileView = "other.exe";
+            Assert.Equal("viewer.exe", preset.ApplicationFile);
+        }
+
+        [Fact]
+        public void Program_values_reach_the_page()
+        {
+            AfterSaveActionComponent page = new AfterSaveActionComponent();
+            WafGlobalInformation.Instance.ValuesUpdated += page.GlobalInformationUpdated;
+            WafGlobalInformation.Instance.SetValue("oemID", "oem1");
+
+            WafGlobalInformation.Instance.OnValuesUpdated();
+
+            Assert.Equal("oem1", page.GlobalValues["oemID"]);
+            WafGlobalInformation.Instance.ValuesUpdated -= page.GlobalInformationUpdated;
+        }
+
+        [Fact]
+        public void Layout_units_and_anchors_convert_both_ways()
+        {
+            const double a4Width = 210000; // thousandths of a millimetre
+            Assert.Equal(2.54, Convertors.ConvertValueInUnit(MeasurementUnit.Inch, MeasurementUnit.Centimeter, 1), 6);
+            Assert.Equal(96, Convertors.MillimetersToDIP(25.4), 6);
+            Assert.Equal(10.5, Convertors.PercentToOffset(MeasurementUnit.Centimeter, 0.5, a4Width), 6);
+            Assert.Equal(0.5, Convertors.OffsetToPercent(MeasurementUnit.Centimeter, 10.5, a4Width), 6);
+            Assert.Equal(0.25, Convertors.GetAnchorValue(true, 25, a4Width, MeasurementUnit.Inch), 6);
+            Assert.Equal(25, Convertors.GetConvertedAnchorValue(Convertors.MillimetersToDIP(52.5), true, MeasurementUnit.Inch, a4Width), 6);
+        }
+
+        [Fact]
+        public void Macros_of_a_path_expand_to_the_default_files_folder()
+        {
+            Assert.Equal(@"C:\files\DefaultFiles\a.png", MacroTemplates.ExpandMacro(MacroTemplates.DefaultFiles + @"\a.png", "oem1", false, @"C:\files"));
+            Assert.Equal(@"C:\files\oem1\DefaultFiles", MacroTemplates.ExpandMacro(MacroTemplates.DefaultFiles, "oem1", true, @"C:\files"));
+        }
+    }
+}
