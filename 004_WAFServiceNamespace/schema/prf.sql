@@ -85,7 +85,7 @@ CREATE TABLE IF NOT EXISTS ProxySettings (
     Value nvarchar(255));
 
 -- A fresh installation: the database version (10.0 lets the service add its OAuth defaults),
--- an empty administrator password and the vendor, owner of the vendor presets.
+-- no administrator password (the SHA-1 of an empty one, as the programs compare it) and the vendor, owner of the vendor presets.
 INSERT OR IGNORE INTO dbinfo (PKName, Value) VALUES ('DBVersion', '10.0');
-INSERT OR IGNORE INTO dbinfo (PKName, Value) VALUES ('admin_password', '');
+INSERT OR IGNORE INTO dbinfo (PKName, Value) VALUES ('admin_password', 'da39a3ee5e6b4b0d3255bfef95601890afd80709');
 INSERT OR IGNORE INTO user (PKGuid, Name, Domain) VALUES ('e631aa7dd6bb489c8f25cfdb1b4fd367', 'Vendor', '');

@@ -16,9 +16,10 @@ namespace WAFServiceNamespace.Tests
         [Fact]
         public void AdminPasswordChangesOnlyWithTheOldOne()
         {
-            // A fresh installation has an empty administrator password.
-            Assert.True(service.CheckAdminPassword("", Oem));
-            Assert.Equal("", service.SetAdminPassword(new PasswordPair { OldPassword = "", NewPassword = "s3cret" }, Oem));
+            // The programs send the SHA-1 of the password; a fresh installation holds that of an empty one.
+            const string empty = "da39a3ee5e6b4b0d3255bfef95601890afd80709";
+            Assert.True(service.CheckAdminPassword(empty, Oem));
+            Assert.Equal("", service.SetAdminPassword(new PasswordPair { OldPassword = empty, NewPassword = "s3cret" }, Oem));
             Assert.Equal("passwords don't match", service.SetAdminPassword(new PasswordPair { OldPassword = "wrong", NewPassword = "x" }, Oem));
 
             Assert.True(service.CheckAdminPassword("s3cret", Oem));
