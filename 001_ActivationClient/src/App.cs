@@ -89,7 +89,7 @@ namespace ActivationClient
             // The message name depends on OemID, so each id gets its own message. It is registered
             // before LoadCTMData, so it uses the command-line id even if the CMI entry replaces
             // OemID later.
-            WM_SHOW_EXISTING = MessageHelper.RegisterWindowMessage(OemID + "ActivateWindow");
+            WM_SHOW_EXISTING = MessageHelper.RegisterWindowMessage(OemID + "ActivationClient");
              
             LogMonitor = new LogRegistryMonitor();
 
@@ -344,9 +344,9 @@ namespace ActivationClient
                 if (checkAnn)
                 {
                     Window.CheckState(true);
-                    if (viewModel.State == States.SerialNumber ||
-                        viewModel.State == States.Renewal ||
-                        viewModel.State == States.Check)
+                    if (viewModel.State == States.ActiveTrial ||
+                        viewModel.State == States.ExpiredCurrentTrial ||
+                        viewModel.State == States.ExpiredOldTrial)
                     {
                         if (Window.announcements.mustShowAnnouncements)
                         {
@@ -416,14 +416,14 @@ namespace ActivationClient
                             Window.CheckState(true);
                             // These states need the user, so the window stays open. Any other
                             // state closes and exits with code 0.
-                            if (viewModel.State == States.ActivationSN ||
-                                viewModel.State == States.Check ||
-                                viewModel.State == States.Renewal ||
-                                viewModel.State == States.RenewalSN ||
-                                viewModel.State == States.NoReg ||
-                                viewModel.State == States.TrialKey ||
-                                viewModel.State == States.TrialExpired ||
-                                viewModel.State == States.RejectedRenewal)
+                            if (viewModel.State == States.LicenseIncomplete || viewModel.State == States.GraceExpiredLicenseIncomplete ||
+                                viewModel.State == States.ErrorLicense ||
+                                viewModel.State == States.GracePeriodLicense ||
+                                viewModel.State == States.MustReactivateLicense ||
+                                viewModel.State == States.Unknown || viewModel.State == States.UnlicensedMagazine ||
+                                viewModel.State == States.ActiveTrial || viewModel.State == States.MagazineWithOtherActiveTrial ||
+                                viewModel.State == States.ExpiredCurrentTrial || viewModel.State == States.ExpiredOldTrial || viewModel.State == States.ExpiredLicense ||
+                                viewModel.State == States.BlockedHDWID || viewModel.State == States.BlockedKey || viewModel.State == States.BlacklistedLicense)
                             {
                                 // The licence file is updated and the caller's window notified
                                 // before this window appears.
@@ -525,14 +525,14 @@ namespace ActivationClient
                     if (!forceSilent)
                     {
                         Window.CheckState(true);
-                        if (viewModel.State == States.ActivationSN ||
-                            viewModel.State == States.Check ||
-                            viewModel.State == States.Renewal ||
-                            viewModel.State == States.RenewalSN ||
-                            viewModel.State == States.NoReg ||
-                            viewModel.State == States.TrialKey ||
-                            viewModel.State == States.TrialExpired ||
-                            viewModel.State == States.RejectedRenewal)
+                        if (viewModel.State == States.LicenseIncomplete || viewModel.State == States.GraceExpiredLicenseIncomplete ||
+                            viewModel.State == States.ErrorLicense ||
+                            viewModel.State == States.GracePeriodLicense ||
+                            viewModel.State == States.MustReactivateLicense ||
+                            viewModel.State == States.Unknown || viewModel.State == States.UnlicensedMagazine ||
+                            viewModel.State == States.ActiveTrial || viewModel.State == States.MagazineWithOtherActiveTrial ||
+                            viewModel.State == States.ExpiredCurrentTrial || viewModel.State == States.ExpiredOldTrial || viewModel.State == States.ExpiredLicense ||
+                            viewModel.State == States.BlockedHDWID || viewModel.State == States.BlockedKey || viewModel.State == States.BlacklistedLicense)
                         {
                             UtilOps.UpdateZipLicFile(viewModel.Oem, true);
                             SendNotificationMessage();

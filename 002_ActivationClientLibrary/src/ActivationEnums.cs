@@ -76,7 +76,10 @@ namespace ActivationClientLibrary
     {
         Professional = 0,
         Standard = 1,
-        Lite = 2
+        Lite = 2,
+        Security = 3,
+        Free = 4,
+        Client = 5
     }
 
     public enum LicenseQuantityType

@@ -258,10 +258,10 @@ namespace ActivationClientLibrary
             ActivationViewModel viewModel = DataContext as ActivationViewModel;
             int framework = Convert.ToInt32(UtilOps.GetKey(viewModel.Oem, ActivationKeyType.KBD, FileType.LIC, null, true));
             int enterpriseVersion = Convert.ToInt32(UtilOps.GetKey(viewModel.Oem, ActivationKeyType.KBU, FileType.LIC));
-            var ownerType = OwnerType.TRIAL;
+            var ownerType = OwnerType.Machine;
             if ((enterpriseVersion == 1 || enterpriseVersion == 2) && framework == 0)
             {
-                ownerType = OwnerType.PROFESSIONAL;
+                ownerType = OwnerType.User;
             }
             IsTrial = UtilOps.GetKey(viewModel.Oem, ActivationKeyType.KTR, FileType.LIC) == "1";
             viewModel.HasActivation = (UtilOps.GetKey(viewModel.Oem, ActivationKeyType.KOV, FileType.LIC) == "1") ? true : false;
@@ -437,7 +437,7 @@ namespace ActivationClientLibrary
             ManualActivationGrid2.Visibility = Visibility.Collapsed;
             ManualActivationGrid3.Visibility = Visibility.Visible;
      
-            Client.AddStartDate((DataContext as ActivationViewModel).Oem, DateTime.UtcNow.ToString(),StartDateType.MANUAL);
+            Client.AddStartDate((DataContext as ActivationViewModel).Oem, DateTime.UtcNow.ToString(),StartDateType.ManualActivation);
             SaveRegDescription();
         }
 
@@ -461,7 +461,7 @@ namespace ActivationClientLibrary
                     OverwriteLicense();
                     ManualActivationGrid2.Visibility = Visibility.Collapsed;
                     ManualActivationGrid3.Visibility = Visibility.Visible;
-                    Client.AddStartDate((DataContext as ActivationViewModel).Oem, DateTime.UtcNow.ToString(), StartDateType.MANUAL);
+                    Client.AddStartDate((DataContext as ActivationViewModel).Oem, DateTime.UtcNow.ToString(), StartDateType.ManualActivation);
                     SaveRegDescription();
                 }
             }
@@ -515,7 +515,7 @@ namespace ActivationClientLibrary
                 //overwrite start date with current date only if there wasn't any start date   
                 if (Client.GetManualActivationStartDate((DataContext as ActivationViewModel).Oem) == DateTime.MinValue)
                 {
-                    Client.AddStartDate((DataContext as ActivationViewModel).Oem, DateTime.UtcNow.ToString(), StartDateType.LICENSE);
+                    Client.AddStartDate((DataContext as ActivationViewModel).Oem, DateTime.UtcNow.ToString(), StartDateType.ManualActivation);
                     viewModel.ManualActivationStarted = true;
                     UtilOps.AddRegistryInfo("Manual", NovaCryptUtil.EncryptString((DataContext as ActivationViewModel).ProductKey, NovaCryptUtil.FILE_ENCRYPTION_PASSWORD));
                 }

@@ -28,8 +28,6 @@ using CustomControls;
 using Microsoft.Win32;
 using Ops;
 using System.Windows.Interop;
-using Microsoft.WindowsAPICodePack.Dialogs;
-using Microsoft.WindowsAPICodePack.Shell;
 
 using MessageBox = CustomControls.MessageBoxWindow;
 using Process = System.Diagnostics.Process;
@@ -197,11 +195,14 @@ namespace ActivationClientLibrary
             //Get license file public key
             RsaKeyParameters publicKey = Cryptography.DecodeRSAPublicKey();
 
-            //Verify signature
+            //Verify signature (without the maker's key nothing verifies)
             ISigner signer = SignerUtilities.GetSigner("Sha1WithRSAEncryption");
-            signer.Init(false, publicKey);
-            signer.BlockUpdate(message, 0, message.Length);
-            if (signer.VerifySignature(signature))
+            if (publicKey != null)
+            {
+                signer.Init(false, publicKey);
+                signer.BlockUpdate(message, 0, message.Length);
+            }
+            if (publicKey != null && signer.VerifySignature(signature))
             {
                 StringReader reader = new StringReader(decodedContent);
 

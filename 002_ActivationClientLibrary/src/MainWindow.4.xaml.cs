@@ -6,12 +6,10 @@ using System.Windows.Documents;
 using System.Windows.Input;
 using System.Windows.Media.Animation;
 using System.Windows.Forms;
-using OKIntegrityCheckerAndUpdater;
 using Microsoft.Win32;
 using DeactivationClientLibrary;
 using System.Windows.Shell;
 using System.Windows.Interop;
-using ExceptionReportingSystem;
 using Telemetry;
 
 

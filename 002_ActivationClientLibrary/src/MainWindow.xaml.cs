@@ -18,8 +18,6 @@ using System.Security.AccessControl;
 using System.Security.Principal;
 using ServiceClient.WAFService;
 using DeactivationClientLibrary;
-using ServiceClient.ProductEquivalenceService;
-using ServiceClient.TransactionEquivalenceService;
 using System.Web.Services.Description;
 using System.Windows.Forms.Integration;
 using System.Windows.Forms;

@@ -5,14 +5,12 @@ using System.Windows.Controls;
 using System.Windows.Media;
 using System.Windows.Media.Animation;
 using System.Windows.Forms;
-using OKIntegrityCheckerAndUpdater;
 using System.Windows.Media.Imaging;
 using Microsoft.Win32;
 using DeactivationClientLibrary;
 using System.Windows.Shell;
 using System.Windows.Interop;
 using System.Drawing;
-using ExceptionReportingSystem;
 
 
 

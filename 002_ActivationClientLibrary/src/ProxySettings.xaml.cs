@@ -59,6 +59,12 @@ namespace ActivationClientLibrary
             }
         }
 
+        /// <summary>A PasswordBox can't be bound, so its text is copied to the view model as it is typed.</summary>
+        private void PasswordTextBox_PasswordChanged(object sender, RoutedEventArgs e)
+        {
+            (DataContext as ProxySettingsViewModel).Pass = PasswordTextBox.Password;
+        }
+
         private void CancelButton_Click(object sender, RoutedEventArgs e)
         {
             this.DialogResult = false;

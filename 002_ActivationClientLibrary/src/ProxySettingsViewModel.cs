@@ -97,8 +97,7 @@ namespace ActivationClientLibrary
         }
 
         /// <summary>
-        /// The PasswordBox in the dialog has no binding, so this value only changes when code sets
-        /// it.
+        /// The PasswordBox in the dialog can't be bound; its PasswordChanged handler sets this value.
         /// </summary>
         public string Pass
         {

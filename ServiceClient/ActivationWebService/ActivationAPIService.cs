@@ -38,6 +38,13 @@ namespace ServiceClient.ActivationWebService
             return (string)Invoke("ChangeActivation", new object[] { stickerCode, productKey, oemID, hardwareID, quantity, registrationInfo })[0];
         }
 
+        /// <summary>Releases the activation (its sticker code) of this machine; returns the deactivation response.</summary>
+        [SoapDocumentMethod(Namespace + "/Deactivate", RequestNamespace = Namespace, ResponseNamespace = Namespace)]
+        public string Deactivate(string stickerCode, string oemID, string hardwareID)
+        {
+            return (string)Invoke("Deactivate", new object[] { stickerCode, oemID, hardwareID })[0];
+        }
+
         /// <summary>What the service knows of a key's activation (used as the connection test).</summary>
         [SoapDocumentMethod(Namespace + "/GetActivationInfo", RequestNamespace = Namespace, ResponseNamespace = Namespace)]
         public string GetActivationInfo(string productKey, string oemID, string hardwareID, string installID)
