@@ -376,7 +376,7 @@ namespace ActivationClientLibrary
             }
         }
 
-        /// <summary>Starts the trial in the WAF service (its trial data sets the trial's end).</summary>
+        /// <summary>Starts the trial in the WAF service (its trial data sets the trial's end), with the quantity chosen.</summary>
         private void StartTrialButton_Click(object sender, RoutedEventArgs e)
         {
             ActivationViewModel avm = DataContext as ActivationViewModel;
@@ -385,6 +385,7 @@ namespace ActivationClientLibrary
                 ShowMessage(_resources["FileErrorMessage"].ToString(), MessageBoxWindow.MessageType.Error);
                 return;
             }
+            Client.SetTrialQuantity(avm.Oem, avm.Quantity);
             CheckState(true);
             BroadcastLicenseMessage(WM_LICENSE_REFRESH);
             ShowFirstPage();

@@ -541,6 +541,10 @@ namespace ServiceClient.WAFService {
             return base.Channel.GetTrialQuantity(oemID);
         }
         
+        public void SetTrialQuantity(string oemID, int quantity) {
+            base.Channel.SetTrialQuantity(oemID, quantity);
+        }
+        
         public GeneralSettings GetGeneralSettings(string oemID) {
             return base.Channel.GetGeneralSettings(oemID);
         }

@@ -21,7 +21,10 @@ namespace ServiceClient.ActivationWebService
 
         protected ActivationAPIService(string urlSetting)
         {
-            Url = ConfigurationManager.AppSettings[urlSetting];
+            // Setting Url to null throws, so without the setting the caller sets it.
+            string url = ConfigurationManager.AppSettings[urlSetting];
+            if (url != null)
+                Url = url;
         }
 
         /// <summary>Activates a product key on this machine; returns the activation response.</summary>

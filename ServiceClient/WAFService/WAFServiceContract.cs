@@ -191,6 +191,9 @@ namespace ServiceClient.WAFService
         int GetTrialQuantity(string oemID);
 
         [OperationContract]
+        void SetTrialQuantity(string oemID, int quantity);
+
+        [OperationContract]
         string DeleteReactivationStartDate(string oemID);
 
         [OperationContract]
