@@ -51,3 +51,41 @@ namespace WAFramework
 
     public delegate void ExpandClickEventHandler(object sender, ExpandClickEventArgs e);
 }
+
+namespace WAFramework
+{
+    /// <summary>
+    /// PasswordBox.Password is no dependency property, so an atom binds a password view through this
+    /// attached property: PasswordBinding.Password="{Binding PasswordView}" on the PasswordBox.
+    /// </summary>
+    public static class PasswordBinding
+    {
+        public static readonly DependencyProperty PasswordProperty = DependencyProperty.RegisterAttached("Password", typeof(string),
+            typeof(PasswordBinding), new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, OnPasswordChanged));
+
+        public static string GetPassword(DependencyObject box)
+        {
+            return (string)box.GetValue(PasswordProperty);
+        }
+
+        public static void SetPassword(DependencyObject box, string value)
+        {
+            box.SetValue(PasswordProperty, value);
+        }
+
+        private static void OnPasswordChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            PasswordBox box = (PasswordBox)d;
+            box.PasswordChanged -= BoxPasswordChanged;
+            if (box.Password != ((string)e.NewValue ?? ""))
+                box.Password = (string)e.NewValue ?? "";
+            box.PasswordChanged += BoxPasswordChanged;
+        }
+
+        private static void BoxPasswordChanged(object sender, RoutedEventArgs e)
+        {
+            PasswordBox box = (PasswordBox)sender;
+            SetPassword(box, box.Password);
+        }
+    }
+}

@@ -149,9 +149,11 @@ namespace WAFramework
             ChangedValueEvent?.Invoke(this, contextMenu);
         }
 
-        protected void NotifyPropertyChanged(string propertyName)
+        /// <summary>Tells the bindings that these views changed, then stores the page once.</summary>
+        protected void NotifyPropertyChanged(params string[] propertyNames)
         {
-            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
+            foreach (string propertyName in propertyNames)
+                PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
             if (StoreEnabled)
                 StoreData();
         }

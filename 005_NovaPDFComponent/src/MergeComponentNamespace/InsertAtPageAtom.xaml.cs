@@ -9,7 +9,7 @@ namespace NovaPDFComponent.MergeComponentNamespace
 	public partial class InsertAtPageAtom : WAFramework.Atom
 	{
 		/// <summary>
-		/// The radio button and page spinner are bound from outside; this class adds no logic.
+		/// The radio button and page spinner are bound in the XAML; this class adds no logic.
 		/// </summary>
 		public InsertAtPageAtom()
 		{

@@ -1,0 +1,13 @@
+using WAFramework;
+
+namespace NovaPDFComponent.AfterSaveDeleteComponentNamespace
+{
+    /// <summary>Account that reaches the file to delete; the XAML binds the page's views.</summary>
+    public partial class AccountAtom : Atom
+    {
+        public AccountAtom()
+        {
+            InitializeComponent();
+        }
+    }
+}
