@@ -22,7 +22,7 @@ namespace NovaPDFComponent.BordersComponentNamespace
         Inch
     }
 
-    /// <summary>Border drawn around links: style, width and colour ("#AARRGGBB").</summary>
+    /// <summary>Border drawn around links: style, width (in BorderUnit) and colour ("#AARRGGBB").</summary>
     [Serializable]
     public class BordersPreset : WAFramework.Preset
     {
@@ -40,6 +40,7 @@ namespace NovaPDFComponent.BordersComponentNamespace
             BordersPreset p = fromPreset as BordersPreset;
             BorderStyle = p.BorderStyle;
             BorderWidth = p.BorderWidth;
+            BorderUnit = p.BorderUnit;
             BorderColor = p.BorderColor;
         }
 
@@ -47,11 +48,13 @@ namespace NovaPDFComponent.BordersComponentNamespace
         {
             BorderStyle = BorderStyle.Solid;
             BorderWidth = 1;
+            BorderUnit = BorderUnit.Millimeter;
             BorderColor = "#FF000000";
         }
 
         public BorderStyle BorderStyle { get; set; }
         public double BorderWidth { get; set; }
+        public BorderUnit BorderUnit { get; set; }
         public string BorderColor { get; set; }
     }
 }

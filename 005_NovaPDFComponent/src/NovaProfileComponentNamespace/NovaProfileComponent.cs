@@ -161,6 +161,7 @@ namespace NovaPDFComponent.NovaProfileComponentNamespace
         /// Enable User Tags
         /// </summary>
         private bool _addUserTagsView;
+        private bool _enableSendEmailsView;
         #endregion
 
         public NovaProfileComponent()
@@ -245,6 +246,7 @@ namespace NovaPDFComponent.NovaProfileComponentNamespace
             AddCustomPropertiesView = preset.AddCustomProperties;
             AddSaveRulesView = preset.AddSaveRules;
             AddUserTagsView = preset.AddUserTags;
+            EnableSendEmailsView = preset.EnableSendEmails;
         }
 
         protected override void InternalStoreData()
@@ -289,6 +291,7 @@ namespace NovaPDFComponent.NovaProfileComponentNamespace
             preset.AddCustomProperties = AddCustomPropertiesView;
             preset.AddSaveRules = AddSaveRulesView;
             preset.AddUserTags = AddUserTagsView;
+            preset.EnableSendEmails = EnableSendEmailsView;
         }
 
         /// <summary>
@@ -659,6 +662,16 @@ namespace NovaPDFComponent.NovaProfileComponentNamespace
             {
                 _addUserTagsView = value;
                 NotifyPropertyChanged("AddUserTagsView");
+            }
+        }
+
+        public bool EnableSendEmailsView
+        {
+            get { return _enableSendEmailsView; }
+            set
+            {
+                _enableSendEmailsView = value;
+                NotifyPropertyChanged("EnableSendEmailsView");
             }
         }
         #endregion

@@ -69,6 +69,7 @@ public class NovaProfilePreset : WAFramework.Preset
         AddCustomProperties = p.AddCustomProperties;
         AddSaveRules = p.AddSaveRules;
         AddUserTags = p.AddUserTags;
+        EnableSendEmails = p.EnableSendEmails;
     }
 
     /// <summary>PDF 1.4, no PDF/A, no merge; the document information, viewer and compression areas on.</summary>
@@ -102,6 +103,7 @@ public class NovaProfilePreset : WAFramework.Preset
         AddCustomProperties = false;
         AddSaveRules = false;
         AddUserTags = false;
+        EnableSendEmails = false;
     }
 
     public string CompiledSaveFile { get; set; }
@@ -132,6 +134,7 @@ public class NovaProfilePreset : WAFramework.Preset
     public bool AddCustomProperties { get; set; }
     public bool AddSaveRules { get; set; }
     public bool AddUserTags { get; set; }
+    public bool EnableSendEmails { get; set; }
 }
 
 }
