@@ -573,7 +573,7 @@ namespace PrintersManager
 
                         // Only the first process with this name is used, and its window is found
                         // by its main window title.
-                        Process[] processes = Process.GetProcessesByName("PrinterManager");
+                        Process[] processes = Process.GetProcessesByName("PrintersManager");
 
                         if (processes.Length > 0)
                         {

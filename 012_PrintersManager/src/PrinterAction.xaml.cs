@@ -10,7 +10,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Interop;
 using System.ComponentModel;
-using FirstFloor.ModernUI.Windows.Controls;
 using System.Windows.Markup;
 
 namespace PrintersManager
@@ -57,6 +56,9 @@ namespace PrintersManager
             this.UnitComboBox.Items.Add(Unit.Inches);
             this.UnitComboBox.Items.Add(Unit.Millimeters);
             this.UnitComboBox.Items.Add(Unit.Points);
+
+            this.ExistingPageSizeComboBox.ItemsSource = NovaPDFUtils.NovaUtil.PageSize.ReadPageSizes(MainWindow.OEMID, NovaPDFUtils.NovaUtil.InfoType.PRINTER, null, false, null, null);
+            this.PageResolutionsComboBox.ItemsSource = new[] { 72, 150, 300, 600, 1200, 2400 };
 
             if (!hasExtendedSettiong)
             {
@@ -322,7 +324,7 @@ namespace PrintersManager
             ProcessStartInfo startInfo = new ProcessStartInfo
             {
                 FileName = utilsPath,
-                Arguments = "/op 5" + " /pn=" + printerName.Trim() + " /oem=" + MainWindow.OEMID + " /dn=novaPDF " + Assembly.GetEntryAssembly().GetName().Version.Major,
+                Arguments = "/op=5" + " /pn=" + printerName.Trim() + " /oem=" + MainWindow.OEMID + " /dn=novaPDF " + Assembly.GetEntryAssembly().GetName().Version.Major,
             };
 
             

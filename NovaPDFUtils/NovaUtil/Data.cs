@@ -91,6 +91,10 @@ namespace NovaPDFUtils.NovaUtil
     /// <summary>A paper form of the printer; sizes in thousandths of a millimetre.</summary>
     public class PageSize
     {
+        /// <summary>The resolutions (dpi) a printer of the product accepts.</summary>
+        public const int MinResolution = 72;
+        public const int MaxResolution = 2400;
+
         public int ID { get; set; }
         public string Name { get; set; }
         public double Width { get; set; }
