@@ -709,7 +709,7 @@ namespace PrintersManager
                 actWnd.Client = client;
                 actWnd.ShowError = true;
                 ActivationClientLibrary.MainWindow.SilentRun = true;
-                actWnd.CheckState();
+                actWnd.CheckState(false);
                 // Read before any dialog, so it describes the state from the first check.
                 licensingInfo = actWnd.GetLicensingInfoDescription();
 
@@ -718,18 +718,18 @@ namespace PrintersManager
 
                 // This list and the negated list below must name the same states, or licenseFailed
                 // can stay set after a successful activation.
-                if (av.State == States.NEW_BEING_USED || av.State == States.NEW_NEED_ACTIVATION || av.State == States.OK_GENUINE_ADVANTAGE_NEED_ACTIVATION ||
-                        av.State == States.EXPIRED || av.State == States.PIRACY_MARKED || av.State == States.TAMPERED || av.State == States.UNLICENSED_COPY ||
-                        av.State == States.INVALID_KEY || av.State == States.INVALID_CTM_FILE || av.State == States.TAMPERED_BIN || av.State == States.NEW_NEED_AUTOMATIC_ACTIVATION)
+                if (av.State == States.ActiveTrial || av.State == States.LicenseIncomplete || av.State == States.MustReactivateLicense ||
+                        av.State == States.ExpiredCurrentTrial || av.State == States.ExpiredOldTrial || av.State == States.ExpiredLicense || av.State == States.BlacklistedLicense || av.State == States.ErrorLicense ||
+                        av.State == States.UnlicensedMagazine || av.State == States.MagazineWithOtherActiveTrial || av.State == States.BlockedKey || av.State == States.Unknown || av.State == States.BlockedHDWID || av.State == States.GraceExpiredLicenseIncomplete)
                 {
                     licenseFailed = true;
                     actWnd.UpdateControls();
                     actWnd.ShowDialog();
-                    actWnd.CheckState();
+                    actWnd.CheckState(false);
 
-                    if (av.State != States.NEW_BEING_USED && av.State != States.NEW_NEED_ACTIVATION && av.State != States.OK_GENUINE_ADVANTAGE_NEED_ACTIVATION &&
-                        av.State != States.EXPIRED && av.State != States.PIRACY_MARKED && av.State != States.TAMPERED && av.State != States.UNLICENSED_COPY &&
-                        av.State != States.INVALID_KEY && av.State != States.INVALID_CTM_FILE && av.State != States.TAMPERED_BIN && av.State != States.NEW_NEED_AUTOMATIC_ACTIVATION)
+                    if (av.State != States.ActiveTrial && av.State != States.LicenseIncomplete && av.State != States.MustReactivateLicense &&
+                        av.State != States.ExpiredCurrentTrial && av.State != States.ExpiredOldTrial && av.State != States.ExpiredLicense && av.State != States.BlacklistedLicense && av.State != States.ErrorLicense &&
+                        av.State != States.UnlicensedMagazine && av.State != States.MagazineWithOtherActiveTrial && av.State != States.BlockedKey && av.State != States.Unknown && av.State != States.BlockedHDWID && av.State != States.GraceExpiredLicenseIncomplete)
                     {
                         licenseFailed = false;
                     }

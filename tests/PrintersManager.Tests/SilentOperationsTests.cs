@@ -1,0 +1,142 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.ServiceModel;
+using System.Threading;
+using NovaPDFUtils.NovaUtil;
+using ServiceClient.WAFService;
+using Xunit;
+
+namespace PrintersManager.Tests
+{
+    /// <summary>
+    /// Runs the WAF service in this process, opened as the host opens it; Mono's ServiceHost leaves
+    /// a transaction on the thread that closes it, so it is closed on a thread of its own.
+    /// </summary>
+    public class ServiceFixture : IDisposable
+    {
+        public readonly ServiceHost Host;
+        public readonly string Address;
+
+        public ServiceFixture()
+        {
+            CreateDatabases.Program.Create(SilentOperationsTests.Oem);
+            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            Uri baseAddress = new Uri("http://localhost:" + port + "/TestService");
+            Host = new ServiceHost(typeof(WAFServiceNamespace.WafService), baseAddress);
+            Host.AddServiceEndpoint(typeof(WAFServiceNamespace.WAFServiceContract), new BasicHttpBinding(), "Soap");
+            Host.Open();
+            Address = baseAddress + "/Soap";
+        }
+
+        public void Dispose()
+        {
+            var closing = new Thread(Host.Close);
+            closing.Start();
+            closing.Join();
+        }
+    }
+
+    /// <summary>
+    /// The silent runs of the printers manager (App.Application_Startup: /add, /set, /remove) live in
+    /// WPF classes, which cannot run under Mono. These follow their steps outside them: the driver
+    /// utility (its stand-in) started with the arguments App and PrinterAction build, the printer
+    /// read back through PrinterUtils, and its profile data stored in the WAF service.
+    /// </summary>
+    public class SilentOperationsTests : IClassFixture<ServiceFixture>
+    {
+        internal const string Oem = "TestPrinters";
+        private readonly WAFServiceContract client;
+
+        public SilentOperationsTests(ServiceFixture service)
+        {
+            client = new WAFServiceContractClient(new BasicHttpBinding(), new EndpointAddress(service.Address));
+        }
+
+        /// <summary>Starts the utility from the folder beside the program, as App and PrinterAction do, and waits for it.</summary>
+        private static int RunPrinterUtils(string arguments)
+        {
+            string path = Path.Combine(Path.GetDirectoryName(typeof(SilentOperationsTests).Assembly.Location), "printerutils.exe");
+            Process process = Process.Start(new ProcessStartInfo { FileName = path, Arguments = arguments, UseShellExecute = true });
+            process.WaitForExit(10000);
+            return process.ExitCode;
+        }
+
+        /// <summary>The arguments of App's silent /add (the driver's name and the service port are examples).</summary>
+        private static int Add(string printer, string port)
+        {
+            return RunPrinterUtils("/op=2 /po=" + port + " /dn=Driver 10  /pn=" + printer + " /oem=" + Oem + " /sp=8501");
+        }
+
+        /// <summary>The arguments of PrinterAction.DeletePrinter.</summary>
+        private static int Remove(string printer)
+        {
+            return RunPrinterUtils("/op=5 /pn=" + printer + " /oem=" + Oem + " /dn=Driver 10");
+        }
+
+        [Fact]
+        public void AddedPrinterBelongsToItsOemWithAGuidUntilItIsRemoved()
+        {
+            string printer = "Test Printer " + Guid.NewGuid().ToString("N").Substring(0, 8);
+            try
+            {
+                Assert.Equal(0, Add(printer, "TestPort1"));
+
+                Assert.Contains(printer, PrinterUtils.GetPrinters());
+                Assert.True(PrinterUtils.IsPrinterOemId(printer, Oem));
+                Assert.False(PrinterUtils.IsPrinterOemId(printer, "OtherOem"));
+                Assert.Equal("TestPort1", PrinterUtils.GetPrinterInfo(printer).pPortName);
+                // App drops the braces before the GUID goes to the service.
+                string guid = PrinterUtils.GetPrinterGUID(printer);
+                Assert.Matches("^\\{[0-9A-F-]{36}\\}$", guid);
+
+                Assert.Equal(0, Remove(printer));
+                Assert.DoesNotContain(printer, PrinterUtils.GetPrinters());
+                Assert.False(PrinterUtils.IsPrinterOemId(printer, Oem));
+            }
+            finally
+            {
+                Remove(printer);
+            }
+        }
+
+        [Fact]
+        public void SilentSetStoresTheActiveProfileAndDialogFlagsOfTheOemsPrinter()
+        {
+            string printer = "Test Printer " + Guid.NewGuid().ToString("N").Substring(0, 8);
+            string profile = Guid.NewGuid().ToString();
+            try
+            {
+                Assert.Equal(0, Add(printer, "TestPort2"));
+
+                // /set as App runs it: only for a printer of this OEM, the GUID without its braces.
+                Assert.True(PrinterUtils.IsPrinterOemId(printer, Oem));
+                string printerGUID = PrinterUtils.GetPrinterGUID(printer);
+                printerGUID = printerGUID.Substring(1, printerGUID.Length - 2);
+                Assert.Equal("", client.UpdatePrinterData(new PrinterProfilesData
+                {
+                    PrinterGuid = printerGUID,
+                    ActiveProfile = profile,
+                    AllowPrivateProfiles = false,
+                    ShowSelectProfile = true,
+                    AllowHideDialog = false
+                }, Oem));
+
+                PrinterProfilesData stored = client.GetPrinterData(printerGUID, Oem);
+                Assert.Equal(profile, stored.ActiveProfile);
+                Assert.Equal(false, stored.AllowPrivateProfiles);
+                Assert.Equal(true, stored.ShowSelectProfile);
+                Assert.Equal(false, stored.AllowHideDialog);
+            }
+            finally
+            {
+                Remove(printer);
+            }
+        }
+    }
+}
