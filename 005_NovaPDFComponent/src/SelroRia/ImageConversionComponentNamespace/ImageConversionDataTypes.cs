@@ -22,8 +22,9 @@ namespace NovaPDFComponent.ImageConversionComponentNamespace
 
         public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
-            // Only the checked button writes its number back; the one the group unchecks writes nothing.
-            return (bool)value ? int.Parse(parameter.ToString()) : Binding.DoNothing;
+            // Returns the button's number whatever the checked state, so a button being unchecked
+            // also writes its number back; the group's checked button has to be the last to write.
+            return int.Parse(parameter.ToString());
         }
     }
 
