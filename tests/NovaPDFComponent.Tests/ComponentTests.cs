@@ -1,7 +1,19 @@
+using System;
 using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
 using CryptUtil;
 using NovaPDFComponent.AfterSaveActionComponentNamespace;
+using NovaPDFComponent.AfterSaveCopyComponentNamespace;
+using NovaPDFComponent.AfterSaveDeleteComponentNamespace;
+using NovaPDFComponent.BordersComponentNamespace;
+using NovaPDFComponent.DocumentRightsComponentNamespace;
 using NovaPDFComponent.LayoutComponentNamespace;
+using NovaPDFComponent.MergeComponentNamespace;
+using NovaPDFComponent.MetadataComponentNamespace;
+using NovaPDFComponent.OpenViewerComponentNamespace;
+using NovaPDFComponent.TextWatermarksComponentNamespace;
+using NovaPDFComponent.ViewerOptionsComponentNamespace;
 using NovaPDFUtils.NovaUtil;
 using WAFramework;
 using Xunit;
@@ -42,6 +54,51 @@ namespace NovaPDFComponent.Tests
             page.StoreEnabled = false;
             page.ApplicationFileView = "other.exe";
             Assert.Equal("viewer.exe", preset.ApplicationFile);
+        }
+
+        /// <summary>The pages whose load and store need no WPF object.</summary>
+        public static IEnumerable<object[]> Pages()
+        {
+            return new[] { typeof(AfterSaveCopyComponent), typeof(AfterSaveDeleteComponent), typeof(OpenViewerComponent), typeof(MergeComponent),
+                typeof(BordersComponent), typeof(DocumentRightsComponent), typeof(ViewerOptionsComponent), typeof(TextWatermarksComponent),
+                typeof(MetadataComponent) }.Select(t => new object[] { t });
+        }
+
+        [Theory]
+        [MemberData(nameof(Pages))]
+        public void Page_stores_back_every_value_it_loaded(Type type)
+        {
+            Component page = (Component)Activator.CreateInstance(type);
+            page.InitView();
+            Preset preset = PresetTests.Filled(page.GetPresetType());
+            string expected = PresetTests.Xml(preset);
+            PropertyInfo[] passwords = preset.GetType().GetProperties().Where(p => p.Name.EndsWith("Password")).ToArray();
+            foreach (PropertyInfo p in passwords)
+                p.SetValue(preset, NovaCryptUtil.EncryptString((string)p.GetValue(preset), NovaCryptUtil.STRING_ENCRYPTION_PASSWORD));
+
+            page.CurrentPreset = preset;
+            preset.Default();
+            page.StoreData();
+
+            foreach (PropertyInfo p in passwords)
+                p.SetValue(preset, NovaCryptUtil.DecryptString((string)p.GetValue(preset), NovaCryptUtil.STRING_ENCRYPTION_PASSWORD));
+            Assert.Equal(expected, PresetTests.Xml(preset));
+        }
+
+        [Fact]
+        public void Choosing_the_other_radio_button_stores_the_choice_once()
+        {
+            AfterSaveCopyComponent page = new AfterSaveCopyComponent();
+            AfterSaveCopyPreset preset = (AfterSaveCopyPreset)page.CreateDefaultPresetInstance();
+            page.CurrentPreset = preset;
+            int stores = 0;
+            page.PostModifyEvent += () => stores++;
+
+            page.UseCustomSourceFileView = true;
+
+            Assert.False(preset.UseOriginalSourceFile);
+            Assert.False(page.UseOriginalSourceFileView);
+            Assert.Equal(1, stores);
         }
 
         [Fact]

@@ -5,9 +5,12 @@ using System.Linq;
 using System.Reflection;
 using System.Xml.Serialization;
 using NovaPDFComponent.AdvancedOptionsComponentNamespace;
+using NovaPDFComponent.AfterSaveCopyComponentNamespace;
+using NovaPDFComponent.AfterSaveDeleteComponentNamespace;
 using NovaPDFComponent.NovaProfileComponentNamespace;
 using NovaPDFComponent.SaveOptionsComponentNamespace;
 using NovaPDFComponent.SignaturesComponentNamespace;
+using NovaPDFComponent.TextWatermarksComponentNamespace;
 using NovaPDFUtils.NovaUtil;
 using WAFramework;
 using Xunit;
@@ -27,7 +30,7 @@ namespace NovaPDFComponent.Tests
         }
 
         /// <summary>A preset with its factory values, then every simple value changed, so a value lost on the way shows.</summary>
-        private static Preset Filled(Type type)
+        internal static Preset Filled(Type type)
         {
             Preset preset = (Preset)Activator.CreateInstance(type);
             preset.Default();
@@ -46,7 +49,7 @@ namespace NovaPDFComponent.Tests
             return preset;
         }
 
-        private static string Xml(Preset preset)
+        internal static string Xml(Preset preset)
         {
             StringWriter writer = new StringWriter();
             new XmlSerializer(preset.GetType()).Serialize(writer, preset);
@@ -74,6 +77,20 @@ namespace NovaPDFComponent.Tests
             signature.Default();
             Assert.Equal(CertificateType.User, signature.CertificateType);
             Assert.Equal("default.png", signature.ImageFileName);
+
+            // After save: copy the saved PDF under its name, delete the saved PDF.
+            AfterSaveCopyPreset copy = new AfterSaveCopyPreset();
+            copy.Default();
+            Assert.True(copy.UseOriginalSourceFile && !copy.UseOriginalDestinationFile && copy.KeepOriginalFileName);
+            AfterSaveDeletePreset delete = new AfterSaveDeletePreset();
+            delete.Default();
+            Assert.True(delete.DeleteOriginalSourceFile);
+
+            // The program refuses to save a text watermark without text.
+            TextWatermarksPreset text = new TextWatermarksPreset();
+            text.Default();
+            Assert.False(string.IsNullOrEmpty(text.WatermarkText));
+            Assert.True(text.View && text.Print && text.Export);
         }
 
         [Theory]

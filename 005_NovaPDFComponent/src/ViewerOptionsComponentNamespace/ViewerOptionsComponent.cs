@@ -15,6 +15,8 @@ namespace NovaPDFComponent.ViewerOptionsComponentNamespace
         private TransitionDirType _transitionDirection;
         private int _transitionDuration;
         private int _pageDuration;
+        private bool _startPage;
+        private int _pageNumber;
         private ZoomType _zoom;
         private PageLayoutType _pageLayout;
         private PageModeType _pageMode;
@@ -43,6 +45,8 @@ namespace NovaPDFComponent.ViewerOptionsComponentNamespace
         public TransitionDirType TransitionDirectionView { get { return _transitionDirection; } set { _transitionDirection = value; NotifyPropertyChanged("TransitionDirectionView"); OnRefresh("TransitionDirectionView"); } }
         public int TransitionDurationView { get { return _transitionDuration; } set { _transitionDuration = value; NotifyPropertyChanged("TransitionDurationView"); OnRefresh("TransitionDurationView"); } }
         public int PageDurationView { get { return _pageDuration; } set { _pageDuration = value; NotifyPropertyChanged("PageDurationView"); OnRefresh("PageDurationView"); } }
+        public bool StartPageView { get { return _startPage; } set { _startPage = value; NotifyPropertyChanged("StartPageView"); OnRefresh("StartPageView"); } }
+        public int PageNumberView { get { return _pageNumber; } set { _pageNumber = value; NotifyPropertyChanged("PageNumberView"); OnRefresh("PageNumberView"); } }
         public ZoomType ZoomView { get { return _zoom; } set { _zoom = value; NotifyPropertyChanged("ZoomView"); OnRefresh("ZoomView"); } }
         public PageLayoutType PageLayoutView { get { return _pageLayout; } set { _pageLayout = value; NotifyPropertyChanged("PageLayoutView"); OnRefresh("PageLayoutView"); } }
         public PageModeType PageModeView { get { return _pageMode; } set { _pageMode = value; NotifyPropertyChanged("PageModeView"); OnRefresh("PageModeView"); } }
@@ -62,6 +66,8 @@ namespace NovaPDFComponent.ViewerOptionsComponentNamespace
             TransitionDirectionView = p.TransitionDirection;
             TransitionDurationView = p.TransitionDuration;
             PageDurationView = p.PageDuration;
+            StartPageView = p.StartPage;
+            PageNumberView = p.PageNumber;
             ZoomView = p.Zoom;
             PageLayoutView = p.PageLayout;
             PageModeView = p.PageMode;
@@ -82,6 +88,8 @@ namespace NovaPDFComponent.ViewerOptionsComponentNamespace
             p.TransitionDirection = TransitionDirectionView;
             p.TransitionDuration = TransitionDurationView;
             p.PageDuration = PageDurationView;
+            p.StartPage = StartPageView;
+            p.PageNumber = PageNumberView;
             p.Zoom = ZoomView;
             p.PageLayout = PageLayoutView;
             p.PageMode = PageModeView;
