@@ -57,7 +57,7 @@ namespace OAuthGmail
             this.clientData = clientData;
 
             if (App.mode == CallMode.Undefined)
-                App.mode = emailData.OAuthPreset.AccountType == AccountUsageType.Designated ? CallMode.Server : CallMode.Client;
+                App.mode = emailData.OAuthPreset.AccountType == AccountUsageType.SameAccount ? CallMode.Server : CallMode.Client;
 
             expiredTokens = false;
         }
@@ -257,7 +257,7 @@ namespace OAuthGmail
 
         public int SendEmail(string oemID)
         {
-            string tokensPath = Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData) + "\\Prilaria\\novaPDF " + App.MajorVersion + "\\" + oemID + "\\" + clientData.Host + "_" + clientData.Port + "\\Tokens";
+            string tokensPath = Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData) + "\\Softland\\novaPDF " + App.MajorVersion + "\\" + oemID + "\\" + clientData.Host + "_" + clientData.Port + "\\Tokens";
 
             Utils.WriteLog(App.logMonitor.LogModules, App.logMonitor.ModuleID, App.logMonitor.IsEnabled, Utils.LogClient, Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "SendEmail : tokens path is " + tokensPath);
 
@@ -271,7 +271,7 @@ namespace OAuthGmail
             bool needToCleanTempToken = false;
             try
             {
-                flow = new GoogleAuthorizationCodeFlow(new GoogleAuthorizationCodeFlow.Initializer
+                flow = new GoogleAuthorizationCodeFlow(new SignInFlowInitializer(clientData)
                 {
                     ClientSecrets = new ClientSecrets
                     {
@@ -338,7 +338,7 @@ namespace OAuthGmail
             {
                 user += "_temp";
 
-                if (emailData.OAuthPreset.AccountType != AccountUsageType.Ask &&
+                if (emailData.OAuthPreset.AccountType != AccountUsageType.DifferentAccountAsk &&
                     File.Exists(tokensPath + "\\" + "Google.Apis.Auth.OAuth2.Responses.TokenResponse-" + user))
                 {
                     Utils.WriteLog(App.logMonitor.LogModules, App.logMonitor.ModuleID, App.logMonitor.IsEnabled, Utils.LogClient, Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "SendEmail : in test mode and there is a local temp file, which means user authorized before, but didn't save yet - " + user);
@@ -363,7 +363,7 @@ namespace OAuthGmail
 
                 }
 
-                if (userCredentials == null && emailData.OAuthPreset.AccountType == AccountUsageType.Designated)
+                if (userCredentials == null && emailData.OAuthPreset.AccountType == AccountUsageType.SameAccount)
                 {
                     try
                     {
@@ -406,7 +406,7 @@ namespace OAuthGmail
 
             if (App.mode == CallMode.Client)
             {
-                if (emailData.OAuthPreset.AccountType == AccountUsageType.Ask && File.Exists(tokensPath + "\\" + "Google.Apis.Auth.OAuth2.Responses.TokenResponse-" + user))
+                if (emailData.OAuthPreset.AccountType == AccountUsageType.DifferentAccountAsk && File.Exists(tokensPath + "\\" + "Google.Apis.Auth.OAuth2.Responses.TokenResponse-" + user))
                 {
                     try
                     {
@@ -419,7 +419,7 @@ namespace OAuthGmail
                     }
                 }
 
-                if (emailData.OAuthPreset.AccountType == AccountUsageType.Reuse &&
+                if (emailData.OAuthPreset.AccountType == AccountUsageType.DifferentAccountReuse &&
                     File.Exists(tokensPath + "\\" + "Google.Apis.Auth.OAuth2.Responses.TokenResponse-" + user))
                 {
                     Utils.WriteLog(App.logMonitor.LogModules, App.logMonitor.ModuleID, App.logMonitor.IsEnabled, Utils.LogClient, Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "SendEmail : in client mode - with Reuse - we read locally saved tokens");
@@ -447,12 +447,12 @@ namespace OAuthGmail
                     needToAuthorize = true;
                 }
 
-                if (emailData.OAuthPreset.AccountType == AccountUsageType.Ask)
+                if (emailData.OAuthPreset.AccountType == AccountUsageType.DifferentAccountAsk)
                 {
                     needToCleanTempToken = true;
                     Utils.WriteLog(App.logMonitor.LogModules, App.logMonitor.ModuleID, App.logMonitor.IsEnabled, Utils.LogClient, Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "SendEmail : in client mode - with Ask - we need to delete temp file after send email");
                 }
-                else if (emailData.OAuthPreset.AccountType == AccountUsageType.Reuse)
+                else if (emailData.OAuthPreset.AccountType == AccountUsageType.DifferentAccountReuse)
                 {
                     needToCleanTempToken = false;
                     Utils.WriteLog(App.logMonitor.LogModules, App.logMonitor.ModuleID, App.logMonitor.IsEnabled, Utils.LogClient, Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "SendEmail : in client mode - with Reuse - we need to keep temp file after send email");
@@ -521,7 +521,7 @@ namespace OAuthGmail
 
                     }
 
-                    if (App.mode == CallMode.Auth || (App.mode == CallMode.Client && emailData.OAuthPreset.AccountType == AccountUsageType.Reuse))
+                    if (App.mode == CallMode.Auth || (App.mode == CallMode.Client && emailData.OAuthPreset.AccountType == AccountUsageType.DifferentAccountReuse))
                     {
                         try
                         {
@@ -613,11 +613,11 @@ namespace OAuthGmail
             Utils.WriteLog(App.logMonitor.LogModules, App.logMonitor.ModuleID, App.logMonitor.IsEnabled, Utils.LogClient, Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "TryAuthorize : before calling AuthorizeAsync ");
 
             var authorization = GoogleWebAuthorizationBroker.AuthorizeAsync(
-            new ClientSecrets
+            new SignInFlowInitializer(clientData) { ClientSecrets = new ClientSecrets
             {
                 ClientId = clientData.ClientID,
                 ClientSecret = clientData.ClientSecret
-            },
+            } },
             scopes,
             user,
             CancellationToken.None,
@@ -735,7 +735,7 @@ namespace OAuthGmail
             {
 
                 Utils.WriteLog(App.logMonitor.LogModules, App.logMonitor.ModuleID, App.logMonitor.IsEnabled, Utils.LogClient, Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "RequestEmail : try read user info");
-                Oauth2Service auth2Service = new Oauth2Service(new BaseClientService.Initializer() { HttpClientInitializer = userCredentials });
+                Oauth2Service auth2Service = new Oauth2Service(new BaseClientService.Initializer() { HttpClientInitializer = userCredentials, BaseUri = clientData.UserInfoUrl });
                 Google.Apis.Oauth2.v2.Data.Userinfo userinfoplus = auth2Service.Userinfo.Get().ExecuteAsync().Result;
 
                 return new KeyValuePair<string, string>(userinfoplus.Name, userinfoplus.Picture);
