@@ -352,7 +352,7 @@ namespace Startup
                                                 Domain = Environment.UserDomainName, 
                                                 Name = Environment.UserName
                                             }
-                                        }, MainWindow.OemID, false);
+                                        }, MainWindow.OemID, false, null, false);
                     Utils.WriteLog(App.LogMonitor.LogModules, App.LogMonitor.ModuleID, App.LogMonitor.IsEnabled, Utils.LogClient,
                         System.IO.Path.GetFileName(new System.Diagnostics.StackFrame(true).GetFileName()), new System.Diagnostics.StackFrame(true).GetFileLineNumber(), "INFO",
                     "GetProfiles : After getting profiles from service");
