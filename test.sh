@@ -15,6 +15,9 @@ export MONO_IOMAP=all
 runner=$(find "${NUGET_PACKAGES:-$HOME/.nuget/packages}/xunit.runner.console/2.9.3/tools/net48" -name xunit.console.exe | head -1)
 results=$(mktemp -d)
 status=0
+# The tests share the service's data folders under /usr/share: one run at a time on a machine.
+exec 9>/tmp/suite-tests.lock
+flock 9
 for dll in tests/*/bin/Release/*.Tests.dll; do
     name=$(basename "$dll" .dll)
     mono "$runner" "$dll" -noappdomain -parallel none -xml "$results/$name.xml" || status=1
