@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Windows;
-using FirstFloor.ModernUI.Windows.Controls;
 
 namespace Monitor
 {

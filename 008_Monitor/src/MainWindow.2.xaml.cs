@@ -22,8 +22,6 @@ using Ops;
 using ServiceClient.WAFService;
 using Telemetry;
 using Monitor.Properties;
-using Microsoft.WindowsAPICodePack.Shell;
-using Microsoft.WindowsAPICodePack.Shell.PropertySystem;
 using Help = System.Windows.Forms.Help;
 using HelpNavigator = System.Windows.Forms.HelpNavigator;
 

@@ -210,7 +210,7 @@ namespace Monitor
                         }
                     }
                     //reset the property changed event handlers
-                    (FindResource(runObject) as GridViewColumn).PropertyChanged += new PropertyChangedEventHandler(MainWindow_PropertyChanged);
+                    ((INotifyPropertyChanged)(FindResource(runObject) as GridViewColumn)).PropertyChanged += new PropertyChangedEventHandler(MainWindow_PropertyChanged);
                 }
             }
 
@@ -262,7 +262,7 @@ namespace Monitor
                         }
                     }
                     //reset the property changed event handlers
-                    (FindResource(runObject) as GridViewColumn).PropertyChanged += new PropertyChangedEventHandler(MainWindow_PropertyChanged);
+                    ((INotifyPropertyChanged)(FindResource(runObject) as GridViewColumn)).PropertyChanged += new PropertyChangedEventHandler(MainWindow_PropertyChanged);
                 }
             }
             HistoryOrderByPropertyName = App.UserPrefs.HistoryOrderBy;

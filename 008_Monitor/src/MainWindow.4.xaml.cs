@@ -2,7 +2,6 @@ using ActivationClientLibrary;
 using ActivationClientLibrary.Common.Model;
 using CustomControls;
 using FirstFloor.ModernUI.Presentation;
-using Microsoft.WindowsAPICodePack.Dialogs;
 using ServiceClient;
 using ServiceClient.WAFService;
 using System;
@@ -148,7 +147,7 @@ namespace Monitor
 
             switch (selectedIndex)
             {
-                case (MainWindow.MonitoringPeriod.JustNow):
+                case (MainWindow.MonitoringPeriod.RecentHour):
                     {
                         startPeriodPicker.SelectedDate = DateTime.Now;
                         // The range runs from the top of the current hour to now. At 14:37:12 that

@@ -474,7 +474,7 @@ namespace Monitor
 				{
 					// Both date handlers reload the history only once both dates are set; the time
 					// values read here are not used to filter anything.
-					DateTime? value = startTimePicker.SelectedTime;
+					TimeSpan? value = startTimePicker.SelectedTime;
 					if (stopPeriodPicker.SelectedDate.HasValue)
 					{
 						value = stopTimePicker.SelectedTime;
@@ -492,7 +492,7 @@ namespace Monitor
 			{
 				if (startPeriodPicker.SelectedDate.HasValue)
 				{
-					DateTime? value = startTimePicker.SelectedTime;
+					TimeSpan? value = startTimePicker.SelectedTime;
 					if (stopPeriodPicker.SelectedDate.HasValue)
 					{
 						value = stopTimePicker.SelectedTime;
@@ -719,9 +719,9 @@ namespace Monitor
 			toolsControl.Client = client;
 			toolsControl.ParentWindow = this;
 			if (About.IsOEMVersion || About.IsSDKVersion)
-				toolsControl.Edition = Ops.ProductEdition.Standard;
+				toolsControl.Edition = ActivationClientLibrary.ProductEdition.Standard;
 			else
-				toolsControl.Edition = Ops.ProductEdition.Professional;
+				toolsControl.Edition = ActivationClientLibrary.ProductEdition.Professional;
 			toolsControl.ctrlMng = controlsManagement;
 		}
 

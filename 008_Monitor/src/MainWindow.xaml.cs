@@ -1,10 +1,8 @@
-using CreateWindowsService;
 using CryptUtil;
 using CustomControls;
 using FirstFloor.ModernUI.Presentation;
 using Microsoft.Win32;
 using Ops;
-using PrintUtilities;
 using ServiceClient.WAFService;
 using System;
 using System.Collections.Generic;
@@ -440,7 +438,7 @@ namespace Monitor
 
                 ToBeShown = true;
 
-                FilesPath = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + "Prilaria\\novaPDF " + App.MajorVersion + "\\" + OEMID + "\\";
+                FilesPath = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + "\\Prilaria\\novaPDF " + App.MajorVersion + "\\" + OEMID + "\\";
                 string licPath = FilesPath + OEMID + ".lic";
 
                 this.Title = string.Format(App._resources["MainWindowTitle"].ToString(), ProductName, App.MajorVersion);
