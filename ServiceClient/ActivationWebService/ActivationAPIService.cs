@@ -21,7 +21,10 @@ namespace ServiceClient.ActivationWebService
 
         protected ActivationAPIService(string urlSetting)
         {
-            Url = ConfigurationManager.AppSettings[urlSetting];
+            // Setting Url to null throws, so without the setting the caller sets it.
+            string url = ConfigurationManager.AppSettings[urlSetting];
+            if (url != null)
+                Url = url;
         }
 
         /// <summary>Activates a product key on this machine; returns the activation response.</summary>
@@ -36,6 +39,13 @@ namespace ServiceClient.ActivationWebService
         public string ChangeActivation(string stickerCode, string productKey, string oemID, string hardwareID, int quantity, string[] registrationInfo)
         {
             return (string)Invoke("ChangeActivation", new object[] { stickerCode, productKey, oemID, hardwareID, quantity, registrationInfo })[0];
+        }
+
+        /// <summary>Releases the activation (its sticker code) of this machine; returns the deactivation response.</summary>
+        [SoapDocumentMethod(Namespace + "/Deactivate", RequestNamespace = Namespace, ResponseNamespace = Namespace)]
+        public string Deactivate(string stickerCode, string oemID, string hardwareID)
+        {
+            return (string)Invoke("Deactivate", new object[] { stickerCode, oemID, hardwareID })[0];
         }
 
         /// <summary>What the service knows of a key's activation (used as the connection test).</summary>
