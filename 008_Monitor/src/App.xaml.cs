@@ -339,37 +339,27 @@ namespace Monitor
                 // This is set before the dialog can open, so its help points to the OEM's own .chm
                 // file.
                 ActivationClientLibrary.MainWindow.HelpFile = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + @"\Prilaria\novaPDF " + MajorVersion + @"\" + viewModel.Oem + @"\" + viewModel.Oem + ".chm";
-                if (viewModel.State == ActivationClientLibrary.States.NoKeyOrInvalid ||
-                    viewModel.State == ActivationClientLibrary.States.InvalidPreviewKey ||
-                    viewModel.State == ActivationClientLibrary.States.PreviewNeedsUpgrade ||
-                    viewModel.State == ActivationClientLibrary.States.InvalidActKey ||
-                    viewModel.State == ActivationClientLibrary.States.InvalidActKeyLimitedReached ||
-                    viewModel.State == ActivationClientLibrary.States.InvalidActKeyAccountReached ||
-                    viewModel.State == ActivationClientLibrary.States.DeactiveLimitReached ||
-                    viewModel.State == ActivationClientLibrary.States.TrialExpired ||
-                    viewModel.State == ActivationClientLibrary.States.InvalidActivationKeyFormat ||
-                    viewModel.State == ActivationClientLibrary.States.InvalidLicenseKeyFormat ||
-                    viewModel.State == ActivationClientLibrary.States.InvalidLicenseKey)
+                if (viewModel.State != ActivationClientLibrary.States.ActiveLicense &&
+                    viewModel.State != ActivationClientLibrary.States.ValidLicense &&
+                    viewModel.State != ActivationClientLibrary.States.ActiveLicenseMagazine &&
+                    viewModel.State != ActivationClientLibrary.States.ActiveTrial &&
+                    viewModel.State != ActivationClientLibrary.States.MagazineWithOtherActiveTrial &&
+                    viewModel.State != ActivationClientLibrary.States.GracePeriodLicense)
                 {
                     licenseFailed = true;
                     mainWindow.UpdateControls();
                     mainWindow.ShowDialog();
 
                     mainWindow.CheckState(false);
-                    // This list must stay the same as the failing states checked above; only a
-                    // state outside it clears licenseFailed. If the dialog leaves a failing state,
-                    // licenseFailed stays true and Application_Startup exits.
-                    if (viewModel.State != ActivationClientLibrary.States.NoKeyOrInvalid &&
-                        viewModel.State != ActivationClientLibrary.States.InvalidPreviewKey &&
-                        viewModel.State != ActivationClientLibrary.States.PreviewNeedsUpgrade &&
-                        viewModel.State != ActivationClientLibrary.States.InvalidActKey &&
-                        viewModel.State != ActivationClientLibrary.States.InvalidActKeyLimitedReached &&
-                        viewModel.State != ActivationClientLibrary.States.InvalidActKeyAccountReached &&
-                        viewModel.State != ActivationClientLibrary.States.DeactiveLimitReached &&
-                        viewModel.State != ActivationClientLibrary.States.TrialExpired &&
-                        viewModel.State != ActivationClientLibrary.States.InvalidActivationKeyFormat &&
-                        viewModel.State != ActivationClientLibrary.States.InvalidLicenseKeyFormat &&
-                        viewModel.State != ActivationClientLibrary.States.InvalidLicenseKey)
+                    // Failing states are all but those of a licence or trial in force, listed
+                    // here and above; only such a state clears licenseFailed. If the dialog leaves
+                    // a failing state, licenseFailed stays true and Application_Startup exits.
+                    if (viewModel.State == ActivationClientLibrary.States.ActiveLicense ||
+                        viewModel.State == ActivationClientLibrary.States.ValidLicense ||
+                        viewModel.State == ActivationClientLibrary.States.ActiveLicenseMagazine ||
+                        viewModel.State == ActivationClientLibrary.States.ActiveTrial ||
+                        viewModel.State == ActivationClientLibrary.States.MagazineWithOtherActiveTrial ||
+                        viewModel.State == ActivationClientLibrary.States.GracePeriodLicense)
                     {
                         licenseFailed = false;
                         return;

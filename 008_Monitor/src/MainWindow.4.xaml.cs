@@ -1,5 +1,4 @@
 using ActivationClientLibrary;
-using ActivationClientLibrary.Common.Model;
 using CustomControls;
 using FirstFloor.ModernUI.Presentation;
 using ServiceClient;
