@@ -13,7 +13,7 @@ namespace LayoutEditor
     /// "Manage…" links (<see cref="SetLinkVsibility"/>) raise <see cref="NewButtonClick"/> and
     /// <see cref="ManageButtonClick"/>.
     /// </summary>
-    public class DropDownButton : UserControl
+    public class DropDownButton : WAFramework.Atom
     {
         public static readonly RoutedEvent DropDownButtonClickEvent = EventManager.RegisterRoutedEvent(
             nameof(DropDownButtonClick), RoutingStrategy.Bubble, typeof(RoutedEventHandler), typeof(DropDownButton));

@@ -9,7 +9,7 @@ namespace WAFramework
 
     /// <summary>Name and description of a preset, as the user sees them.</summary>
     [Serializable]
-    public class PresetMetadata
+    public partial class PresetMetadata
     {
         public string Name { get; set; }
         public string Description { get; set; }

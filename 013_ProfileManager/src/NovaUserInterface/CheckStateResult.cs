@@ -1,4 +1,4 @@
-namespace NovaUserInterface
+namespace ProfileManager
 {
     /// <summary>
     /// Result of a profile state check; None is the default value zero, so an unset result reads as
@@ -8,6 +8,7 @@ namespace NovaUserInterface
     {
         None,
         Existing,
-        New
+        New,
+        Cancel
     }
 }

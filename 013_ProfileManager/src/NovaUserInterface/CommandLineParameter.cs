@@ -1,4 +1,4 @@
-namespace NovaUserInterface
+namespace ProfileManager
 {
     /// <summary>
     /// Command line values kept as raw strings; a struct, so copies are independent and unset

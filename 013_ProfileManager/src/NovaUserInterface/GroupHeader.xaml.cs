@@ -3,7 +3,7 @@ using System.Windows.Controls;
 using System.Windows.Media;
 using System.Windows.Shapes;
 
-namespace NovaUserInterface
+namespace ProfileManager
 {
     /// <summary>
     /// Interaction logic for GroupHeader.xaml

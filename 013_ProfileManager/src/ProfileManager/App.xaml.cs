@@ -53,6 +53,9 @@ using Ops;
 using Microsoft.WindowsAPICodePack.Taskbar;
 using System.Windows.Interop;
 using ServiceClient.WAFService;
+using WAFService = ServiceClient.WAFService;
+using Utils = ServiceClient.Utils;
+using Preset = WAFramework.Preset;
 using ServiceClient;
 using CryptUtil;
 using CustomControls;
@@ -139,7 +142,7 @@ namespace ProfileManager
 
                 UserPrefs = new UserPreferences();
 
-                Version version = Assembly.GetEntryAssembly().GetName().Version;
+                System.Version version = Assembly.GetEntryAssembly().GetName().Version;
 
                 Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, Utils.LogClient, System.IO.Path.GetFileName(new System.Diagnostics.StackFrame(true).GetFileName()), new System.Diagnostics.StackFrame(true).GetFileLineNumber(), "INFO", "OnStartup: Profile Manager version: " + version.Major.ToString() + "." + version.Minor.ToString() + "." + version.Build.ToString());
 
@@ -643,17 +646,12 @@ namespace ProfileManager
                 // The help file path always uses the common AppData root, even in remote mode.
                 ActivationClientLibrary.MainWindow.HelpFile = System.Environment.GetFolderPath(System.Environment.SpecialFolder.CommonApplicationData) + "\\Prilaria\\novaPDF " + MajorVersion + "\\" + viewModel.Oem + "\\" + viewModel.Oem + ".chm";
 
-                if (viewModel.State == ActivationClientLibrary.States.StateExpired ||
-                    viewModel.State == ActivationClientLibrary.States.ConnectionFailed ||
-                    viewModel.State == ActivationClientLibrary.States.LicenseInvalid ||
-                    viewModel.State == ActivationClientLibrary.States.StateUnregistered ||
-                    viewModel.State == ActivationClientLibrary.States.SigningError ||
-                    viewModel.State == ActivationClientLibrary.States.ApplicationStartFailed ||
-                    viewModel.State == ActivationClientLibrary.States.StateBlocked ||
-                    viewModel.State == ActivationClientLibrary.States.StateRevoked ||
-                    viewModel.State == ActivationClientLibrary.States.WaitingForOwnershipConfirmation ||
-                    viewModel.State == ActivationClientLibrary.States.WaitingForReRegisterationConfirmation ||
-                    viewModel.State == ActivationClientLibrary.States.WaitingForActivationResponseConfirmation
+                if (viewModel.State != ActivationClientLibrary.States.ActiveLicense &&
+                    viewModel.State != ActivationClientLibrary.States.ValidLicense &&
+                    viewModel.State != ActivationClientLibrary.States.ActiveLicenseMagazine &&
+                    viewModel.State != ActivationClientLibrary.States.ActiveTrial &&
+                    viewModel.State != ActivationClientLibrary.States.MagazineWithOtherActiveTrial &&
+                    viewModel.State != ActivationClientLibrary.States.GracePeriodLicense
                     )
                 {
                     // licenseFailed is set before the dialog so that any state still failing
@@ -664,19 +662,13 @@ namespace ProfileManager
                     activationMainWindow.ShowDialog();
                     activationMainWindow.CheckState(false);
 
-                    // This list leaves out WaitingForActivationResponseConfirmation, which the
-                    // first list includes. If the dialog ends in that state, licenseFailed is
-                    // cleared and startup goes on.
-                    if (viewModel.State != ActivationClientLibrary.States.StateExpired &&
-                        viewModel.State != ActivationClientLibrary.States.ConnectionFailed &&
-                        viewModel.State != ActivationClientLibrary.States.LicenseInvalid &&
-                        viewModel.State != ActivationClientLibrary.States.StateUnregistered &&
-                        viewModel.State != ActivationClientLibrary.States.SigningError &&
-                        viewModel.State != ActivationClientLibrary.States.ApplicationStartFailed &&
-                        viewModel.State != ActivationClientLibrary.States.StateBlocked &&
-                        viewModel.State != ActivationClientLibrary.States.StateRevoked &&
-                        viewModel.State != ActivationClientLibrary.States.WaitingForOwnershipConfirmation &&
-                        viewModel.State != ActivationClientLibrary.States.WaitingForReRegisterationConfirmation)
+                    // A state that still fails keeps the tool closed.
+                    if (viewModel.State == ActivationClientLibrary.States.ActiveLicense ||
+                        viewModel.State == ActivationClientLibrary.States.ValidLicense ||
+                        viewModel.State == ActivationClientLibrary.States.ActiveLicenseMagazine ||
+                        viewModel.State == ActivationClientLibrary.States.ActiveTrial ||
+                        viewModel.State == ActivationClientLibrary.States.MagazineWithOtherActiveTrial ||
+                        viewModel.State == ActivationClientLibrary.States.GracePeriodLicense)
                     {
                         licenseFailed = false;
                     }
@@ -716,15 +708,15 @@ namespace ProfileManager
                 int bltype = Convert.ToInt32(bt);
 
                 WAFService.OwnerType ownerType;
-                // PrinterOwned is chosen only when the type is 1 or 2 and demo mode is 0. Every
-                // other combination, including unknown values, counts as SystemOwned.
+                // User is chosen only when the type is 1 or 2 and demo mode is 0. Every
+                // other combination, including unknown values, counts as Machine.
                 if ((bltype == 1 || bltype == 2) && demoMode == 0)
                 {
-                    ownerType = WAFService.OwnerType.PrinterOwned;
+                    ownerType = WAFService.OwnerType.User;
                 }
                 else
                 {
-                    ownerType = WAFService.OwnerType.SystemOwned;
+                    ownerType = WAFService.OwnerType.Machine;
                 }
 
                 int trialType = Convert.ToInt32(Ops.UtilOps.GetKey(OEMID, "KLT", FileType.NoFile, Remote ? FilesPath : null, false));

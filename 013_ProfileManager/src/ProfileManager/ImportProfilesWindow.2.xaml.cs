@@ -2,12 +2,9 @@ using CustomControls;
 using NovaPDFComponent;
 using NovaPDFComponent.AfterSaveDeleteComponentNamespace;
 using NovaPDFComponent.ActionComponentNamespace;
-using NovaPDFComponent.EmailComponentNamespace;
 using NovaPDFComponent.EmailMapiComponentNamespace;
 using NovaPDFComponent.EmailSmtpComponentNamespace;
 using NovaPDFComponent.MergeComponentNamespace;
-using ProfileManager.Controls;
-using ProfileManager.UtilClasses;
 using ServiceClient;
 using ServiceClient.WAFService;
 using System;
@@ -73,7 +70,7 @@ namespace ProfileManager
                 // The Version7 file is read through the ini parser. Rows that are unticked, and
                 // public profiles when not in admin mode, are removed from the parser before
                 // ReadProfiles, so they are never imported.
-                if (ImportingVersion == ProfileManager.Controls.Version.Version7 && parser != null)
+                if (ImportingVersion == ProfileManager.Version.Version7 && parser != null)
                 {
                     foreach (ImportProfile preset in ProfilesList)
                     {
@@ -109,7 +106,7 @@ namespace ProfileManager
                     // stays open so the selection can be changed.
                     Close();
                 }
-                else if (ImportingVersion == ProfileManager.Controls.Version.Version10)
+                else if (ImportingVersion == ProfileManager.Version.Version10)
                 {
                     // Nothing is imported when the list is empty, or when no profile is ticked and
                     // presets are either not included or all come from the vendor. That case shows
@@ -145,7 +142,7 @@ namespace ProfileManager
                                 // text is shown.
                                 if (!hasModifiedProfiles && preset.IsProfile)
                                 {
-                                    if (preset.Status == Status.Same || preset.Status == Status.Older)
+                                    if (preset.Status == Status.Unchanged || preset.Status == Status.Older)
                                         hasModifiedProfiles = true;
                                 }
                                 // Set when any selected profile is new or belongs to a different
@@ -337,7 +334,7 @@ namespace ProfileManager
                         }
                     }
                 }
-                else if (ImportingVersion == ProfileManager.Controls.Version.Version9)
+                else if (ImportingVersion == ProfileManager.Version.Version9)
                 {
                     if (ProfilesList == null || ProfilesList.Count == 0 ||
                      ((ProfilesList.Count(preset => preset.IsProfile && preset.ToBeImported) == 0) &&
@@ -364,7 +361,7 @@ namespace ProfileManager
                             {
                                 if (!hasModifiedProfiles && preset.IsProfile)
                                 {
-                                    if (preset.Status == Status.Same || preset.Status == Status.Older)
+                                    if (preset.Status == Status.Unchanged || preset.Status == Status.Older)
                                         hasModifiedProfiles = true;
                                 }
                                 if (!isCreateNewUser && preset.IsProfile)
@@ -516,7 +513,7 @@ namespace ProfileManager
                         }
                     }
                 }
-                else if (ImportingVersion == ProfileManager.Controls.Version.Version8)
+                else if (ImportingVersion == ProfileManager.Version.Version8)
                 {
                     if (ProfilesList == null || ProfilesList.Count == 0 ||
                     ((ProfilesList.Count(preset => preset.IsProfile && preset.ToBeImported) == 0) &&
@@ -547,7 +544,7 @@ namespace ProfileManager
                             {
                                 if (!hasModifiedProfiles && preset.IsProfile)
                                 {
-                                    if (preset.Status == Status.Same || preset.Status == Status.Older)
+                                    if (preset.Status == Status.Unchanged || preset.Status == Status.Older)
                                         hasModifiedProfiles = true;
                                 }
                                 if (!isCreateNewUser && preset.IsProfile)
@@ -914,7 +911,7 @@ namespace ProfileManager
 
                                                     Preset presetTosave = NovaUtil.Instance.LoadPreset(preset.ID, false, false);
                                                     presetTosave.LastSaved = preset.LastSave;
-                                                    foreach (KeyValuePair<string, Collection<Preset>> presetRef in presetTosave.References)
+                                                    foreach (KeyValuePair<string, List<Preset>> presetRef in presetTosave.References)
                                                     {
                                                         // Only the first preset under each key is checked.
                                                         // If it was created by the vendor and the default
@@ -925,7 +922,7 @@ namespace ProfileManager
                                                             presetTosave.References[presetRef.Key][0] = defaultCompositePreset.References[presetRef.Key][0];
                                                         }
                                                     }
-                                                    foreach (KeyValuePair<string, Collection<Preset>> presetRef in defaultCompositePreset.References)
+                                                    foreach (KeyValuePair<string, List<Preset>> presetRef in defaultCompositePreset.References)
                                                     {
                                                         // References the profile lacks are filled in from
                                                         // the default profile. In OEM builds, an existing

@@ -3,37 +3,22 @@ using System.Windows;
 using System.Windows.Controls;
 using System.ComponentModel;
 using System.Diagnostics;
-using FirstFloor.ModernUI.Windows.Controls;
 using FirstFloor.ModernUI.Presentation;
-using FirstFloor.ModernUI.Windows.Navigation;
 using System.IO;
 
 using ServiceClient;
-using WinUI;
 using WAFramework;
-using NovaPDFComponent.BaseComponentNamespace;
 using NovaPDFComponent.ImageWatermarksComponentNamespace;
-using NovaPDFComponentNamespace;
-using NovaPDFComponentUI.BaseComponentUINamespace;
-using NovaPDFComponentUI;
 using NovaPDFUtils;
 using LayoutEditor;
 using NovaPDFComponent;
-using NovaPDFComponent.SubGroupComponentNamespace;
-using NovaPDFComponent.PdfVeryfyComponentNamespace.PdfVeryfyPresetNamespace;
-using NovaPDFComponent.DigitalSignatureComponentNamespace;
-using CommPack;
 using System.Linq;
 using System.ServiceModel;
-using WAFramework.WComponentNamespace;
 using System.Windows.Media.Animation;
-using CustomControls.Dictionaries;
 using System.Windows.Forms;
-using FirstFloor.ModernUI.Windows;
 using System.Security.Principal;
 using Ops;
 using Telemetry;
-using PhiZip;
 
 namespace ProfileManager
 {
@@ -62,7 +47,7 @@ namespace ProfileManager
             // For a server location the part before the last backslash is taken as the share, e.g.
             // "\\srv\share\logo.png" gives "\\srv\share". With no backslash no connection is made.
             int lastIndx = imagePreset.ImageFile.LastIndexOf("\\");
-            if (imagePreset.Location == NovaUtil.LocationType.Server)
+            if (imagePreset.Location == NovaPDFUtils.NovaUtil.LocationType.Server)
             {
                 if (lastIndx >= 0)
                 {
@@ -109,7 +94,7 @@ namespace ProfileManager
             {
                 imagePreset.ImageFile = sDefaultImageFileName;
             }
-            if (imagePreset.Location == NovaUtil.LocationType.Server)
+            if (imagePreset.Location == NovaPDFUtils.NovaUtil.LocationType.Server)
             {
                 Utils.WriteLog(App.LogMonitor.LogModules, App.LogMonitor.ModuleID, App.LogMonitor.IsEnabled, Utils.LogClient, Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), Utils.TraceFlags.INFO.ToString(), "GetImageWatermark: disconnecting from server");
                 // The disconnect gets the full file path, while the connect got only the folder

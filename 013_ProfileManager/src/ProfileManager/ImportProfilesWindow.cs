@@ -94,7 +94,7 @@ namespace ProfileManager
                 // Template preset, loaded once for all profiles. After each profile is saved, its
                 // references fill in any semantic the imported profile lacks, so that every
                 // imported profile has the same set of reference kinds as the template.
-                WAFramework.Preset generateTemplate = NovaPDFUtils.NovaUtil.GetDefaultPresetByComponent(new Guid("{24A7772A-B55E-4FAC-8DE2-9811DA6D927C}"));
+                WAFramework.Preset generateTemplate = NovaUtil.GetDefaultPresetByComponent(new Guid("{24A7772A-B55E-4FAC-8DE2-9811DA6D927C}"));
 
                 foreach (KeyValuePair<String, bool> profileName in this.parser.profiles)
                 {
@@ -113,7 +113,7 @@ namespace ProfileManager
                     // inverse, together with the creator, is copied onto every sub-preset below so
                     // the whole tree has the same visibility and owner.
                     profile.IsPrivate = !this.ProfilesList[this.getProfile(privateProfileStruct.Section)].IsPublic;
-                    profile.Creator = NovaUtil.Instance.AdminMode ? NovaPDFUtils.NovaUtil.PresetCreator.ADMIN : NovaPDFUtils.NovaUtil.PresetCreator.USER;
+                    profile.Creator = NovaUtil.Instance.AdminMode ? WAFramework.PresetCreator.Administrator : WAFramework.PresetCreator.User;
                     borders = new BordersComponent.BordersPreset() { IsDefault = false, IsTemporary = true, IsPrivate = profile.IsPrivate, Creator = profile.Creator, Id = Guid.NewGuid() };
                     borders.Default();
                     links = new LinksComponent.LinksPreset() { IsDefault = false, IsTemporary = true, IsPrivate = profile.IsPrivate, Creator = profile.Creator, Id = Guid.NewGuid() };
@@ -172,13 +172,13 @@ namespace ProfileManager
                     layoutBorders = new BordersComponent.BordersPreset() { IsDefault = false, IsTemporary = true, IsPrivate = profile.IsPrivate, Creator = profile.Creator, Id = Guid.NewGuid() };
                     layoutBorders.Default();
 
-                    NovaUtil.LocationType locationType = NovaUtil.LocationType.User;
+                    NovaPDFUtils.NovaUtil.LocationType locationType = NovaPDFUtils.NovaUtil.LocationType.Desktop;
                     // Only an explicit 0 selects the system location. Any other number selects the
                     // user location. A value that is not numeric throws and ends the import. The
                     // same location is reused later for overlays, signatures and image watermarks.
                     if (Convert.ToInt32(parser.GetSetting(profileName, "Save Local")) == 0)
                     {
-                        locationType = NovaUtil.LocationType.System;
+                        locationType = NovaPDFUtils.NovaUtil.LocationType.Server;
                     }
 
                     docInfo.DocumentAuthor = parser.GetSetting(profileName, "Document Author");
@@ -186,19 +186,19 @@ namespace ProfileManager
                     // document-name macro. Subject and keywords are copied exactly as they are.
                     if (docInfo.DocumentAuthor.Equals("<Default>"))
                     {
-                        docInfo.DocumentAuthor = App.MacroStart + NovaUtil.MacroTemplates.DocumentName + App.MacroStop;
+                        docInfo.DocumentAuthor = App.MacroStart + NovaPDFUtils.NovaUtil.MacroTemplates.DocumentName + App.MacroStop;
                     }
                     docInfo.DocumentCreator = parser.GetSetting(profileName, "Document Creator");
                     if (docInfo.DocumentCreator.Equals("<Default>"))
                     {
-                        docInfo.DocumentCreator = App.MacroStart + NovaUtil.MacroTemplates.DocumentName + App.MacroStop;
+                        docInfo.DocumentCreator = App.MacroStart + NovaPDFUtils.NovaUtil.MacroTemplates.DocumentName + App.MacroStop;
                     }
                     docInfo.DocumentKeywords = parser.GetSetting(profileName, "Document Keywords");
                     docInfo.DocumentSubject = parser.GetSetting(profileName, "Document Subject");
                     docInfo.DocumentTitle = parser.GetSetting(profileName, "Document Title");
                     if (docInfo.DocumentTitle.Equals("<Default>"))
                     {
-                        docInfo.DocumentTitle = App.MacroStart + NovaUtil.MacroTemplates.DocumentName + App.MacroStop;
+                        docInfo.DocumentTitle = App.MacroStart + NovaPDFUtils.NovaUtil.MacroTemplates.DocumentName + App.MacroStop;
                     }
 
                     // Codes 0 to 3 map to page layouts. Any other code leaves the layout set by
@@ -452,7 +452,7 @@ namespace ProfileManager
 
                             // The run preset owns its action, and the ordering step below looks
                             // for it under the ACTION semantic.
-                            habitatRun.AddReference(NovaUtil.Semantics.ACTION, action);
+                            habitatRun.AddReference(WAFramework.Semantics.ACTION, action);
                         }
                     }
 
@@ -1128,7 +1128,7 @@ namespace ProfileManager
                             actionEmail.Metadata = emailMAPI.Metadata;
                             actionEmail.ActionName = emailMAPI.Metadata.Name;
 
-                            emailMAPI.AddReference(NovaUtil.Semantics.ACTION, actionEmail);
+                            emailMAPI.AddReference(WAFramework.Semantics.ACTION, actionEmail);
 
                         }
                         else
@@ -1167,7 +1167,7 @@ namespace ProfileManager
                             actionEmail.Metadata = emailSmtp.Metadata;
                             actionEmail.ActionName = emailSmtp.Metadata.Name;
 
-                            emailSmtp.AddReference(NovaUtil.Semantics.ACTION, actionEmail);
+                            emailSmtp.AddReference(WAFramework.Semantics.ACTION, actionEmail);
                         }
 
                         // Deleting the PDF is only imported together with sending an e-mail. It
@@ -1185,7 +1185,7 @@ namespace ProfileManager
                             autoDeleteAction.Metadata = delete.Metadata;
                             autoDeleteAction.ActionName = delete.Metadata.Name;
 
-                            delete.AddReference(NovaUtil.Semantics.ACTION, autoDeleteAction);
+                            delete.AddReference(WAFramework.Semantics.ACTION, autoDeleteAction);
                         }
                     }
 
@@ -1232,16 +1232,16 @@ namespace ProfileManager
                         // The first preset of a semantic creates the reference entry. Further
                         // presets are added to the existing collection so that earlier ones are
                         // kept.
-                        if (!profile.References.ContainsKey(NovaUtil.Semantics.OVERLAY))
+                        if (!profile.References.ContainsKey(WAFramework.Semantics.OVERLAY))
                         {
-                            profile.AddReference(NovaUtil.Semantics.OVERLAY, overlay);
+                            profile.AddReference(WAFramework.Semantics.OVERLAY, overlay);
                         }
                         else
                         {
-                            profile.References[NovaUtil.Semantics.OVERLAY].Add(overlay);
+                            profile.References[WAFramework.Semantics.OVERLAY].Add(overlay);
                         }
 
-                        overlay.AddReference(NovaUtil.Semantics.LAYOUT, overlayLayout);
+                        overlay.AddReference(WAFramework.Semantics.LAYOUT, overlayLayout);
                         Utils.WriteLog(App.LogMonitor.LogModules, App.LogMonitor.ModuleID, App.LogMonitor.IsEnabled, Utils.LogClient, System.IO.Path.GetFileName(new System.Diagnostics.StackFrame(true).GetFileName()), new System.Diagnostics.StackFrame(true).GetFileLineNumber(), "INFO", "ReadProfiles: after saving Overlay layout preset");
 
                     }
@@ -1385,16 +1385,16 @@ namespace ProfileManager
                             signatureLayout.Pages = 0;
                         }
 
-                        if (!profile.References.ContainsKey(NovaUtil.Semantics.SIGNATURE))
+                        if (!profile.References.ContainsKey(WAFramework.Semantics.SIGNATURE))
                         {
-                            profile.AddReference(NovaUtil.Semantics.SIGNATURE, signature);
+                            profile.AddReference(WAFramework.Semantics.SIGNATURE, signature);
                         }
                         else
                         {
-                            profile.References[NovaUtil.Semantics.SIGNATURE].Add(signature);
+                            profile.References[WAFramework.Semantics.SIGNATURE].Add(signature);
                         }
 
-                        signature.AddReference(NovaUtil.Semantics.LAYOUT, signatureLayout);
+                        signature.AddReference(WAFramework.Semantics.LAYOUT, signatureLayout);
 
                         Utils.WriteLog(App.LogMonitor.LogModules, App.LogMonitor.ModuleID, App.LogMonitor.IsEnabled, Utils.LogClient, System.IO.Path.GetFileName(new System.Diagnostics.StackFrame(true).GetFileName()), new System.Diagnostics.StackFrame(true).GetFileLineNumber(), "INFO", "ReadProfiles: after saving Signature layout preset");
                     }
@@ -1425,7 +1425,7 @@ namespace ProfileManager
                         textWatermarks.FontName = parser.GetSetting(profileName, "TextWM" + i.ToString() + "_Font");
                         // The font size is stored in thousandths. For example, 36000 becomes 36.0.
                         textWatermarks.FontSize = Convert.ToDouble(parser.GetSetting(profileName, "TextWM" + i.ToString() + "_Size")) / 1000;
-                        textWatermarks.FontType = (NovaUtil.FontType)Convert.ToInt32(parser.GetSetting(profileName, "TextWM" + i.ToString() + "_FontType"));
+                        textWatermarks.FontType = (NovaPDFUtils.NovaUtil.FontType)Convert.ToInt32(parser.GetSetting(profileName, "TextWM" + i.ToString() + "_FontType"));
 
                         textWatermarks.Bold = parser.GetSetting(profileName, "TextWM" + i.ToString() + "_Bold") == "0" ? false : true;
                         textWatermarks.Italic = parser.GetSetting(profileName, "TextWM" + i.ToString() + "_Italic") == "0" ? false : true;
@@ -1470,16 +1470,16 @@ namespace ProfileManager
                             tWMLayout.ZIndex = zIndex;
                             zIndex += 5;
                             
-                            if (!profile.References.ContainsKey(NovaUtil.Semantics.TEXT_WATERMARK))
+                            if (!profile.References.ContainsKey(WAFramework.Semantics.TEXT_WATERMARK))
                             {
-                                profile.AddReference(NovaUtil.Semantics.TEXT_WATERMARK, textWatermarks);
+                                profile.AddReference(WAFramework.Semantics.TEXT_WATERMARK, textWatermarks);
                             }
                             else
                             {
-                                profile.References[NovaUtil.Semantics.TEXT_WATERMARK].Add(textWatermarks);
+                                profile.References[WAFramework.Semantics.TEXT_WATERMARK].Add(textWatermarks);
                             }
                             
-                            textWatermarks.AddReference(NovaUtil.Semantics.LAYOUT, tWMLayout);
+                            textWatermarks.AddReference(WAFramework.Semantics.LAYOUT, tWMLayout);
                             Utils.WriteLog(App.LogMonitor.LogModules, App.LogMonitor.ModuleID, App.LogMonitor.IsEnabled, Utils.LogClient, System.IO.Path.GetFileName(new System.Diagnostics.StackFrame(true).GetFileName()), new System.Diagnostics.StackFrame(true).GetFileLineNumber(), "INFO", "ReadProfiles: after saving text watermark preset with name " + textWatermarks.Metadata.Name);
                         }
                     }
@@ -1562,65 +1562,65 @@ namespace ProfileManager
                             iWMLayout.ZIndex = zIndex;
                             zIndex += 5;
 
-                            if (!profile.References.ContainsKey(NovaUtil.Semantics.IMAGE_WATERMARK))
+                            if (!profile.References.ContainsKey(WAFramework.Semantics.IMAGE_WATERMARK))
                             {
-                                profile.AddReference(NovaUtil.Semantics.IMAGE_WATERMARK, imageWatermarks);
+                                profile.AddReference(WAFramework.Semantics.IMAGE_WATERMARK, imageWatermarks);
                             }
                             else
                             {
-                                profile.References[NovaUtil.Semantics.IMAGE_WATERMARK].Add(imageWatermarks);
+                                profile.References[WAFramework.Semantics.IMAGE_WATERMARK].Add(imageWatermarks);
                             }
                             
-                            imageWatermarks.AddReference(NovaUtil.Semantics.LAYOUT, iWMLayout);
+                            imageWatermarks.AddReference(WAFramework.Semantics.LAYOUT, iWMLayout);
                             Utils.WriteLog(App.LogMonitor.LogModules, App.LogMonitor.ModuleID, App.LogMonitor.IsEnabled, Utils.LogClient, System.IO.Path.GetFileName(new System.Diagnostics.StackFrame(true).GetFileName()), new System.Diagnostics.StackFrame(true).GetFileLineNumber(), "INFO", "ReadProfiles: after saving image watermark preset with name " + imageWatermarks.Metadata.Name);
                         }
                     }
 
                     // All sub-presets are linked to the profile before anything is saved, so that
                     // saving the profile stores a complete reference tree.
-                    links.AddReference(NovaUtil.Semantics.BORDER, borders);
-                    profile.AddReference(NovaUtil.Semantics.LINK, links);
-                    profile.AddReference(NovaUtil.Semantics.VIEWER_OPTION, viewerOptions);
-                    profile.AddReference(NovaUtil.Semantics.ADVANCED_OPTION, advancedOptions);
-                    profile.AddReference(NovaUtil.Semantics.CONTENT_COMPRESSION, imageCompression);
-                    profile.AddReference(NovaUtil.Semantics.DOCUMENT_INFO, docInfo);
-                    profile.AddReference(NovaUtil.Semantics.IMAGE_CONVERSION, imageConversion);
-                    profile.AddReference(NovaUtil.Semantics.IMAGE_DOWNSAMPLING, imageDownsampling);
-                    profile.AddReference(NovaUtil.Semantics.SAVE, saveOptions);
-                    profile.AddReference(NovaUtil.Semantics.SECURITY, security);
-                    profile.AddReference(NovaUtil.Semantics.FONT, fonts);
-                    profile.AddReference(NovaUtil.Semantics.BOOKMARKS, bookmarks);
-                    profile.AddReference(NovaUtil.Semantics.CONTENT, content);
-                    content.AddReference(NovaUtil.Semantics.LAYOUT, layout);
-                    layout.AddReference(NovaUtil.Semantics.BORDER, layoutBorders);
+                    links.AddReference(WAFramework.Semantics.BORDER, borders);
+                    profile.AddReference(WAFramework.Semantics.LINK, links);
+                    profile.AddReference(WAFramework.Semantics.VIEWER_OPTION, viewerOptions);
+                    profile.AddReference(WAFramework.Semantics.ADVANCED_OPTION, advancedOptions);
+                    profile.AddReference(WAFramework.Semantics.CONTENT_COMPRESSION, imageCompression);
+                    profile.AddReference(WAFramework.Semantics.DOCUMENT_INFO, docInfo);
+                    profile.AddReference(WAFramework.Semantics.IMAGE_CONVERSION, imageConversion);
+                    profile.AddReference(WAFramework.Semantics.IMAGE_DOWNSAMPLING, imageDownsampling);
+                    profile.AddReference(WAFramework.Semantics.SAVE, saveOptions);
+                    profile.AddReference(WAFramework.Semantics.SECURITY, security);
+                    profile.AddReference(WAFramework.Semantics.FONT, fonts);
+                    profile.AddReference(WAFramework.Semantics.BOOKMARKS, bookmarks);
+                    profile.AddReference(WAFramework.Semantics.CONTENT, content);
+                    content.AddReference(WAFramework.Semantics.LAYOUT, layout);
+                    layout.AddReference(WAFramework.Semantics.BORDER, layoutBorders);
                     // At most one e-mail preset is attached. MAPI is preferred, and SMTP is used
                     // only when there is no MAPI preset.
                     if (emailMAPI != null)
                     {
-                        profile.AddReference(NovaUtil.Semantics.MAPI, emailMAPI);
+                        profile.AddReference(WAFramework.Semantics.MAPI, emailMAPI);
                         NovaUtil.Instance.SavePreset(emailMAPI, true);
                     }
                     else if (emailSmtp != null)
                     {
-                        profile.AddReference(NovaUtil.Semantics.SMTP, emailSmtp);
+                        profile.AddReference(WAFramework.Semantics.SMTP, emailSmtp);
                         NovaUtil.Instance.SavePreset(emailSmtp, true);
                     }
 
                     if (delete != null)
                     {
-                        profile.AddReference(NovaUtil.Semantics.DELETE, delete);
+                        profile.AddReference(WAFramework.Semantics.DELETE, delete);
                         NovaUtil.Instance.SavePreset(delete, true);
                     }
 
                     if (habitatRun != null)
                     {
-                        profile.AddReference(NovaPDFUtils.NovaUtil.Semantics.RUN, habitatRun);
+                        profile.AddReference(WAFramework.Semantics.RUN, habitatRun);
                         NovaUtil.Instance.SavePreset(habitatRun, true);
                     }
 
                     if (merge != null)
                     {
-                        profile.AddReference(NovaPDFUtils.NovaUtil.Semantics.MERGE, merge);
+                        profile.AddReference(WAFramework.Semantics.MERGE, merge);
                         // The merge feature is turned on only when a merge preset exists.
                         profile.EnableMerge = true;
                         NovaUtil.Instance.SavePreset(merge, true);
@@ -1648,16 +1648,16 @@ namespace ProfileManager
                     int executionOrder = 0;
                     // put order
                     WAFramework.Preset importProfile = NovaUtil.Instance.LoadPreset(profile.Id, false, false);
-                    foreach (KeyValuePair<String, System.Collections.ObjectModel.Collection<WAFramework.Preset>> pair in generateTemplate.References)
+                    foreach (KeyValuePair<String, List<WAFramework.Preset>> pair in generateTemplate.References)
                     {
                         // A semantic from the template is copied in when the profile lacks it. In
                         // the OEM version, an imported RUN reference is also removed and replaced
                         // with the template's.
-                        if (!importProfile.References.ContainsKey(pair.Key) || (pair.Key == NovaPDFUtils.NovaUtil.Semantics.RUN && importProfile.References.ContainsKey(pair.Key) && App.IsOEMVersion))
+                        if (!importProfile.References.ContainsKey(pair.Key) || (pair.Key == WAFramework.Semantics.RUN && importProfile.References.ContainsKey(pair.Key) && App.IsOEMVersion))
                         {
-                            if (pair.Key == NovaPDFUtils.NovaUtil.Semantics.RUN && importProfile.References.ContainsKey(pair.Key) && App.IsOEMVersion)
+                            if (pair.Key == WAFramework.Semantics.RUN && importProfile.References.ContainsKey(pair.Key) && App.IsOEMVersion)
                             {
-                                importProfile.References.Remove(NovaPDFUtils.NovaUtil.Semantics.RUN);
+                                importProfile.References.Remove(WAFramework.Semantics.RUN);
                             }
                             foreach (WAFramework.Preset member in pair.Value)
                             {
@@ -1673,67 +1673,67 @@ namespace ProfileManager
                     // run, MAPI, SMTP, delete. For example, with all of them present except MAPI,
                     // the order is generate 0, open 1, run 2, SMTP 3, delete 4. A missing category
                     // is skipped and the rest move up.
-                    if (importProfile.References.ContainsKey(NovaUtil.Semantics.GENERATE))
+                    if (importProfile.References.ContainsKey(WAFramework.Semantics.GENERATE))
                     {
-                        (importProfile.References[NovaUtil.Semantics.GENERATE][0].References[NovaUtil.Semantics.ACTION][0] as ActionComponent.ActionPreset).ExecutionIndex = executionOrder++;
+                        (importProfile.References[WAFramework.Semantics.GENERATE][0].References[WAFramework.Semantics.ACTION][0] as ActionComponent.ActionPreset).ExecutionIndex = executionOrder++;
                     }
 
-                    if (importProfile.References.ContainsKey(NovaUtil.Semantics.OPEN))
+                    if (importProfile.References.ContainsKey(WAFramework.Semantics.OPEN))
                     {
                         // Without a custom viewer run, the template's open action stays enabled.
                         // When a custom run exists, the open action is turned off but still gets
                         // an index.
                         if (!useDefault)
                         {
-                            (importProfile.References[NovaUtil.Semantics.OPEN][0].References[NovaUtil.Semantics.ACTION][0] as ActionComponent.ActionPreset).Execute = false;
+                            (importProfile.References[WAFramework.Semantics.OPEN][0].References[WAFramework.Semantics.ACTION][0] as ActionComponent.ActionPreset).Execute = false;
                         }
-                        (importProfile.References[NovaUtil.Semantics.OPEN][0].References[NovaUtil.Semantics.ACTION][0] as ActionComponent.ActionPreset).ExecutionIndex = executionOrder++;
+                        (importProfile.References[WAFramework.Semantics.OPEN][0].References[WAFramework.Semantics.ACTION][0] as ActionComponent.ActionPreset).ExecutionIndex = executionOrder++;
                     }
 
-                    if (importProfile.References.ContainsKey(NovaUtil.Semantics.RUN))
+                    if (importProfile.References.ContainsKey(WAFramework.Semantics.RUN))
                     {
                         // A RUN preset without references gets a new action. A failure in this
                         // action does not stop the actions that follow it, and the action takes
                         // the RUN preset's name, privacy and creator.
-                        if (importProfile.References[NovaUtil.Semantics.RUN][0].References.Count == 0)
+                        if (importProfile.References[WAFramework.Semantics.RUN][0].References.Count == 0)
                         {
-                            ActionComponent.ActionPreset newAction = NovaUtil.CreateNewContextualPreset(WAFramework.Semantics.PROFILE + "/" + WAFramework.Semantics.GENERATE + "/" + NovaUtil.Semantics.ACTION) as ActionComponent.ActionPreset;
-                            newAction.ActionName = importProfile.References[NovaUtil.Semantics.RUN][0].Metadata.Name;
-                            newAction.Metadata = importProfile.References[NovaUtil.Semantics.RUN][0].Metadata;
+                            ActionComponent.ActionPreset newAction = NovaUtil.CreateNewContextualPreset(WAFramework.Semantics.PROFILE + "/" + WAFramework.Semantics.GENERATE + "/" + WAFramework.Semantics.ACTION) as ActionComponent.ActionPreset;
+                            newAction.ActionName = importProfile.References[WAFramework.Semantics.RUN][0].Metadata.Name;
+                            newAction.Metadata = importProfile.References[WAFramework.Semantics.RUN][0].Metadata;
                             newAction.FailAction = ActionComponent.FailActionType.CONTINUE_ON_FAIL;
                             newAction.IsDefault = false;
                             newAction.IsTemporary = true;
-                            newAction.IsPrivate = importProfile.References[NovaUtil.Semantics.RUN][0].IsPrivate;
-                            newAction.Creator = importProfile.References[NovaUtil.Semantics.RUN][0].Creator;
+                            newAction.IsPrivate = importProfile.References[WAFramework.Semantics.RUN][0].IsPrivate;
+                            newAction.Creator = importProfile.References[WAFramework.Semantics.RUN][0].Creator;
                             newAction.Id = Guid.NewGuid();
 
-                            importProfile.References[NovaUtil.Semantics.RUN][0].AddReference(NovaUtil.Semantics.ACTION, newAction);
+                            importProfile.References[WAFramework.Semantics.RUN][0].AddReference(WAFramework.Semantics.ACTION, newAction);
                         }
-                        (importProfile.References[NovaUtil.Semantics.RUN][0].References[NovaUtil.Semantics.ACTION][0] as ActionComponent.ActionPreset).ExecutionIndex = executionOrder++;
+                        (importProfile.References[WAFramework.Semantics.RUN][0].References[WAFramework.Semantics.ACTION][0] as ActionComponent.ActionPreset).ExecutionIndex = executionOrder++;
                     }
 
 
-                    if (importProfile.References.ContainsKey(NovaUtil.Semantics.MAPI))
+                    if (importProfile.References.ContainsKey(WAFramework.Semantics.MAPI))
                     {
-                        foreach (WAFramework.Preset preset in importProfile.References[NovaUtil.Semantics.MAPI])
+                        foreach (WAFramework.Preset preset in importProfile.References[WAFramework.Semantics.MAPI])
                         {
-                            (((preset as EmailMapiComponent.EmailMapiPreset).References[NovaUtil.Semantics.ACTION][0] as ActionComponent.ActionPreset)).ExecutionIndex = executionOrder++;
+                            (((preset as EmailMapiComponent.EmailMapiPreset).References[WAFramework.Semantics.ACTION][0] as ActionComponent.ActionPreset)).ExecutionIndex = executionOrder++;
                         }
                     }
 
-                    if (importProfile.References.ContainsKey(NovaUtil.Semantics.SMTP))
+                    if (importProfile.References.ContainsKey(WAFramework.Semantics.SMTP))
                     {
-                        foreach (WAFramework.Preset preset in importProfile.References[NovaUtil.Semantics.SMTP])
+                        foreach (WAFramework.Preset preset in importProfile.References[WAFramework.Semantics.SMTP])
                         {
-                            (((preset as EmailSmtpComponent.EmailSmtpPreset).References[NovaUtil.Semantics.ACTION][0] as ActionComponent.ActionPreset)).ExecutionIndex = executionOrder++;
+                            (((preset as EmailSmtpComponent.EmailSmtpPreset).References[WAFramework.Semantics.ACTION][0] as ActionComponent.ActionPreset)).ExecutionIndex = executionOrder++;
                         }
                     }
 
-                    if (importProfile.References.ContainsKey(NovaUtil.Semantics.DELETE))
+                    if (importProfile.References.ContainsKey(WAFramework.Semantics.DELETE))
                     {
-                        foreach (WAFramework.Preset preset in importProfile.References[NovaUtil.Semantics.DELETE])
+                        foreach (WAFramework.Preset preset in importProfile.References[WAFramework.Semantics.DELETE])
                         {
-                            (((preset as AfterSaveDeleteComponent.AfterSaveDeletePreset).References[NovaUtil.Semantics.ACTION][0] as ActionComponent.ActionPreset)).ExecutionIndex = executionOrder++;
+                            (((preset as AfterSaveDeleteComponent.AfterSaveDeletePreset).References[WAFramework.Semantics.ACTION][0] as ActionComponent.ActionPreset)).ExecutionIndex = executionOrder++;
                         }
                     }
 

@@ -13,7 +13,6 @@ using NovaPDFComponent.AfterSaveDeleteComponentNamespace;
 using NovaPDFComponent.EmailMapiComponentNamespace;
 using NovaPDFComponent.EmailSmtpComponentNamespace;
 using NovaPDFComponent.LayoutComponentNamespace;
-using NovaPDFComponent.SaveComponentNamespace;
 using NovaPDFComponent.NovaProfileComponentNamespace;
 
 namespace ProfileManager
@@ -301,7 +300,7 @@ namespace ProfileManager
                             emailPreset.Metadata.Description = GetPresetXmlData(GetPresetXmlData(presetData, "Metadata"), "Description");
                             emailPreset.IsTemporary = false;
                             emailPreset.IsPrivate = Convert.ToBoolean(GetPresetXmlData(presetData, "IsPrivate"));
-                            emailPreset.Creator = GetPresetXmlData(presetData, "Creator").Equals("Administrator") ? PresetCreator.ADMIN : PresetCreator.USER;
+                            emailPreset.Creator = GetPresetXmlData(presetData, "Creator").Equals("Administrator") ? PresetCreator.Administrator : PresetCreator.User;
                             break;
                         }
                     }

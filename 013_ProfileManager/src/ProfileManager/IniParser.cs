@@ -1,4 +1,3 @@
-using CommPack;
 using ServiceClient;
 using System;
 using System.Collections;
@@ -8,13 +7,8 @@ using System.IO;
 using System.Linq;
 using System.Windows;
 using WAFramework;
-using WinUI;
 using Microsoft.Win32;
-using static NovaPDFUtils.NovaUtil;
-using NovaPDFOpsCmd;
-using NovaPDFComponent.SubGroupComponentNamespace;
-using NovaPDFComponentUI;
-using PhiZip;
+using NovaPDFUtils.NovaUtil;
 
 namespace ProfileManager
 {

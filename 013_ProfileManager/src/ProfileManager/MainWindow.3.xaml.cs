@@ -276,7 +276,7 @@ namespace ProfileManager
                 {
                     // Defaults to Client when the profile has no save preset. The OAuth check
                     // further down depends on this value.
-                    NovaUtil.LocationType saveLocation = NovaUtil.LocationType.Client;
+                    NovaPDFUtils.NovaUtil.LocationType saveLocation = NovaPDFUtils.NovaUtil.LocationType.Desktop;
 
                     #region prompt folder and file name
 
@@ -890,7 +890,7 @@ namespace ProfileManager
                                 }
                                 // In server mode, only the fixed-account type is accepted.
                                 // saveLocation remains Client when there is no save preset.
-                                if (saveLocation == NovaUtil.LocationType.Server && (email as EmailOAuthPreset).AccountType != AccountUsageType.EMAIL_GMAIL_USE_FIXED_ACCOUNT)
+                                if (saveLocation == NovaPDFUtils.NovaUtil.LocationType.Server && (email as EmailOAuthPreset).AccountType != AccountUsageType.EMAIL_GMAIL_USE_FIXED_ACCOUNT)
                                 {
                                     new MessageBoxWindow(MessageBoxWindow.MessageType.Error, MessageBoxWindow.BoxType.Ok)
                                     {

@@ -15,7 +15,6 @@ using System.Windows.Threading;
 using WAFramework;
 using NovaUtils = ServiceClient.Utils;
 using ProfileManager.Pages;
-using ProfileManager.UserControls;
 using NovaPDFComponent;
 using CustomControls;
 using NovaPDFComponent.NovaProfileComponentNamespace;

@@ -6,6 +6,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Interop;
 using ServiceClient;
+using WAFService = ServiceClient.WAFService;
 using CustomControls;
 using ProfileManager.Pages;
 using System.Collections.ObjectModel;
@@ -454,7 +455,7 @@ namespace ProfileManager
 
 			int contextId = GetHelpContext();
 			// Only positive context IDs are used as topic IDs.
-			string topicId = contextId > 0 ? contextId.ToString() : HelpConstants.general.ToString();
+			string topicId = contextId > 0 ? contextId.ToString() : ((int)NovaUserInterface.HelpConstants.general).ToString();
 
 			System.Windows.Forms.Help.ShowHelp(null, firstArg, System.Windows.Forms.HelpNavigator.TopicId, topicId);
 		}

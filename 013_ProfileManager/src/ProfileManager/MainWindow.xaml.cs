@@ -585,7 +585,7 @@ namespace ProfileManager
                     // unless a server path was split, which also skips the disconnect.
                     int slashIndex = -1;
                     if (item is NovaPDFComponent.ImageWatermarksComponentNamespace.ImageWatermarksPreset &&
-                        (item as NovaPDFComponent.ImageWatermarksComponentNamespace.ImageWatermarksPreset).Location == NovaUtil.LocationType.Server)
+                        (item as NovaPDFComponent.ImageWatermarksComponentNamespace.ImageWatermarksPreset).Location == NovaPDFUtils.NovaUtil.LocationType.Server)
                     {
                         // The folder part of the image path, everything before the last backslash,
                         // is the server share that gets connected. For example,
@@ -623,7 +623,7 @@ namespace ProfileManager
                     {
                         // The signature connect runs after SetPreset, unlike the watermark
                         // connect, and is followed by a forced LoadData on the root component.
-                        if ((item as NovaPDFComponent.SignaturesComponentNamespace.SignaturesPreset).ImageLocation == NovaUtil.LocationType.Server)
+                        if ((item as NovaPDFComponent.SignaturesComponentNamespace.SignaturesPreset).ImageLocation == NovaPDFUtils.NovaUtil.LocationType.Server)
                         {
                             slashIndex = (item as NovaPDFComponent.SignaturesComponentNamespace.SignaturesPreset).ImageFileName.LastIndexOf("\\");
                             if (slashIndex >= 0)
@@ -659,7 +659,7 @@ namespace ProfileManager
                     // The server share is disconnected only after the preset is fully applied and
                     // its state is set.
                     if (item is NovaPDFComponent.ImageWatermarksComponentNamespace.ImageWatermarksPreset &&
-                        (item as NovaPDFComponent.ImageWatermarksComponentNamespace.ImageWatermarksPreset).Location == NovaUtil.LocationType.Server)
+                        (item as NovaPDFComponent.ImageWatermarksComponentNamespace.ImageWatermarksPreset).Location == NovaPDFUtils.NovaUtil.LocationType.Server)
                     {
                         if (slashIndex >= 0)
                         {
@@ -669,7 +669,7 @@ namespace ProfileManager
                     }
                     else if (
                             item is NovaPDFComponent.SignaturesComponentNamespace.SignaturesPreset &&
-                            (item as NovaPDFComponent.SignaturesComponentNamespace.SignaturesPreset).ImageLocation == NovaUtil.LocationType.Server &&
+                            (item as NovaPDFComponent.SignaturesComponentNamespace.SignaturesPreset).ImageLocation == NovaPDFUtils.NovaUtil.LocationType.Server &&
                             slashIndex >= 0)
                     {
                         LayoutEditor.LayoutEditorControl.DisconnectFromServer(

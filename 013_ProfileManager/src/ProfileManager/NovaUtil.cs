@@ -1596,7 +1596,7 @@ namespace ProfileManager
                 Name = preset.Metadata.Name
             };
         }
-        public void SavePreset(WAFramework.Preset preset, bool saveTree)
+        public void SavePreset(WAFramework.Preset preset, bool saveTree = true)
         {
             Utils.WriteLog(App.LogMonitor.LogModules, App.LogMonitor.ModuleID, App.LogMonitor.IsEnabled, Utils.LogClient, Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "SavePreset: start saving preset with id: " + preset.Id.ToString());
             WAFServiceContract client;
@@ -2089,7 +2089,7 @@ namespace ProfileManager
         }
         public void GetSemanticPaths(WAFramework.Preset root, ObservableCollection<string> paths, ObservableCollection<WAFramework.Preset> targets, string currentPath)
         {
-            foreach (KeyValuePair<string,Collection<WAFramework.Preset>> child in root.References)
+            foreach (KeyValuePair<string,List<WAFramework.Preset>> child in root.References)
             {
                 foreach (var item in child.Value)
                 {

@@ -1,4 +1,3 @@
-using NovaPDFUtils.ProfileExchange;
 
 namespace ProfileManager
 {

@@ -1,6 +1,3 @@
-using CommPack;
-using NovaPDFComponent.SubGroupComponentNamespace;
-using NovaPDFComponentUI;
 using System;
 using System.Windows;
 

@@ -18,7 +18,6 @@ using System.Xaml;
 using WAFramework;
 using NovaPDFUtils;
 using System.Runtime.InteropServices;
-using FirstFloor.ModernUI.Windows.Controls;
 using LayoutEditor;
 using Telemetry;
 using CTLUtil;
@@ -134,7 +133,7 @@ namespace ProfileManager
             return Assembly.GetExecutingAssembly().GetName().Name;
         }
 
-        public Version GetAppVersion()
+        public System.Version GetAppVersion()
         {
             return Assembly.GetEntryAssembly().GetName().Version;
         }

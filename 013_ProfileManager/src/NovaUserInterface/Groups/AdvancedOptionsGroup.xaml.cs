@@ -3,11 +3,9 @@ using System.Windows;
 using System.Windows.Controls;
 
 
-namespace NovaUserInterface.Groups
+namespace ProfileManager.Groups
 {
     using NovaPDFComponent.AdvancedOptionsComponentNamespace;
-    using NovaUserInterface.Preferences;
-    using NovaUserInterface.Utils;
     using WAFramework;
 
     /// <summary>

@@ -5,7 +5,7 @@ using NovaPDFComponent.FontsComponentNamespace;
 using WAFramework;
 using System.Diagnostics.Contracts;
 
-namespace NovaUserInterface.Groups
+namespace ProfileManager.Groups
 {
     /// <summary>
     /// Interaction logic for FontsGroup.xaml

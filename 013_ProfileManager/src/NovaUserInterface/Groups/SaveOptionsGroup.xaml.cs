@@ -2,11 +2,9 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 
-namespace NovaUserInterface.Groups
+namespace ProfileManager.Groups
 {
     using NovaPDFComponent.SaveOptionsComponentNamespace;
-    using NovaUserInterface.Preferences;
-    using NovaUserInterface.Utils;
     using WAFramework;
 
     /// <summary>

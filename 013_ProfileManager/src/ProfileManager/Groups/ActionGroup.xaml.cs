@@ -34,7 +34,7 @@ namespace ProfileManager.Groups
             // while loading reaches no modify handler.
             RootComponent.InitView();
             RootComponent.PreModifyEvent += this.PreModifyHandler;
-            RootComponent.PostModifyEvent += new Component.PostModifyEventHandler(this.PostModifyValue);
+            RootComponent.PostModifyEvent += new WAFramework.Component.PostModifyEventHandler(this.PostModifyValue);
 
             IsAppChanging = false;
         }

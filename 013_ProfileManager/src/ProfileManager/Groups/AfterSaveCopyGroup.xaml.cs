@@ -3,7 +3,6 @@ namespace ProfileManager.Groups {
     using NovaPDFComponent.AfterSaveCopyComponentNamespace;
     using WAFramework;
     using Value = NovaPDFComponent.AfterSaveCopyComponentNamespace.Value;
-    using Base = WAFramework.Base;
     /// <summary>
     /// Interaction logic for AfterSaveCopyGroup.xaml
     /// </summary>

@@ -3,7 +3,6 @@ namespace ProfileManager.Groups {
     using NovaPDFComponent.AfterSaveDeleteComponentNamespace;
     using WAFramework;
     using Value = NovaPDFComponent.AfterSaveDeleteComponentNamespace.Value;
-    using Base = WAFramework.Base;
     /// <summary>
     /// Interaction logic for AfterSaveDeleteGroup.xaml
     /// </summary>

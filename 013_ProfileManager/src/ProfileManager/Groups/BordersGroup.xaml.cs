@@ -4,7 +4,6 @@ namespace ProfileManager.Groups {
     using NovaPDFComponent.BordersComponentNamespace;
     using WAFramework;
     using Value = NovaPDFComponent.BordersComponentNamespace.Value;
-    using Base = WAFramework.Base;
     /// <summary>
     /// Interaction logic for BordersGroup.xaml
     /// </summary>

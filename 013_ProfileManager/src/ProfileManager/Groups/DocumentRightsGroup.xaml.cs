@@ -30,7 +30,7 @@ namespace ProfileManager.Groups
 
             RootComponent.InitView();
             RootComponent.PreModifyEvent += this.PreModifyHandler;
-            RootComponent.PostModifyEvent += new Component.PostModifyEventHandler(this.PostModifyValue);
+            RootComponent.PostModifyEvent += new WAFramework.Component.PostModifyEventHandler(this.PostModifyValue);
             // Enable/Disable button for Admin
             DocumentRightsSelectionAtom.ManageButtonVisibility = enableManagement ? Visibility.Visible : Visibility.Collapsed;
 

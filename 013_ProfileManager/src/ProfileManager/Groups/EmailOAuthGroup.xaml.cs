@@ -31,7 +31,7 @@ namespace ProfileManager.Groups
 
             RootComponent.InitView();
             RootComponent.PreModifyEvent += this.PreModifyHandler;
-            RootComponent.PostModifyEvent += new Component.PostModifyEventHandler(this.PostModifyValue);
+            RootComponent.PostModifyEvent += new WAFramework.Component.PostModifyEventHandler(this.PostModifyValue);
             // Unlike the action and rights pages, this page also forwards value changes to
             // ChangedValueHandler.
             RootComponent.ChangedValueEvent += this.ChangedValueHandler;

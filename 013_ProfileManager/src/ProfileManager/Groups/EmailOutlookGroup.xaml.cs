@@ -31,7 +31,7 @@ namespace ProfileManager.Groups
 
             RootComponent.InitView();
             RootComponent.PreModifyEvent += this.PreModifyHandler;
-            RootComponent.PostModifyEvent += new Component.PostModifyEventHandler(this.PostModifyValue);
+            RootComponent.PostModifyEvent += new WAFramework.Component.PostModifyEventHandler(this.PostModifyValue);
             // Value changes are forwarded in addition to the pre and post modify events.
             RootComponent.ChangedValueEvent += this.ChangedValueHandler;
             // The component is updated when the shared global values change. The singleton holds

@@ -28,7 +28,7 @@ namespace ProfileManager.Groups
 
             RootComponent.InitView();
             RootComponent.PreModifyEvent += this.PreModifyHandler;
-            RootComponent.PostModifyEvent += new Component.PostModifyEventHandler(this.PostModifyValue);
+            RootComponent.PostModifyEvent += new WAFramework.Component.PostModifyEventHandler(this.PostModifyValue);
             // Value changes are forwarded as well, as on the e-mail pages.
             RootComponent.ChangedValueEvent += this.ChangedValueHandler;
             // Global value updates reach the component through this singleton subscription, which

@@ -4,7 +4,6 @@ namespace ProfileManager.Groups {
     using NovaPDFComponent.MetadataComponentNamespace;
     using WAFramework;
     using Value = NovaPDFComponent.MetadataComponentNamespace.Value;
-    using Base = WAFramework.Base;
 
     public partial class MetadataGroup : NovaWork {
         public MetadataGroup() {

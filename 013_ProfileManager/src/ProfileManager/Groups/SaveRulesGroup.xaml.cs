@@ -4,7 +4,6 @@ namespace ProfileManager.Groups {
     using NovaPDFComponent.SaveRulesComponentNamespace;
     using WAFramework;
     using Value = NovaPDFComponent.SaveRulesComponentNamespace.Value;
-    using Base = WAFramework.Base;
     /// <summary>
     /// Interaction logic for SaveRulesGroup.xaml
     /// </summary>

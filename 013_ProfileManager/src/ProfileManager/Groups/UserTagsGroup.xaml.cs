@@ -5,7 +5,6 @@ namespace ProfileManager.Groups {
     using NovaPDFComponent.UserTagsComponentNamespace;
     using WAFramework;
     using Value = NovaPDFComponent.UserTagsComponentNamespace.Value;
-    using Base = WAFramework.Base;
 
     /// <summary>
     /// Interaction logic for UserTagsGroup.xaml

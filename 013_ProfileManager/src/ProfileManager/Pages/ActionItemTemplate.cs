@@ -13,7 +13,7 @@ namespace ProfileManager.Pages
         public string Name { get; set; }
         public ActionComponent ActionComponent { get; set; }
         public Preset ActualPreset { get; set; }
-        public Component ActualComponent { get; set; }
+        public WAFramework.Component ActualComponent { get; set; }
         private bool _updateInfo = false;
         public bool UpdateInfo 
         { 

@@ -4,7 +4,6 @@ using System.Collections.ObjectModel;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
-using FirstFloor.ModernUI.Windows.Controls;
 using WAFramework;
 using CustomControls;
 using LayoutEditor;
@@ -13,7 +12,6 @@ using NovaPDFComponent.ActionComponentNamespace;
 using NovaPDFComponent.AfterSaveActionComponentNamespace;
 using NovaPDFComponent.AfterSaveCopyComponentNamespace;
 using NovaPDFComponent.AfterSaveDeleteComponentNamespace;
-using NovaPDFComponent.CommonComponents;
 using NovaPDFComponent.EmailMapiComponentNamespace;
 using NovaPDFComponent.EmailOAuthComponentNamespace;
 using NovaPDFComponent.EmailOutlookComponentNamespace;
@@ -24,7 +22,6 @@ using NovaPDFComponent.OpenViewerComponentNamespace;
 using NovaPDFComponent.SFTPComponentNamespace;
 using NovaPDFComponent.SaveOptionsComponentNamespace;
 using NovaPDFUtils;
-using ProfileManager.Pages.CommonComponents;
 using ProfileManager.Groups;
 using System.Windows.Media;
 using System.ComponentModel;
@@ -60,7 +57,7 @@ namespace ProfileManager.Pages
             set { _currentProfile = value; OnPropertyChanged("CurrentProfile"); }
         }
         public IAfterSaveActionsData ActionsData { get; set; }
-        public NovaUtil.EditionType Edition { get; set; }
+        public NovaPDFUtils.NovaUtil.EditionType Edition { get; set; }
         public Component.PreModifyEventHandler PreModifyHandler { get; set; }
 
         private ObservableCollection<ActionItemTemplate> _actionComponentsList;
@@ -276,7 +273,7 @@ namespace ProfileManager.Pages
             newPreset.IsDefault = false;
             newPreset.IsTemporary = true;
             newPreset.IsPrivate = false;
-            newPreset.Creator = PresetCreator.CUSTOM;
+            newPreset.Creator = PresetCreator.UserCustomized;
 
             newPreset.Id = Guid.NewGuid();
 
@@ -846,8 +843,8 @@ namespace ProfileManager.Pages
             {
                 var serverLocation = CurrentProfile.References[Semantics.SAVE][0] as SaveOptionsPreset;
 
-                if (serverLocation.Location != NovaUtil.LocationType.SERVER ||
-                   (serverLocation.Location == NovaUtil.LocationType.SERVER &&
+                if (serverLocation.Location != NovaPDFUtils.NovaUtil.LocationType.Server ||
+                   (serverLocation.Location == NovaPDFUtils.NovaUtil.LocationType.Server &&
                         selectedComponent != OpenViewerComponent &&
                         selectedComponent != EmailMapiComponent))
                 {
@@ -883,7 +880,7 @@ namespace ProfileManager.Pages
 
                     // A vendor preset publishes its vendor name. Any other preset clears the
                     // published value.
-                    if (selectedPreset.Creator == PresetCreator.VENDOR)
+                    if (selectedPreset.Creator == PresetCreator.Vendor)
                     {
                         MainWindow.PredefinedSelectedValue = selectedPreset.VendorName;
                     }
@@ -1162,7 +1159,7 @@ namespace ProfileManager.Pages
 
             if (CurrentProfile != null)
             {
-                Collection<Preset> presets;
+                List<Preset> presets;
                 if (CurrentProfile.References.ContainsKey(Semantics.GENERATE))
                 {
                     presets = CurrentProfile.References[Semantics.GENERATE];
@@ -1295,7 +1292,7 @@ namespace ProfileManager.Pages
 
                                         // In the OEM version a vendor-made run preset is shown
                                         // under a fixed resource name instead of its own name.
-                                        if (arp.Creator == PresetCreator.VENDOR && App.IsOEMVersion)
+                                        if (arp.Creator == PresetCreator.Vendor && App.IsOEMVersion)
                                             actionComponent.ActionNameView = App._resources["RunAppAction"].ToString();
                                         else
                                             actionComponent.ActionNameView = arp.Metadata.Name;
@@ -1745,7 +1742,7 @@ namespace ProfileManager.Pages
                                         actionComponent.Presets.Add(ap as ActionPreset);
                                         actionComponent.ExecutionIndexView = (ap as ActionPreset).ExecutionIndex;
 
-                                        if (acdp.Creator == PresetCreator.VENDOR && App.IsOEMVersion)
+                                        if (acdp.Creator == PresetCreator.Vendor && App.IsOEMVersion)
                                             actionComponent.ActionNameView = App._resources["DeleteAction"].ToString();
                                         else
                                             actionComponent.ActionNameView = acdp.Metadata.Name;
@@ -2187,7 +2184,7 @@ namespace ProfileManager.Pages
                     // single Preset argument, so the subclass and all its settings are kept.
                     Preset newPreset = Activator.CreateInstance(currentPreset.GetType(), new object[] { currentPreset }) as Preset;
                     newPreset.Id = Guid.NewGuid();
-                    newPreset.Creator = PresetCreator.CUSTOM;
+                    newPreset.Creator = PresetCreator.UserCustomized;
                     newPreset.IsDefault = false;
                     newPreset.IsTemporary = true;
 
@@ -2427,7 +2424,7 @@ namespace ProfileManager.Pages
                 // the action being toggled.
                 selectedActionsObjects.SelectedIndex = rowIndex;
 
-                (sender as CheckBox).Name = (selectedActionsObjects.Items[rowIndex] as ActionItemTemplate).ActualPreset.Creator == PresetCreator.VENDOR ? "VendorPreset" : "CustomPreset";
+                (sender as CheckBox).Name = (selectedActionsObjects.Items[rowIndex] as ActionItemTemplate).ActualPreset.Creator == PresetCreator.Vendor ? "VendorPreset" : "CustomPreset";
                 (sender as CheckBox).Name += "ExecuteCheckBox" + rowIndex.ToString();
                 MainWindow.controlsManagement.AddControlChange(sender as CheckBox, checkValue);
 
@@ -2465,7 +2462,7 @@ namespace ProfileManager.Pages
 
                     // Turning an action on applies the same rules as loading: server location
                     // forbids the viewer and MAPI, and each action type needs its licence feature.
-                    var serverLocation = (CurrentProfile.References[Semantics.SAVE][0] as SaveOptionsPreset).Location == NovaUtil.LocationType.SERVER;
+                    var serverLocation = (CurrentProfile.References[Semantics.SAVE][0] as SaveOptionsPreset).Location == NovaPDFUtils.NovaUtil.LocationType.Server;
 
                     if (serverLocation && ((selectedActionsObjects.Items[rowIndex] as ActionItemTemplate).ActualComponent is OpenViewerComponent ||
                                            (selectedActionsObjects.Items[rowIndex] as ActionItemTemplate).ActualComponent is EmailMapiComponent))
@@ -2524,7 +2521,7 @@ namespace ProfileManager.Pages
                 selectedActionsObjects.SelectedIndex = rowIndex;
 
                 var item = selectedActionsObjects.Items[rowIndex] as ActionItemTemplate;
-                (sender as CheckBox).Name = item.ActualPreset.Creator == PresetCreator.VENDOR ? "VendorPreset" : "CustomPreset";
+                (sender as CheckBox).Name = item.ActualPreset.Creator == PresetCreator.Vendor ? "VendorPreset" : "CustomPreset";
                 (sender as CheckBox).Name += "StopCheckBox" + rowIndex.ToString();
                 MainWindow.controlsManagement.AddControlChange(sender as CheckBox, checkValue);
             }

@@ -285,8 +285,8 @@ namespace ProfileManager.Pages
 
         public NovaPDFUtils.NovaUtil.LocationType GetServiceLocation()
         {
-            if (!App.Remote) return LocationType.LOCAL;
-            return LocationType.REMOTE;
+            if (!App.Remote) return LocationType.Desktop;
+            return LocationType.Server;
         }
 
         public System.Collections.Generic.Dictionary<string, SubGroupData> GetChildrenData()
@@ -383,7 +383,7 @@ namespace ProfileManager.Pages
             RootComponent.PostModifyEvent += new Component.PostModifyEventHandler(PostModifyValue);
             LayoutEditor.PreModifyHandler += new Component.PreModifyEventHandler(PreModifyHandler);
             ActionsPage.PreModifyHandler += new Component.PreModifyEventHandler(PreModifyHandler);
-            RootComponent.ChangedValueEvent += new Component.ChangedEventHandler(ChangedValueHandler);
+            RootComponent.ChangedValueEvent += new Component.ChangedValueEventHandler(ChangedValueHandler);
             RootComponent.Refresh += new Component.RefreshHandler(RootComponent_Refresh);
             WafGlobalInformation.Instance.ValuesUpdated += new WafGlobalEventHandler(RootComponent.GlobalInformationUpdated);
 
