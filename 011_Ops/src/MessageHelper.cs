@@ -34,7 +34,7 @@ namespace Ops
         public static extern bool SetForegroundWindow(IntPtr hWnd);
 
         /// <summary>
-        /// The system-wide message id for name. Where there is no user32 (Mono on Linux) the id is
+        /// The system-wide message id for name. Where user32 is missing or lacks it (Mono on Linux) the id is
         /// worked out from the name in the same range (0xC000-0xFFFF), the same in every process.
         /// </summary>
         public static uint RegisterWindowMessage(string name)
@@ -43,7 +43,7 @@ namespace Ops
             {
                 return NativeRegisterWindowMessage(name);
             }
-            catch (DllNotFoundException)
+            catch (Exception e) when (e is DllNotFoundException || e is EntryPointNotFoundException)
             {
                 uint hash = 2166136261;
                 foreach (char c in name)

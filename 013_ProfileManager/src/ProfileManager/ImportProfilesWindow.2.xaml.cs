@@ -817,7 +817,7 @@ namespace ProfileManager
                                                     if (!saveMergeAssociation.ContainsKey(preset.ID))
                                                     {
                                                         string sfileExistsAction = GetPresetXmlData(preset.Data, "FileExistsAction");
-                                                        if (sfileExistsAction == MergeType.AppendToExisting.ToString() || sfileExistsAction == MergeType.InsertBefore.ToString())
+                                                        if (sfileExistsAction == MergeType.AppendAtTheEnd.ToString() || sfileExistsAction == MergeType.InsertAtTheBeginning.ToString())
                                                         {
                                                             string screator = GetPresetXmlData(preset.Data, "Creator");
                                                             PresetCreator creator;
@@ -846,13 +846,13 @@ namespace ProfileManager
                                                                 IsTemporary = Convert.ToBoolean(GetPresetXmlData(preset.Data, "IsTemporary"))
                                                             };
                                                             ((Preset)p).Default();
-                                                            if (sfileExistsAction == MergeType.AppendToExisting.ToString())
+                                                            if (sfileExistsAction == MergeType.AppendAtTheEnd.ToString())
                                                             {
-                                                                p.MergeType = MergeType.AppendToExisting;
+                                                                p.MergeType = MergeType.AppendAtTheEnd;
                                                             }
                                                             else
                                                             {
-                                                                p.MergeType = MergeType.InsertBefore;
+                                                                p.MergeType = MergeType.InsertAtTheBeginning;
                                                             }
                                                             NovaUtil.Instance.SavePreset(p, false);
                                                             p.PDFPassword = GetPresetXmlData(preset.Data, "PDFPassword");
@@ -885,7 +885,7 @@ namespace ProfileManager
                                                             // Append and insert now live in the separate merge
                                                             // preset, so the save-options preset itself is
                                                             // switched to Overwrite.
-                                                            if (sFileExistsAction == MergeType.AppendToExisting.ToString() || sFileExistsAction == MergeType.InsertBefore.ToString())
+                                                            if (sFileExistsAction == MergeType.AppendAtTheEnd.ToString() || sFileExistsAction == MergeType.InsertAtTheBeginning.ToString())
                                                             {
                                                                 importedTreePreset.Data = UpdatePresetXmlData(importedTreePreset.Data, "FileExistsAction", "Overwrite");
                                                             }
@@ -974,7 +974,7 @@ namespace ProfileManager
                                                         {
                                                             ActionPreset action = NovaUtil.CreateNewContextualPreset(Semantics.PROFILE + "/" + Semantics.GENERATE + "/" + Semantics.ACTION) as ActionPreset;
                                                             action.ActionName = presetTosave.References[Semantics.RUN][0].Metadata.Name;
-                                                            action.FailAction = FailActionType.NoAction;
+                                                            action.FailAction = FailActionType.Continue;
                                                             action.IsDefault = false;
                                                             action.IsTemporary = true;
                                                             action.AllowRemoval = true;

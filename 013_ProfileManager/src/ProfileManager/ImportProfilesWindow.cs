@@ -207,16 +207,16 @@ namespace ProfileManager
                     switch (value)
                     {
                         case 0:
-                            viewerOptions.PageLayout = ViewerOptionsComponent.PageLayoutType.SINGLE_PAGE;
+                            viewerOptions.PageLayout = ViewerOptionsComponent.PageLayoutType.SinglePageView;
                             break;
                         case 1:
-                            viewerOptions.PageLayout = ViewerOptionsComponent.PageLayoutType.CONTINUOUS;
+                            viewerOptions.PageLayout = ViewerOptionsComponent.PageLayoutType.SinglePageScrolling;
                             break;
                         case 2:
-                            viewerOptions.PageLayout = ViewerOptionsComponent.PageLayoutType.TWO_PAGE_LEFT;
+                            viewerOptions.PageLayout = ViewerOptionsComponent.PageLayoutType.TwoPageViewLeft;
                             break;
                         case 3:
-                            viewerOptions.PageLayout = ViewerOptionsComponent.PageLayoutType.TWO_PAGE_RIGHT;
+                            viewerOptions.PageLayout = ViewerOptionsComponent.PageLayoutType.TwoPageViewRight;
                             break;
                     }
 
@@ -225,10 +225,10 @@ namespace ProfileManager
                     switch (value)
                     {
                         case 0:
-                            viewerOptions.PageScaling = ViewerOptionsComponent.PageScalingType.APP_DEFAULT;
+                            viewerOptions.PageScaling = ViewerOptionsComponent.PageScalingType.ViewerDefault;
                             break;
                         case 1:
-                            viewerOptions.PageScaling = ViewerOptionsComponent.PageScalingType.NONE;
+                            viewerOptions.PageScaling = ViewerOptionsComponent.PageScalingType.None;
                             break;
                     }
 
@@ -238,16 +238,16 @@ namespace ProfileManager
                     switch (value)
                     {
                         case 0:
-                            viewerOptions.PageMode = ViewerOptionsComponent.PageModeType.NONE;
+                            viewerOptions.PageMode = ViewerOptionsComponent.PageModeType.ShowNone;
                             break;
                         case 1:
-                            viewerOptions.PageMode = ViewerOptionsComponent.PageModeType.BOOKMARKS;
+                            viewerOptions.PageMode = ViewerOptionsComponent.PageModeType.ShowBookmarks;
                             break;
                         case 2:
-                            viewerOptions.PageMode = ViewerOptionsComponent.PageModeType.THUMBNAILS;
+                            viewerOptions.PageMode = ViewerOptionsComponent.PageModeType.ShowPageThumbnails;
                             break;
                         case 5:
-                            viewerOptions.PageMode = ViewerOptionsComponent.PageModeType.FULL_SCREEN;
+                            viewerOptions.PageMode = ViewerOptionsComponent.PageModeType.FullScreenMode;
                             break;
                     }
 
@@ -263,44 +263,44 @@ namespace ProfileManager
                     switch (value)
                     {
                         case 0:
-                            viewerOptions.Zoom = ViewerOptionsComponent.ZoomType.ACTUAL_SIZE;
+                            viewerOptions.Zoom = ViewerOptionsComponent.ZoomType.ActualSize;
                             break;
                         case 1:
-                            viewerOptions.Zoom = ViewerOptionsComponent.ZoomType.FITV;
+                            viewerOptions.Zoom = ViewerOptionsComponent.ZoomType.FitHeight;
                             break;
                         case 2:
-                            viewerOptions.Zoom = ViewerOptionsComponent.ZoomType.FITH;
+                            viewerOptions.Zoom = ViewerOptionsComponent.ZoomType.FitWidth;
                             break;
                         case 3:
-                            viewerOptions.Zoom = ViewerOptionsComponent.ZoomType.FIT;
+                            viewerOptions.Zoom = ViewerOptionsComponent.ZoomType.FitPage;
                             break;
                         case 4:
                             value = Convert.ToInt32(parser.GetSetting(profileName, "Document Magnification Percent"));
                             switch (value)
                             {
                                 case 25:
-                                    viewerOptions.Zoom = ViewerOptionsComponent.ZoomType.PERCENT_25;
+                                    viewerOptions.Zoom = ViewerOptionsComponent.ZoomType.Percent25;
                                     break;
                                 case 50:
-                                    viewerOptions.Zoom = ViewerOptionsComponent.ZoomType.PERCENT_50;
+                                    viewerOptions.Zoom = ViewerOptionsComponent.ZoomType.Percent50;
                                     break;
                                 case 75:
-                                    viewerOptions.Zoom = ViewerOptionsComponent.ZoomType.PERCENT_75;
+                                    viewerOptions.Zoom = ViewerOptionsComponent.ZoomType.Percent75;
                                     break;
                                 case 100:
-                                    viewerOptions.Zoom = ViewerOptionsComponent.ZoomType.PERCENT_100;
+                                    viewerOptions.Zoom = ViewerOptionsComponent.ZoomType.Percent100;
                                     break;
                                 case 150:
-                                    viewerOptions.Zoom = ViewerOptionsComponent.ZoomType.PERCENT_150;
+                                    viewerOptions.Zoom = ViewerOptionsComponent.ZoomType.Percent150;
                                     break;
                                 case 200:
-                                    viewerOptions.Zoom = ViewerOptionsComponent.ZoomType.PERCENT_150;
+                                    viewerOptions.Zoom = ViewerOptionsComponent.ZoomType.Percent200;
                                     break;
                                 case 300:
-                                    viewerOptions.Zoom = ViewerOptionsComponent.ZoomType.PERCENT_300;
+                                    viewerOptions.Zoom = ViewerOptionsComponent.ZoomType.Percent300;
                                     break;
                                 case 400:
-                                    viewerOptions.Zoom = ViewerOptionsComponent.ZoomType.PERCENT_400;
+                                    viewerOptions.Zoom = ViewerOptionsComponent.ZoomType.Percent400;
                                     break;
                             }
                             break;
@@ -313,15 +313,15 @@ namespace ProfileManager
                     int advSaveDlg = Convert.ToInt32(parser.GetSetting(profileName, "Save Use Advanced Dialog"));
                     if (openInReader == 1 && advSaveDlg == 1)
                     {
-                        saveOptions.PromptSaveType = SaveOptionsComponent.PromptSaveDialogTypes.ADVANCED;
+                        saveOptions.PromptSaveType = SaveOptionsComponent.PromptSaveDialogTypes.Extended;
                     }
                     else if (openInReader == 1 && advSaveDlg == 0)
                     {
-                        saveOptions.PromptSaveType = SaveOptionsComponent.PromptSaveDialogTypes.SIMPLE;
+                        saveOptions.PromptSaveType = SaveOptionsComponent.PromptSaveDialogTypes.Basic;
                     }
                     else if (openInReader == 0)
                     {
-                        saveOptions.PromptSaveType = SaveOptionsComponent.PromptSaveDialogTypes.NONE;
+                        saveOptions.PromptSaveType = SaveOptionsComponent.PromptSaveDialogTypes.None;
                     }
 
                     Utils.WriteLog(App.LogMonitor.LogModules, App.LogMonitor.ModuleID, App.LogMonitor.IsEnabled, Utils.LogClient, System.IO.Path.GetFileName(new System.Diagnostics.StackFrame(true).GetFileName()), new System.Diagnostics.StackFrame(true).GetFileLineNumber(), "INFO", "ReadProfiles: Save type for profile " + profileName.Key + " is " + saveOptions.PromptSaveType.ToString());
@@ -332,7 +332,7 @@ namespace ProfileManager
                     // The conflict strategy, fixed file name and fixed folder apply only when the
                     // advanced dialog is not used. The advanced dialog takes its name and folder
                     // from the "Ask" keys instead.
-                    if (saveOptions.PromptSaveType == SaveOptionsComponent.PromptSaveDialogTypes.NONE || saveOptions.PromptSaveType == SaveOptionsComponent.PromptSaveDialogTypes.SIMPLE)
+                    if (saveOptions.PromptSaveType == SaveOptionsComponent.PromptSaveDialogTypes.None || saveOptions.PromptSaveType == SaveOptionsComponent.PromptSaveDialogTypes.Basic)
                     {
                         value = Convert.ToInt32(parser.GetSetting(profileName, "File Conflict Strategy"));
                         // Codes 0 to 4 and 7 set the file-exists action directly. Codes 5 and 6
@@ -341,23 +341,23 @@ namespace ProfileManager
                         // changes nothing.
                         if (value == 0)
                         {
-                            saveOptions.FileExistsAction = SaveOptionsComponent.FileExistsActionTypes.OVERWRITE;
+                            saveOptions.FileExistsAction = SaveOptionsComponent.FileExistsActionTypes.Overwrite;
                         }
                         else if (value == 1)
                         {
-                            saveOptions.FileExistsAction = SaveOptionsComponent.FileExistsActionTypes.APPEND;
+                            saveOptions.FileExistsAction = SaveOptionsComponent.FileExistsActionTypes.AppendDate;
                         }
                         else if (value == 2)
                         {
-                            saveOptions.FileExistsAction = SaveOptionsComponent.FileExistsActionTypes.SWITCH;
+                            saveOptions.FileExistsAction = SaveOptionsComponent.FileExistsActionTypes.PromptSave;
                         }
                         else if (value == 3)
                         {
-                            saveOptions.FileExistsAction = SaveOptionsComponent.FileExistsActionTypes.GENERATE;
+                            saveOptions.FileExistsAction = SaveOptionsComponent.FileExistsActionTypes.AutoNumberNew;
                         }
                         else if (value == 4)
                         {
-                            saveOptions.FileExistsAction = SaveOptionsComponent.FileExistsActionTypes.CANCEL;
+                            saveOptions.FileExistsAction = SaveOptionsComponent.FileExistsActionTypes.DoNotSave;
                         }
                         else if (value == 5 || value == 6)
                         {
@@ -366,11 +366,11 @@ namespace ProfileManager
                             merge.MergeWithExistingFile = true;
                             if (value == 5)
                             {
-                                merge.MergeType = MergeComponent.MergeType.ALL;
+                                merge.MergeType = MergeComponent.MergeType.AppendAtTheEnd;
                             }
                             else
                             {
-                                merge.MergeType = MergeComponent.MergeType.CURRENT_DOCUMENT;
+                                merge.MergeType = MergeComponent.MergeType.InsertAtTheBeginning;
                             }
                             // The merge password is stored as the encrypted form of an empty
                             // string rather than a value read from the file. The other password
@@ -379,7 +379,7 @@ namespace ProfileManager
                         }
                         else if (value == 7)
                         {
-                            saveOptions.FileExistsAction = SaveOptionsComponent.FileExistsActionTypes.ENUMERATE;
+                            saveOptions.FileExistsAction = SaveOptionsComponent.FileExistsActionTypes.AutoNumberExisting;
                         }
 
                         saveOptions.FileName = parser.GetSetting(profileName, "Save File");
@@ -442,7 +442,7 @@ namespace ProfileManager
                             habitatRun.UserName = parser.GetSetting(profileName, "Action Net User Name");
                             Utils.WriteLog(App.LogMonitor.LogModules, App.LogMonitor.ModuleID, App.LogMonitor.IsEnabled, Utils.LogClient, System.IO.Path.GetFileName(new System.Diagnostics.StackFrame(true).GetFileName()), new System.Diagnostics.StackFrame(true).GetFileLineNumber(), "INFO", "ReadProfiles: before reading string Action Net Password");
                             habitatRun.Password = CryptUtil.NovaCryptUtil.EncryptString(String.Empty, CryptUtil.NovaCryptUtil.STRING_ENCRYPTION_PASSWORD);
-                            habitatRun.RunAs = AfterSaveActionComponent.RunType.USER;
+                            habitatRun.RunAs = AfterSaveActionComponent.RunType.Normal;
                             Utils.WriteLog(App.LogMonitor.LogModules, App.LogMonitor.ModuleID, App.LogMonitor.IsEnabled, Utils.LogClient, System.IO.Path.GetFileName(new System.Diagnostics.StackFrame(true).GetFileName()), new System.Diagnostics.StackFrame(true).GetFileLineNumber(), "INFO", "ReadProfiles: after reading and encrypting string Action Net Password");
 
                             action = new ActionComponent.ActionPreset() { IsDefault = false, IsTemporary = true, IsPrivate = profile.IsPrivate, Creator = profile.Creator, Id = Guid.NewGuid(), Execute = true };
@@ -509,32 +509,32 @@ namespace ProfileManager
                         // level at their defaults while the compression stays on.
                         if (value == 0)
                         {
-                            imageCompression.CompressTypeTG = ContentCompressionComponent.CompressType.FLATE;
+                            imageCompression.CompressTypeTG = ContentCompressionComponent.CompressType.ZIP;
                             value = Convert.ToInt32(parser.GetSetting(profileName, "Text Compression Level"));
                             // A Flate level of 5 is medium, below 5 is minimum and above 5 is
                             // maximum. For example, 9 gives MAXIMUM and 1 gives MINIMUM.
                             if (value == 5)
                             {
-                                imageCompression.CompressLevelTG = ContentCompressionComponent.CompressLevel.MEDIUM;
+                                imageCompression.CompressLevelTG = ContentCompressionComponent.CompressLevel.Medium;
                             }
                             else
                             {
-                                imageCompression.CompressLevelTG = value < 5 ? ContentCompressionComponent.CompressLevel.MINIMUM : ContentCompressionComponent.CompressLevel.MAXIMUM;
+                                imageCompression.CompressLevelTG = value < 5 ? ContentCompressionComponent.CompressLevel.Minimum : ContentCompressionComponent.CompressLevel.Maximum;
                             }
                         }
                         else if (value == 1)
                         {
-                            imageCompression.CompressTypeTG = ContentCompressionComponent.CompressType.LZW;
+                            imageCompression.CompressTypeTG = ContentCompressionComponent.CompressType.JPEG;
                             value = Convert.ToInt32(parser.GetSetting(profileName, "Text Compression Level"));
                             // LZW uses 77 as its middle level instead of 5. For example, 50 gives
                             // MINIMUM, 77 gives MEDIUM and 100 gives MAXIMUM.
                             if (value == 77)
                             {
-                                imageCompression.CompressLevelTG = ContentCompressionComponent.CompressLevel.MEDIUM;
+                                imageCompression.CompressLevelTG = ContentCompressionComponent.CompressLevel.Medium;
                             }
                             else
                             {
-                                imageCompression.CompressLevelTG = value < 77 ? ContentCompressionComponent.CompressLevel.MINIMUM : ContentCompressionComponent.CompressLevel.MAXIMUM;
+                                imageCompression.CompressLevelTG = value < 77 ? ContentCompressionComponent.CompressLevel.Minimum : ContentCompressionComponent.CompressLevel.Maximum;
                             }
                         }
 
@@ -542,28 +542,28 @@ namespace ProfileManager
                         value = Convert.ToInt32(parser.GetSetting(profileName, "Image Compression Method"));
                         if (value == 0)
                         {
-                            imageCompression.CompressTypeHC = ContentCompressionComponent.CompressType.FLATE;
+                            imageCompression.CompressTypeHC = ContentCompressionComponent.CompressType.ZIP;
                             value = Convert.ToInt32(parser.GetSetting(profileName, "Image Compression Level"));
                             if (value == 5)
                             {
-                                imageCompression.CompressLevelHC = ContentCompressionComponent.CompressLevel.MEDIUM;
+                                imageCompression.CompressLevelHC = ContentCompressionComponent.CompressLevel.Medium;
                             }
                             else
                             {
-                                imageCompression.CompressLevelHC = value < 5 ? ContentCompressionComponent.CompressLevel.MINIMUM : ContentCompressionComponent.CompressLevel.MAXIMUM;
+                                imageCompression.CompressLevelHC = value < 5 ? ContentCompressionComponent.CompressLevel.Minimum : ContentCompressionComponent.CompressLevel.Maximum;
                             }
                         }
                         else if (value == 1)
                         {
-                            imageCompression.CompressTypeHC = ContentCompressionComponent.CompressType.LZW;
+                            imageCompression.CompressTypeHC = ContentCompressionComponent.CompressType.JPEG;
                             value = Convert.ToInt32(parser.GetSetting(profileName, "Image Compression Level"));
                             if (value == 77)
                             {
-                                imageCompression.CompressLevelHC = ContentCompressionComponent.CompressLevel.MEDIUM;
+                                imageCompression.CompressLevelHC = ContentCompressionComponent.CompressLevel.Medium;
                             }
                             else
                             {
-                                imageCompression.CompressLevelHC = value < 77 ? ContentCompressionComponent.CompressLevel.MINIMUM : ContentCompressionComponent.CompressLevel.MAXIMUM;
+                                imageCompression.CompressLevelHC = value < 77 ? ContentCompressionComponent.CompressLevel.Minimum : ContentCompressionComponent.CompressLevel.Maximum;
                             }
                         }
 
@@ -571,28 +571,28 @@ namespace ProfileManager
                         value = Convert.ToInt32(parser.GetSetting(profileName, "Indexed Compression Method"));
                         if (value == 0)
                         {
-                            imageCompression.CompressTypeI = ContentCompressionComponent.CompressType.FLATE;
+                            imageCompression.CompressTypeI = ContentCompressionComponent.CompressType.ZIP;
                             value = Convert.ToInt32(parser.GetSetting(profileName, "Indexed Compression Level"));
                             if (value == 5)
                             {
-                                imageCompression.CompressLevelI = ContentCompressionComponent.CompressLevel.MEDIUM;
+                                imageCompression.CompressLevelI = ContentCompressionComponent.CompressLevel.Medium;
                             }
                             else
                             {
-                                imageCompression.CompressLevelI = value < 5 ? ContentCompressionComponent.CompressLevel.MINIMUM : ContentCompressionComponent.CompressLevel.MAXIMUM;
+                                imageCompression.CompressLevelI = value < 5 ? ContentCompressionComponent.CompressLevel.Minimum : ContentCompressionComponent.CompressLevel.Maximum;
                             }
                         }
                         else if (value == 1)
                         {
-                            imageCompression.CompressTypeI = ContentCompressionComponent.CompressType.LZW;
+                            imageCompression.CompressTypeI = ContentCompressionComponent.CompressType.JPEG;
                             value = Convert.ToInt32(parser.GetSetting(profileName, "Indexed Compression Level"));
                             if (value == 77)
                             {
-                                imageCompression.CompressLevelI = ContentCompressionComponent.CompressLevel.MEDIUM;
+                                imageCompression.CompressLevelI = ContentCompressionComponent.CompressLevel.Medium;
                             }
                             else
                             {
-                                imageCompression.CompressLevelI = value < 77 ? ContentCompressionComponent.CompressLevel.MINIMUM : ContentCompressionComponent.CompressLevel.MAXIMUM;
+                                imageCompression.CompressLevelI = value < 77 ? ContentCompressionComponent.CompressLevel.Minimum : ContentCompressionComponent.CompressLevel.Maximum;
                             }
                         }
 
@@ -600,28 +600,28 @@ namespace ProfileManager
                         value = Convert.ToInt32(parser.GetSetting(profileName, "Monochrome Compression Method"));
                         if (value == 0)
                         {
-                            imageCompression.CompressTypeM = ContentCompressionComponent.CompressType.FLATE;
+                            imageCompression.CompressTypeM = ContentCompressionComponent.CompressType.ZIP;
                             value = Convert.ToInt32(parser.GetSetting(profileName, "Monochrome Compression Level"));
                             if (value == 5)
                             {
-                                imageCompression.CompressLevelM = ContentCompressionComponent.CompressLevel.MEDIUM;
+                                imageCompression.CompressLevelM = ContentCompressionComponent.CompressLevel.Medium;
                             }
                             else
                             {
-                                imageCompression.CompressLevelM = value < 5 ? ContentCompressionComponent.CompressLevel.MINIMUM : ContentCompressionComponent.CompressLevel.MAXIMUM;
+                                imageCompression.CompressLevelM = value < 5 ? ContentCompressionComponent.CompressLevel.Minimum : ContentCompressionComponent.CompressLevel.Maximum;
                             }
                         }
                         else if (value == 1)
                         {
-                            imageCompression.CompressTypeM = ContentCompressionComponent.CompressType.LZW;
+                            imageCompression.CompressTypeM = ContentCompressionComponent.CompressType.JPEG;
                             value = Convert.ToInt32(parser.GetSetting(profileName, "Monochrome Compression Level"));
                             if (value == 77)
                             {
-                                imageCompression.CompressLevelM = ContentCompressionComponent.CompressLevel.MEDIUM;
+                                imageCompression.CompressLevelM = ContentCompressionComponent.CompressLevel.Medium;
                             }
                             else
                             {
-                                imageCompression.CompressLevelM = value < 77 ? ContentCompressionComponent.CompressLevel.MINIMUM : ContentCompressionComponent.CompressLevel.MAXIMUM;
+                                imageCompression.CompressLevelM = value < 77 ? ContentCompressionComponent.CompressLevel.Minimum : ContentCompressionComponent.CompressLevel.Maximum;
                             }
                         }
                     }
@@ -703,28 +703,28 @@ namespace ProfileManager
                             value = Convert.ToInt32(parser.GetSetting(profileName, "Text Compression Method"));
                             if (value == 0)
                             {
-                                imageCompression.CompressTypeTG = ContentCompressionComponent.CompressType.FLATE;
+                                imageCompression.CompressTypeTG = ContentCompressionComponent.CompressType.ZIP;
                                 value = Convert.ToInt32(parser.GetSetting(profileName, "Text Compression Level"));
                                 if (value == 5)
                                 {
-                                    imageCompression.CompressLevelTG = ContentCompressionComponent.CompressLevel.MEDIUM;
+                                    imageCompression.CompressLevelTG = ContentCompressionComponent.CompressLevel.Medium;
                                 }
                                 else
                                 {
-                                    imageCompression.CompressLevelTG = value < 5 ? ContentCompressionComponent.CompressLevel.MINIMUM : ContentCompressionComponent.CompressLevel.MAXIMUM;
+                                    imageCompression.CompressLevelTG = value < 5 ? ContentCompressionComponent.CompressLevel.Minimum : ContentCompressionComponent.CompressLevel.Maximum;
                                 }
                             }
                             else if (value == 1)
                             {
-                                imageCompression.CompressTypeTG = ContentCompressionComponent.CompressType.LZW;
+                                imageCompression.CompressTypeTG = ContentCompressionComponent.CompressType.JPEG;
                                 value = Convert.ToInt32(parser.GetSetting(profileName, "Text Compression Level"));
                                 if (value == 77)
                                 {
-                                    imageCompression.CompressLevelTG = ContentCompressionComponent.CompressLevel.MEDIUM;
+                                    imageCompression.CompressLevelTG = ContentCompressionComponent.CompressLevel.Medium;
                                 }
                                 else
                                 {
-                                    imageCompression.CompressLevelTG = value < 77 ? ContentCompressionComponent.CompressLevel.MINIMUM : ContentCompressionComponent.CompressLevel.MAXIMUM;
+                                    imageCompression.CompressLevelTG = value < 77 ? ContentCompressionComponent.CompressLevel.Minimum : ContentCompressionComponent.CompressLevel.Maximum;
                                 }
                             }
                         }
@@ -735,28 +735,28 @@ namespace ProfileManager
                             value = Convert.ToInt32(parser.GetSetting(profileName, "Image Compression Method"));
                             if (value == 0)
                             {
-                                imageCompression.CompressTypeHC = ContentCompressionComponent.CompressType.FLATE;
+                                imageCompression.CompressTypeHC = ContentCompressionComponent.CompressType.ZIP;
                                 value = Convert.ToInt32(parser.GetSetting(profileName, "Image Compression Level"));
                                 if (value == 5)
                                 {
-                                    imageCompression.CompressLevelHC = ContentCompressionComponent.CompressLevel.MEDIUM;
+                                    imageCompression.CompressLevelHC = ContentCompressionComponent.CompressLevel.Medium;
                                 }
                                 else
                                 {
-                                    imageCompression.CompressLevelHC = value < 5 ? ContentCompressionComponent.CompressLevel.MINIMUM : ContentCompressionComponent.CompressLevel.MAXIMUM;
+                                    imageCompression.CompressLevelHC = value < 5 ? ContentCompressionComponent.CompressLevel.Minimum : ContentCompressionComponent.CompressLevel.Maximum;
                                 }
                             }
                             else if (value == 1)
                             {
-                                imageCompression.CompressTypeHC = ContentCompressionComponent.CompressType.LZW;
+                                imageCompression.CompressTypeHC = ContentCompressionComponent.CompressType.JPEG;
                                 value = Convert.ToInt32(parser.GetSetting(profileName, "Image Compression Level"));
                                 if (value == 77)
                                 {
-                                    imageCompression.CompressLevelHC = ContentCompressionComponent.CompressLevel.MEDIUM;
+                                    imageCompression.CompressLevelHC = ContentCompressionComponent.CompressLevel.Medium;
                                 }
                                 else
                                 {
-                                    imageCompression.CompressLevelHC = value < 77 ? ContentCompressionComponent.CompressLevel.MINIMUM : ContentCompressionComponent.CompressLevel.MAXIMUM;
+                                    imageCompression.CompressLevelHC = value < 77 ? ContentCompressionComponent.CompressLevel.Minimum : ContentCompressionComponent.CompressLevel.Maximum;
                                 }
                             }
                         }
@@ -767,28 +767,28 @@ namespace ProfileManager
                             value = Convert.ToInt32(parser.GetSetting(profileName, "Indexed Compression Method"));
                             if (value == 0)
                             {
-                                imageCompression.CompressTypeI = ContentCompressionComponent.CompressType.FLATE;
+                                imageCompression.CompressTypeI = ContentCompressionComponent.CompressType.ZIP;
                                 value = Convert.ToInt32(parser.GetSetting(profileName, "Indexed Compression Level"));
                                 if (value == 5)
                                 {
-                                    imageCompression.CompressLevelI = ContentCompressionComponent.CompressLevel.MEDIUM;
+                                    imageCompression.CompressLevelI = ContentCompressionComponent.CompressLevel.Medium;
                                 }
                                 else
                                 {
-                                    imageCompression.CompressLevelI = value < 5 ? ContentCompressionComponent.CompressLevel.MINIMUM : ContentCompressionComponent.CompressLevel.MAXIMUM;
+                                    imageCompression.CompressLevelI = value < 5 ? ContentCompressionComponent.CompressLevel.Minimum : ContentCompressionComponent.CompressLevel.Maximum;
                                 }
                             }
                             else if (value == 1)
                             {
-                                imageCompression.CompressTypeI = ContentCompressionComponent.CompressType.LZW;
+                                imageCompression.CompressTypeI = ContentCompressionComponent.CompressType.JPEG;
                                 value = Convert.ToInt32(parser.GetSetting(profileName, "Indexed Compression Level"));
                                 if (value == 77)
                                 {
-                                    imageCompression.CompressLevelI = ContentCompressionComponent.CompressLevel.MEDIUM;
+                                    imageCompression.CompressLevelI = ContentCompressionComponent.CompressLevel.Medium;
                                 }
                                 else
                                 {
-                                    imageCompression.CompressLevelI = value < 77 ? ContentCompressionComponent.CompressLevel.MINIMUM : ContentCompressionComponent.CompressLevel.MAXIMUM;
+                                    imageCompression.CompressLevelI = value < 77 ? ContentCompressionComponent.CompressLevel.Minimum : ContentCompressionComponent.CompressLevel.Maximum;
                                 }
                             }
                         }
@@ -799,28 +799,28 @@ namespace ProfileManager
                             value = Convert.ToInt32(parser.GetSetting(profileName, "Monochrome Compression Method"));
                             if (value == 0)
                             {
-                                imageCompression.CompressTypeM = ContentCompressionComponent.CompressType.FLATE;
+                                imageCompression.CompressTypeM = ContentCompressionComponent.CompressType.ZIP;
                                 value = Convert.ToInt32(parser.GetSetting(profileName, "Monochrome Compression Level"));
                                 if (value == 5)
                                 {
-                                    imageCompression.CompressLevelM = ContentCompressionComponent.CompressLevel.MEDIUM;
+                                    imageCompression.CompressLevelM = ContentCompressionComponent.CompressLevel.Medium;
                                 }
                                 else
                                 {
-                                    imageCompression.CompressLevelM = value < 5 ? ContentCompressionComponent.CompressLevel.MINIMUM : ContentCompressionComponent.CompressLevel.MAXIMUM;
+                                    imageCompression.CompressLevelM = value < 5 ? ContentCompressionComponent.CompressLevel.Minimum : ContentCompressionComponent.CompressLevel.Maximum;
                                 }
                             }
                             else if (value == 1)
                             {
-                                imageCompression.CompressTypeM = ContentCompressionComponent.CompressType.LZW;
+                                imageCompression.CompressTypeM = ContentCompressionComponent.CompressType.JPEG;
                                 value = Convert.ToInt32(parser.GetSetting(profileName, "Monochrome Compression Level"));
                                 if (value == 77)
                                 {
-                                    imageCompression.CompressLevelM = ContentCompressionComponent.CompressLevel.MEDIUM;
+                                    imageCompression.CompressLevelM = ContentCompressionComponent.CompressLevel.Medium;
                                 }
                                 else
                                 {
-                                    imageCompression.CompressLevelM = value < 77 ? ContentCompressionComponent.CompressLevel.MINIMUM : ContentCompressionComponent.CompressLevel.MAXIMUM;
+                                    imageCompression.CompressLevelM = value < 77 ? ContentCompressionComponent.CompressLevel.Minimum : ContentCompressionComponent.CompressLevel.Maximum;
                                 }
                             }
                         }
@@ -1045,12 +1045,12 @@ namespace ProfileManager
                     value = Convert.ToInt32(parser.GetSetting(profileName, "Level"));
                     if (value == 1)
                     {
-                        security.SelectedEncryptionLevel = SecurityComponent.EncryptionLevel.ENCR_LEV_HIGH_128_BIT;
+                        security.SelectedEncryptionLevel = SecurityComponent.EncryptionLevel.HighLevel;
                         profile.EnableSecurity = true;
                     }
                     else if (value == 2)
                     {
-                        security.SelectedEncryptionLevel = SecurityComponent.EncryptionLevel.ENCR_LEV_EXTRA_HIGH_128_BIT;
+                        security.SelectedEncryptionLevel = SecurityComponent.EncryptionLevel.AES128;
                         profile.EnableSecurity = true;
                     }
                     else
@@ -1078,13 +1078,13 @@ namespace ProfileManager
                             case 0:
                                 emailMAPI = new EmailMapiComponent.EmailMapiPreset() { IsDefault = false, IsTemporary = false, IsPrivate = profile.IsPrivate, Creator = profile.Creator, Id = Guid.NewGuid() };
                                 emailMAPI.Default();
-                                emailMAPI.SendAction = EmailMapiComponent.SendEmailAction.EDIT;
+                                emailMAPI.SendAction = EmailMapiComponent.SendEmailAction.OpenDefaultClient;
                                 emailMAPI.Metadata.Name = profile.Metadata.Name + " " + App._resources["ImportFrom7MapiName"].ToString();
                                 break;
                             case 1:
                                 emailMAPI = new EmailMapiComponent.EmailMapiPreset() { IsDefault = false, IsTemporary = false, IsPrivate = profile.IsPrivate, Creator = profile.Creator, Id = Guid.NewGuid() };
                                 emailMAPI.Default();
-                                emailMAPI.SendAction = EmailMapiComponent.SendEmailAction.SEND;
+                                emailMAPI.SendAction = EmailMapiComponent.SendEmailAction.SendDefaultClient;
                                 emailMAPI.Metadata.Name = profile.Metadata.Name + " " + App._resources["ImportFrom7MapiName"].ToString();
                                 break;
                             case 2:
@@ -1251,12 +1251,12 @@ namespace ProfileManager
                     {
                         // Type 1 means a certificate file. Any other value uses the system
                         // certificate store.
-                        signature.CertificateType = SignaturesComponent.CertificateType.FILE;
+                        signature.CertificateType = SignaturesComponent.CertificateType.File;
 
                     }
                     else
                     {
-                        signature.CertificateType = SignaturesComponent.CertificateType.SYSTEM;
+                        signature.CertificateType = SignaturesComponent.CertificateType.System;
                     }
 
                     signature.SystemCertificateData.IssuedBy = parser.GetSetting(profileName, "Signature Cert IssuedBy");
@@ -1406,7 +1406,7 @@ namespace ProfileManager
                     profile.PDFARGB = parser.GetSetting(profileName, "PDFA1BCompliant") == "0" ? false : true;
                     if (profile.PDFARGB)
                     {
-                        profile.PDFAVersion = NovaProfileComponent.PDFAVersion.PDFA1B;
+                        profile.PDFAVersion = NovaProfileComponent.PDFAVersion.PDFA1b;
                     }
 
                     advancedOptions.SilentPrint = parser.GetSetting(profileName, "SilentPrint") == "0" ? false : true;
@@ -1700,7 +1700,7 @@ namespace ProfileManager
                             ActionComponent.ActionPreset newAction = NovaUtil.CreateNewContextualPreset(WAFramework.Semantics.PROFILE + "/" + WAFramework.Semantics.GENERATE + "/" + WAFramework.Semantics.ACTION) as ActionComponent.ActionPreset;
                             newAction.ActionName = importProfile.References[WAFramework.Semantics.RUN][0].Metadata.Name;
                             newAction.Metadata = importProfile.References[WAFramework.Semantics.RUN][0].Metadata;
-                            newAction.FailAction = ActionComponent.FailActionType.CONTINUE_ON_FAIL;
+                            newAction.FailAction = ActionComponent.FailActionType.Continue;
                             newAction.IsDefault = false;
                             newAction.IsTemporary = true;
                             newAction.IsPrivate = importProfile.References[WAFramework.Semantics.RUN][0].IsPrivate;

@@ -213,11 +213,11 @@ namespace ProfileManager
                                         mergePreset.Default();
                                         if (fileExistsAction == "AppendToExisting")
                                         {
-                                            mergePreset.MergeType = MergeData.MergeType.AddToEnd;
+                                            mergePreset.MergeType = MergeData.MergeType.AppendAtTheEnd;
                                         }
                                         else
                                         {
-                                            mergePreset.MergeType = MergeData.MergeType.InsertBefore;
+                                            mergePreset.MergeType = MergeData.MergeType.InsertAtTheBeginning;
                                         }
 
                                         mergePreset.PDFPassword = GetPresetXmlData(preset.Data, "PDFPassword");
@@ -284,9 +284,9 @@ namespace ProfileManager
                                 semantic = Semantics.MAPI;
                                 if (sendAction.Equals("OpenDefaultClient"))
                                 {
-                                    (emailPreset as EmailMapiPreset).SendAction = SendEmailAction.OpenEmailClient;
+                                    (emailPreset as EmailMapiPreset).SendAction = SendEmailAction.OpenDefaultClient;
                                 }
-                                else (emailPreset as EmailMapiPreset).SendAction = SendEmailAction.SendEmailClient;
+                                else (emailPreset as EmailMapiPreset).SendAction = SendEmailAction.SendDefaultClient;
                             }
                             else
                             {
@@ -432,7 +432,7 @@ namespace ProfileManager
         {
             ActionPreset actionPreset = NovaUtil.CreateNewContextualPreset(Semantics.PROFILE + "/" + Semantics.GENERATE + "/" + Semantics.ACTION) as ActionPreset;
             actionPreset.ActionName = parentPreset.Name;
-            actionPreset.FailAction = FailActionType.AbortAndUndo;
+            actionPreset.FailAction = FailActionType.Stop;
             actionPreset.IsDefault = false;
             actionPreset.IsTemporary = true;
             actionPreset.IsPrivate = parentPreset.IsPrivate;
@@ -549,7 +549,7 @@ namespace ProfileManager
                         {
                             if (!Convert.ToBoolean(GetPresetXmlData(presetData, "EvenPage")))
                             {
-                                pages = PagesType.Custom;
+                                pages = PagesType.Range;
                                 rangeNumber = GetPresetXmlData(presetData, "RangePages");
                             }
                             else

@@ -108,9 +108,9 @@ namespace ProfileManager
                 // no image file is named. Third, a system certificate is chosen and all five
                 // identifying fields are empty. For a system certificate, one filled field out of
                 // Subject, SubjectName, IssuedTo, IssuedBy or FriendlyName is enough to pass.
-                if (((component.CurrentPreset as SignaturesPreset).CertificateType == CertificateType.FileCertificate && string.IsNullOrEmpty((component.CurrentPreset as SignaturesPreset).FileCertificateData.CertificateFile)) ||
+                if (((component.CurrentPreset as SignaturesPreset).CertificateType == CertificateType.File && string.IsNullOrEmpty((component.CurrentPreset as SignaturesPreset).FileCertificateData.CertificateFile)) ||
                     (((component.CurrentPreset as SignaturesPreset).ShowGraphicalImage == true) && string.IsNullOrEmpty((component.CurrentPreset as SignaturesPreset).ImageFileName)) ||
-                    ((component.CurrentPreset as SignaturesPreset).CertificateType == CertificateType.SystemCertificate && string.IsNullOrEmpty((component.CurrentPreset as SignaturesPreset).SystemCertificateData.Subject) && string.IsNullOrEmpty((component.CurrentPreset as SignaturesPreset).SystemCertificateData.SubjectName) && string.IsNullOrEmpty((component.CurrentPreset as SignaturesPreset).SystemCertificateData.IssuedTo) && string.IsNullOrEmpty((component.CurrentPreset as SignaturesPreset).SystemCertificateData.IssuedBy) && string.IsNullOrEmpty((component.CurrentPreset as SignaturesPreset).SystemCertificateData.FriendlyName)))
+                    ((component.CurrentPreset as SignaturesPreset).CertificateType == CertificateType.System && string.IsNullOrEmpty((component.CurrentPreset as SignaturesPreset).SystemCertificateData.Subject) && string.IsNullOrEmpty((component.CurrentPreset as SignaturesPreset).SystemCertificateData.SubjectName) && string.IsNullOrEmpty((component.CurrentPreset as SignaturesPreset).SystemCertificateData.IssuedTo) && string.IsNullOrEmpty((component.CurrentPreset as SignaturesPreset).SystemCertificateData.IssuedBy) && string.IsNullOrEmpty((component.CurrentPreset as SignaturesPreset).SystemCertificateData.FriendlyName)))
                 {
                     new MessageBoxWindow(MessageBoxWindow.MessageType.Error, MessageBoxWindow.BoxType.Ok)
                     {
@@ -753,7 +753,7 @@ namespace ProfileManager
                                 // The To address is required only for direct MAPI sending, and
                                 // only when the settings dialog is not shown for every action.
                                 // Other send actions may leave it empty.
-                                if ((email as EmailMapiPreset).SendAction == SendEmailAction.EMAIL_SEND_MAPI &&
+                                if ((email as EmailMapiPreset).SendAction == SendEmailAction.SendDefaultClient &&
                                     string.IsNullOrEmpty((email as EmailMapiPreset).ToAddress) &&
                                     hideEmailDialog == false)
                                 {
@@ -866,7 +866,7 @@ namespace ProfileManager
                                     new MessageBoxWindow(MessageBoxWindow.MessageType.Error, MessageBoxWindow.BoxType.Ok)
                                     {
                                         MessageCaption = App._resources["MainWindowTitle"].ToString(),
-                                        MessageText = (email as EmailOAuthPreset).AccountType == AccountUsageType.EMAIL_GMAIL_USE_FIXED_ACCOUNT ?
+                                        MessageText = (email as EmailOAuthPreset).AccountType == AccountUsageType.SameAccount ?
                                                                                                             App._resources["SameAccountOAuthError"].ToString() :
                                                                                                             App._resources["SameAccountEmptyToOAuthError"].ToString(),
                                         Owner = this,
@@ -890,7 +890,7 @@ namespace ProfileManager
                                 }
                                 // In server mode, only the fixed-account type is accepted.
                                 // saveLocation remains Client when there is no save preset.
-                                if (saveLocation == NovaPDFUtils.NovaUtil.LocationType.Server && (email as EmailOAuthPreset).AccountType != AccountUsageType.EMAIL_GMAIL_USE_FIXED_ACCOUNT)
+                                if (saveLocation == NovaPDFUtils.NovaUtil.LocationType.Server && (email as EmailOAuthPreset).AccountType != AccountUsageType.SameAccount)
                                 {
                                     new MessageBoxWindow(MessageBoxWindow.MessageType.Error, MessageBoxWindow.BoxType.Ok)
                                     {
@@ -905,7 +905,7 @@ namespace ProfileManager
                                 // A fixed account needs a token that is already stored. It is
                                 // checked once for each executing action, with the same file path
                                 // and the same preset id each time.
-                                if ((email as EmailOAuthPreset).AccountType == AccountUsageType.EMAIL_GMAIL_USE_FIXED_ACCOUNT)
+                                if ((email as EmailOAuthPreset).AccountType == AccountUsageType.SameAccount)
                                 {
                                     foreach (var action in (email as EmailOAuthPreset).References[Semantics.ACTION])
                                     {

@@ -202,9 +202,13 @@ namespace ProfileManager
 
                     RsaKeyParameters publicKey = Cryptography.DecodeRSAPublicKey();
                     ISigner sig = SignerUtilities.GetSigner("Sha1WithRSAEncryption");
-                    sig.Init(false, publicKey);
-                    sig.BlockUpdate(data, 0, data.Length);
-                    if (sig.VerifySignature(signature))
+                    // Without the maker's key no licence verifies.
+                    if (publicKey != null)
+                    {
+                        sig.Init(false, publicKey);
+                        sig.BlockUpdate(data, 0, data.Length);
+                    }
+                    if (publicKey != null && sig.VerifySignature(signature))
                     {
                         lines = dataEncoded.Split(new string[] { "\n" }, StringSplitOptions.None);
                         foreach (string iter in lines)
@@ -1416,7 +1420,7 @@ namespace ProfileManager
                             if (saveTokens)
                             {
                                 if (linkData.Child is NovaPDFComponent.EmailOAuthComponentNamespace.EmailOAuthPreset)
-                                    if ((linkData.Child as NovaPDFComponent.EmailOAuthComponentNamespace.EmailOAuthPreset).AccountType == NovaPDFComponent.EmailOAuthComponentNamespace.AccountUsageType.Shared)
+                                    if ((linkData.Child as NovaPDFComponent.EmailOAuthComponentNamespace.EmailOAuthPreset).AccountType == NovaPDFComponent.EmailOAuthComponentNamespace.AccountUsageType.SameAccount)
                                         refAndAccessTokens = client.GetPresetTokens(App.OEMID, linkData.Child.Id);
                             }
                             linkData.Child.Id = Guid.NewGuid();
@@ -1439,7 +1443,7 @@ namespace ProfileManager
                     if (saveTokens)
                     {
                         if (deserializedPresets[id] is NovaPDFComponent.EmailOAuthComponentNamespace.EmailOAuthPreset)
-                            if ((deserializedPresets[id] as NovaPDFComponent.EmailOAuthComponentNamespace.EmailOAuthPreset).AccountType == NovaPDFComponent.EmailOAuthComponentNamespace.AccountUsageType.Shared)
+                            if ((deserializedPresets[id] as NovaPDFComponent.EmailOAuthComponentNamespace.EmailOAuthPreset).AccountType == NovaPDFComponent.EmailOAuthComponentNamespace.AccountUsageType.SameAccount)
                                 refAndAccessTokens = client.GetPresetTokens(App.OEMID, deserializedPresets[id].Id);
                     }
                     deserializedPresets[id].IsDefault = false;

@@ -2,7 +2,6 @@ namespace ProfileManager.Groups {
     using System.Windows;
     using NovaPDFComponent.AfterSaveCopyComponentNamespace;
     using WAFramework;
-    using Value = NovaPDFComponent.AfterSaveCopyComponentNamespace.Value;
     /// <summary>
     /// Interaction logic for AfterSaveCopyGroup.xaml
     /// </summary>

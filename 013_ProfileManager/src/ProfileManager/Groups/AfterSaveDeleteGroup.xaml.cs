@@ -2,7 +2,6 @@ namespace ProfileManager.Groups {
     using System.Windows;
     using NovaPDFComponent.AfterSaveDeleteComponentNamespace;
     using WAFramework;
-    using Value = NovaPDFComponent.AfterSaveDeleteComponentNamespace.Value;
     /// <summary>
     /// Interaction logic for AfterSaveDeleteGroup.xaml
     /// </summary>

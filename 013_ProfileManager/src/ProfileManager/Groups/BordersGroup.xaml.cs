@@ -3,7 +3,6 @@ namespace ProfileManager.Groups {
     using System.Windows.Controls;
     using NovaPDFComponent.BordersComponentNamespace;
     using WAFramework;
-    using Value = NovaPDFComponent.BordersComponentNamespace.Value;
     /// <summary>
     /// Interaction logic for BordersGroup.xaml
     /// </summary>

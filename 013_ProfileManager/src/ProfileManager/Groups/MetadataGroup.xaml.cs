@@ -3,7 +3,6 @@ namespace ProfileManager.Groups {
     using System.Windows.Controls;
     using NovaPDFComponent.MetadataComponentNamespace;
     using WAFramework;
-    using Value = NovaPDFComponent.MetadataComponentNamespace.Value;
 
     public partial class MetadataGroup : NovaWork {
         public MetadataGroup() {

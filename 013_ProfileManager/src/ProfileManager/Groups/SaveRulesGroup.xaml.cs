@@ -3,7 +3,6 @@ namespace ProfileManager.Groups {
     using System.Windows.Controls;
     using NovaPDFComponent.SaveRulesComponentNamespace;
     using WAFramework;
-    using Value = NovaPDFComponent.SaveRulesComponentNamespace.Value;
     /// <summary>
     /// Interaction logic for SaveRulesGroup.xaml
     /// </summary>

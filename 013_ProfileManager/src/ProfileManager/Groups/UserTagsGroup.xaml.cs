@@ -4,7 +4,6 @@ namespace ProfileManager.Groups {
     using System.Windows.Controls;
     using NovaPDFComponent.UserTagsComponentNamespace;
     using WAFramework;
-    using Value = NovaPDFComponent.UserTagsComponentNamespace.Value;
 
     /// <summary>
     /// Interaction logic for UserTagsGroup.xaml

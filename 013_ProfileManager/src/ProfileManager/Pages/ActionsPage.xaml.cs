@@ -268,7 +268,7 @@ namespace ProfileManager.Pages
             newPreset.ActionName = preset.Metadata.Name;
             // New actions default to CONTINUE on failure, run enabled, removable, and temporary
             // and custom until the profile is saved.
-            newPreset.FailAction = FailActionType.CONTINUE;
+            newPreset.FailAction = FailActionType.Continue;
 
             newPreset.IsDefault = false;
             newPreset.IsTemporary = true;
@@ -286,7 +286,7 @@ namespace ProfileManager.Pages
             #endregion CHANGE
 
             actionComponent.ActionNameView = preset.Metadata.Name;
-            actionComponent.FailActionView = FailActionType.CONTINUE;
+            actionComponent.FailActionView = FailActionType.Continue;
             actionComponent.CurrentPreset = newPreset;
 
             // The new action goes after every listed action and after the hidden count. With
@@ -2251,7 +2251,7 @@ namespace ProfileManager.Pages
                     // account type starts with no account name or image.
                     if (newPreset is EmailOAuthPreset)
                     {
-                        if ((newPreset as EmailOAuthPreset).AccountType == AccountUsageType.ALWAYS)
+                        if ((newPreset as EmailOAuthPreset).AccountType == AccountUsageType.SameAccount)
                         {
                             KeyValuePair<string, string>? tokens = NovaUtil.Instance.GetPresetTokens(currentPreset.Id);
                             if (tokens != null)
