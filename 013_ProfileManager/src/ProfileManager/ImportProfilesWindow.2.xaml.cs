@@ -817,7 +817,7 @@ namespace ProfileManager
                                                     if (!saveMergeAssociation.ContainsKey(preset.ID))
                                                     {
                                                         string sfileExistsAction = GetPresetXmlData(preset.Data, "FileExistsAction");
-                                                        if (sfileExistsAction == MergeType.AppendAtTheEnd.ToString() || sfileExistsAction == MergeType.InsertAtTheBeginning.ToString())
+                                                        if (sfileExistsAction == "AppendToExisting" || sfileExistsAction == "InsertBefore")
                                                         {
                                                             string screator = GetPresetXmlData(preset.Data, "Creator");
                                                             PresetCreator creator;
@@ -846,7 +846,7 @@ namespace ProfileManager
                                                                 IsTemporary = Convert.ToBoolean(GetPresetXmlData(preset.Data, "IsTemporary"))
                                                             };
                                                             ((Preset)p).Default();
-                                                            if (sfileExistsAction == MergeType.AppendAtTheEnd.ToString())
+                                                            if (sfileExistsAction == "AppendToExisting")
                                                             {
                                                                 p.MergeType = MergeType.AppendAtTheEnd;
                                                             }
@@ -885,7 +885,7 @@ namespace ProfileManager
                                                             // Append and insert now live in the separate merge
                                                             // preset, so the save-options preset itself is
                                                             // switched to Overwrite.
-                                                            if (sFileExistsAction == MergeType.AppendAtTheEnd.ToString() || sFileExistsAction == MergeType.InsertAtTheBeginning.ToString())
+                                                            if (sFileExistsAction == "AppendToExisting" || sFileExistsAction == "InsertBefore")
                                                             {
                                                                 importedTreePreset.Data = UpdatePresetXmlData(importedTreePreset.Data, "FileExistsAction", "Overwrite");
                                                             }

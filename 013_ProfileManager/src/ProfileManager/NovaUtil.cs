@@ -1424,9 +1424,9 @@ namespace ProfileManager
                                         refAndAccessTokens = client.GetPresetTokens(App.OEMID, linkData.Child.Id);
                             }
                             linkData.Child.Id = Guid.NewGuid();
-                            if (linkData.Child.Creator == WAFramework.PresetCreator.VendorDefault && !App.VendorMode)
+                            if (linkData.Child.Creator == WAFramework.PresetCreator.Vendor && !App.VendorMode)
                             {
-                                linkData.Child.Creator = NovaUtil.Instance.AdminMode ? WAFramework.PresetCreator.AdministratorDefault : WAFramework.PresetCreator.UserDefined;
+                                linkData.Child.Creator = NovaUtil.Instance.AdminMode ? WAFramework.PresetCreator.Administrator : WAFramework.PresetCreator.User;
                             }
                             if (saveTokens && refAndAccessTokens != null)
                             {
@@ -1447,7 +1447,7 @@ namespace ProfileManager
                                 refAndAccessTokens = client.GetPresetTokens(App.OEMID, deserializedPresets[id].Id);
                     }
                     deserializedPresets[id].IsDefault = false;
-                    deserializedPresets[id].Creator = WAFramework.PresetCreator.UserDefined;
+                    deserializedPresets[id].Creator = WAFramework.PresetCreator.User;
                     deserializedPresets[id].IsPrivate = true;
                     deserializedPresets[id].Id = Guid.NewGuid();
                     if (saveTokens && refAndAccessTokens != null)
@@ -1461,7 +1461,7 @@ namespace ProfileManager
                 {
                     foreach (WAFramework.Preset p in deserializedPresets.Values)
                     {
-                        if (p.Creator == WAFramework.PresetCreator.VendorDefault && !p.IsRoot)
+                        if (p.Creator == WAFramework.PresetCreator.Vendor && !p.IsRoot)
                         {
                             if (!MainWindow.ConsiderVendor)
                             {
@@ -1572,7 +1572,7 @@ namespace ProfileManager
             if (regenerate && deserializedPresets[id].IsTemporary)
             {
                 deserializedPresets[id].IsDefault = false;
-                deserializedPresets[id].Creator = WAFramework.PresetCreator.UserDefined;
+                deserializedPresets[id].Creator = WAFramework.PresetCreator.User;
                 deserializedPresets[id].IsPrivate = true;
                 deserializedPresets[id].Id = Guid.NewGuid();
             }
@@ -1594,7 +1594,7 @@ namespace ProfileManager
                 IsPrivate = preset.IsPrivate,
                 IsProfile = preset.IsRoot,
                 IsTemporary = preset.IsTemporary,
-                IsVendor = preset.Creator == WAFramework.PresetCreator.VendorDefault,
+                IsVendor = preset.Creator == WAFramework.PresetCreator.Vendor,
                 LastSave = setCurrentTime ? DateTime.UtcNow : preset.LastSaved,
                 TypeGuid = preset.Component,
                 Name = preset.Metadata.Name
@@ -1617,7 +1617,7 @@ namespace ProfileManager
 
             if (NovaUtil.Instance.AdminMode)
             {
-                preset.Creator = WAFramework.PresetCreator.AdministratorDefault;
+                preset.Creator = WAFramework.PresetCreator.Administrator;
 
                     if (preset.IsDefault)
                     {
@@ -1626,7 +1626,7 @@ namespace ProfileManager
             }
             if (App.VendorMode)
             {
-                preset.Creator = WAFramework.PresetCreator.VendorDefault;
+                preset.Creator = WAFramework.PresetCreator.Vendor;
                 preset.IsPrivate = false;
             }
 
@@ -2033,7 +2033,7 @@ namespace ProfileManager
                     {
                         if (!App.VendorMode)
                         {
-                            if (preset.Creator == WAFramework.PresetCreator.VendorDefault && !preset.IsRoot)
+                            if (preset.Creator == WAFramework.PresetCreator.Vendor && !preset.IsRoot)
                             {
                                 if (!MainWindow.ConsiderVendor)
                                 {
@@ -2055,8 +2055,8 @@ namespace ProfileManager
                             }
                         }
                         if (App.VendorMode ||
-                                (MainWindow.ConsiderVendor && (!preset.IsDefault || preset.Creator != WAFramework.PresetCreator.VendorDefault))
-                                || (preset.Creator != WAFramework.PresetCreator.VendorDefault || !MainWindow.ConsiderVendor
+                                (MainWindow.ConsiderVendor && (!preset.IsDefault || preset.Creator != WAFramework.PresetCreator.Vendor))
+                                || (preset.Creator != WAFramework.PresetCreator.Vendor || !MainWindow.ConsiderVendor
                                     && semanticPath == WAFramework.Semantics.PROFILE + "/"
                                         && profilePreset.References.Keys.Contains(Instance.Views[componentGuid].Semantic) && profilePreset.References[Instance.Views[componentGuid].Semantic][0].Id == preset.Id))
                         {
