@@ -481,7 +481,7 @@ namespace ProfileManager
             // Path of the default database: the shared application-data folder, then the vendor
             // and major-version folder, then the OEMID folder, with a file named after OEMID plus
             // ".prf".
-            FileName = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + @"\Prilaria\novaPDF " + App.MajorVersion + @"\" + App.OEMID + @"\" + App.OEMID + ".prf";
+            FileName = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + @"\Softland\novaPDF " + App.MajorVersion + @"\" + App.OEMID + @"\" + App.OEMID + ".prf";
             LoadPresets();
         }
     }

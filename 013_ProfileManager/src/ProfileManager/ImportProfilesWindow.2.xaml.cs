@@ -44,9 +44,9 @@ namespace ProfileManager
             }
             else
             {
-                // No separator is inserted before OEMID, so FilesPath must already end with one.
+                // The service's database folder: FilesPath with the service's vendor folder.
                 // C:\P\ and ab give the path C:\P\ab\ab.
-                sInstallationFolder = App.FilesPath + App.OEMID + @"\" + App.OEMID;
+                sInstallationFolder = App.FilesPath.Replace(@"\Prilaria\", @"\Softland\") + App.OEMID + @"\" + App.OEMID;
             }
             try
             {
