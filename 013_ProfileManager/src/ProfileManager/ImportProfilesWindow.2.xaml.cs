@@ -854,8 +854,8 @@ namespace ProfileManager
                                                             {
                                                                 p.MergeType = MergeType.InsertAtTheBeginning;
                                                             }
-                                                            NovaUtil.Instance.SavePreset(p, false);
                                                             p.PDFPassword = GetPresetXmlData(preset.Data, "PDFPassword");
+                                                            NovaUtil.Instance.SavePreset(p, false);
                                                             saveMergeAssociation.Add(preset.ID, p.Id);
                                                         }
                                                     }
