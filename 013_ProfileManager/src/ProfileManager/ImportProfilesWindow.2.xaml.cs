@@ -2,12 +2,9 @@ using CustomControls;
 using NovaPDFComponent;
 using NovaPDFComponent.AfterSaveDeleteComponentNamespace;
 using NovaPDFComponent.ActionComponentNamespace;
-using NovaPDFComponent.EmailComponentNamespace;
 using NovaPDFComponent.EmailMapiComponentNamespace;
 using NovaPDFComponent.EmailSmtpComponentNamespace;
 using NovaPDFComponent.MergeComponentNamespace;
-using ProfileManager.Controls;
-using ProfileManager.UtilClasses;
 using ServiceClient;
 using ServiceClient.WAFService;
 using System;
@@ -47,9 +44,9 @@ namespace ProfileManager
             }
             else
             {
-                // No separator is inserted before OEMID, so FilesPath must already end with one.
+                // The service's database folder: FilesPath with the service's vendor folder.
                 // C:\P\ and ab give the path C:\P\ab\ab.
-                sInstallationFolder = App.FilesPath + App.OEMID + @"\" + App.OEMID;
+                sInstallationFolder = App.FilesPath.Replace(@"\Prilaria\", @"\Softland\") + App.OEMID + @"\" + App.OEMID;
             }
             try
             {
@@ -73,7 +70,7 @@ namespace ProfileManager
                 // The Version7 file is read through the ini parser. Rows that are unticked, and
                 // public profiles when not in admin mode, are removed from the parser before
                 // ReadProfiles, so they are never imported.
-                if (ImportingVersion == ProfileManager.Controls.Version.Version7 && parser != null)
+                if (ImportingVersion == ProfileManager.Version.Version7 && parser != null)
                 {
                     foreach (ImportProfile preset in ProfilesList)
                     {
@@ -109,7 +106,7 @@ namespace ProfileManager
                     // stays open so the selection can be changed.
                     Close();
                 }
-                else if (ImportingVersion == ProfileManager.Controls.Version.Version10)
+                else if (ImportingVersion == ProfileManager.Version.Version10)
                 {
                     // Nothing is imported when the list is empty, or when no profile is ticked and
                     // presets are either not included or all come from the vendor. That case shows
@@ -145,7 +142,7 @@ namespace ProfileManager
                                 // text is shown.
                                 if (!hasModifiedProfiles && preset.IsProfile)
                                 {
-                                    if (preset.Status == Status.Same || preset.Status == Status.Older)
+                                    if (preset.Status == Status.Unchanged || preset.Status == Status.Older)
                                         hasModifiedProfiles = true;
                                 }
                                 // Set when any selected profile is new or belongs to a different
@@ -337,7 +334,7 @@ namespace ProfileManager
                         }
                     }
                 }
-                else if (ImportingVersion == ProfileManager.Controls.Version.Version9)
+                else if (ImportingVersion == ProfileManager.Version.Version9)
                 {
                     if (ProfilesList == null || ProfilesList.Count == 0 ||
                      ((ProfilesList.Count(preset => preset.IsProfile && preset.ToBeImported) == 0) &&
@@ -364,7 +361,7 @@ namespace ProfileManager
                             {
                                 if (!hasModifiedProfiles && preset.IsProfile)
                                 {
-                                    if (preset.Status == Status.Same || preset.Status == Status.Older)
+                                    if (preset.Status == Status.Unchanged || preset.Status == Status.Older)
                                         hasModifiedProfiles = true;
                                 }
                                 if (!isCreateNewUser && preset.IsProfile)
@@ -516,7 +513,7 @@ namespace ProfileManager
                         }
                     }
                 }
-                else if (ImportingVersion == ProfileManager.Controls.Version.Version8)
+                else if (ImportingVersion == ProfileManager.Version.Version8)
                 {
                     if (ProfilesList == null || ProfilesList.Count == 0 ||
                     ((ProfilesList.Count(preset => preset.IsProfile && preset.ToBeImported) == 0) &&
@@ -547,7 +544,7 @@ namespace ProfileManager
                             {
                                 if (!hasModifiedProfiles && preset.IsProfile)
                                 {
-                                    if (preset.Status == Status.Same || preset.Status == Status.Older)
+                                    if (preset.Status == Status.Unchanged || preset.Status == Status.Older)
                                         hasModifiedProfiles = true;
                                 }
                                 if (!isCreateNewUser && preset.IsProfile)
@@ -820,7 +817,7 @@ namespace ProfileManager
                                                     if (!saveMergeAssociation.ContainsKey(preset.ID))
                                                     {
                                                         string sfileExistsAction = GetPresetXmlData(preset.Data, "FileExistsAction");
-                                                        if (sfileExistsAction == MergeType.AppendToExisting.ToString() || sfileExistsAction == MergeType.InsertBefore.ToString())
+                                                        if (sfileExistsAction == "AppendToExisting" || sfileExistsAction == "InsertBefore")
                                                         {
                                                             string screator = GetPresetXmlData(preset.Data, "Creator");
                                                             PresetCreator creator;
@@ -849,16 +846,16 @@ namespace ProfileManager
                                                                 IsTemporary = Convert.ToBoolean(GetPresetXmlData(preset.Data, "IsTemporary"))
                                                             };
                                                             ((Preset)p).Default();
-                                                            if (sfileExistsAction == MergeType.AppendToExisting.ToString())
+                                                            if (sfileExistsAction == "AppendToExisting")
                                                             {
-                                                                p.MergeType = MergeType.AppendToExisting;
+                                                                p.MergeType = MergeType.AppendAtTheEnd;
                                                             }
                                                             else
                                                             {
-                                                                p.MergeType = MergeType.InsertBefore;
+                                                                p.MergeType = MergeType.InsertAtTheBeginning;
                                                             }
-                                                            NovaUtil.Instance.SavePreset(p, false);
                                                             p.PDFPassword = GetPresetXmlData(preset.Data, "PDFPassword");
+                                                            NovaUtil.Instance.SavePreset(p, false);
                                                             saveMergeAssociation.Add(preset.ID, p.Id);
                                                         }
                                                     }
@@ -888,7 +885,7 @@ namespace ProfileManager
                                                             // Append and insert now live in the separate merge
                                                             // preset, so the save-options preset itself is
                                                             // switched to Overwrite.
-                                                            if (sFileExistsAction == MergeType.AppendToExisting.ToString() || sFileExistsAction == MergeType.InsertBefore.ToString())
+                                                            if (sFileExistsAction == "AppendToExisting" || sFileExistsAction == "InsertBefore")
                                                             {
                                                                 importedTreePreset.Data = UpdatePresetXmlData(importedTreePreset.Data, "FileExistsAction", "Overwrite");
                                                             }
@@ -914,7 +911,7 @@ namespace ProfileManager
 
                                                     Preset presetTosave = NovaUtil.Instance.LoadPreset(preset.ID, false, false);
                                                     presetTosave.LastSaved = preset.LastSave;
-                                                    foreach (KeyValuePair<string, Collection<Preset>> presetRef in presetTosave.References)
+                                                    foreach (KeyValuePair<string, List<Preset>> presetRef in presetTosave.References)
                                                     {
                                                         // Only the first preset under each key is checked.
                                                         // If it was created by the vendor and the default
@@ -925,7 +922,7 @@ namespace ProfileManager
                                                             presetTosave.References[presetRef.Key][0] = defaultCompositePreset.References[presetRef.Key][0];
                                                         }
                                                     }
-                                                    foreach (KeyValuePair<string, Collection<Preset>> presetRef in defaultCompositePreset.References)
+                                                    foreach (KeyValuePair<string, List<Preset>> presetRef in defaultCompositePreset.References)
                                                     {
                                                         // References the profile lacks are filled in from
                                                         // the default profile. In OEM builds, an existing
@@ -977,7 +974,7 @@ namespace ProfileManager
                                                         {
                                                             ActionPreset action = NovaUtil.CreateNewContextualPreset(Semantics.PROFILE + "/" + Semantics.GENERATE + "/" + Semantics.ACTION) as ActionPreset;
                                                             action.ActionName = presetTosave.References[Semantics.RUN][0].Metadata.Name;
-                                                            action.FailAction = FailActionType.NoAction;
+                                                            action.FailAction = FailActionType.Continue;
                                                             action.IsDefault = false;
                                                             action.IsTemporary = true;
                                                             action.AllowRemoval = true;

@@ -94,7 +94,7 @@ namespace ProfileManager
                 // Template preset, loaded once for all profiles. After each profile is saved, its
                 // references fill in any semantic the imported profile lacks, so that every
                 // imported profile has the same set of reference kinds as the template.
-                WAFramework.Preset generateTemplate = NovaPDFUtils.NovaUtil.GetDefaultPresetByComponent(new Guid("{24A7772A-B55E-4FAC-8DE2-9811DA6D927C}"));
+                WAFramework.Preset generateTemplate = NovaUtil.GetDefaultPresetByComponent(new Guid("{24A7772A-B55E-4FAC-8DE2-9811DA6D927C}"));
 
                 foreach (KeyValuePair<String, bool> profileName in this.parser.profiles)
                 {
@@ -113,7 +113,7 @@ namespace ProfileManager
                     // inverse, together with the creator, is copied onto every sub-preset below so
                     // the whole tree has the same visibility and owner.
                     profile.IsPrivate = !this.ProfilesList[this.getProfile(privateProfileStruct.Section)].IsPublic;
-                    profile.Creator = NovaUtil.Instance.AdminMode ? NovaPDFUtils.NovaUtil.PresetCreator.ADMIN : NovaPDFUtils.NovaUtil.PresetCreator.USER;
+                    profile.Creator = NovaUtil.Instance.AdminMode ? WAFramework.PresetCreator.Administrator : WAFramework.PresetCreator.User;
                     borders = new BordersComponent.BordersPreset() { IsDefault = false, IsTemporary = true, IsPrivate = profile.IsPrivate, Creator = profile.Creator, Id = Guid.NewGuid() };
                     borders.Default();
                     links = new LinksComponent.LinksPreset() { IsDefault = false, IsTemporary = true, IsPrivate = profile.IsPrivate, Creator = profile.Creator, Id = Guid.NewGuid() };
@@ -172,13 +172,13 @@ namespace ProfileManager
                     layoutBorders = new BordersComponent.BordersPreset() { IsDefault = false, IsTemporary = true, IsPrivate = profile.IsPrivate, Creator = profile.Creator, Id = Guid.NewGuid() };
                     layoutBorders.Default();
 
-                    NovaUtil.LocationType locationType = NovaUtil.LocationType.User;
+                    NovaPDFUtils.NovaUtil.LocationType locationType = NovaPDFUtils.NovaUtil.LocationType.Desktop;
                     // Only an explicit 0 selects the system location. Any other number selects the
                     // user location. A value that is not numeric throws and ends the import. The
                     // same location is reused later for overlays, signatures and image watermarks.
                     if (Convert.ToInt32(parser.GetSetting(profileName, "Save Local")) == 0)
                     {
-                        locationType = NovaUtil.LocationType.System;
+                        locationType = NovaPDFUtils.NovaUtil.LocationType.Server;
                     }
 
                     docInfo.DocumentAuthor = parser.GetSetting(profileName, "Document Author");
@@ -186,19 +186,19 @@ namespace ProfileManager
                     // document-name macro. Subject and keywords are copied exactly as they are.
                     if (docInfo.DocumentAuthor.Equals("<Default>"))
                     {
-                        docInfo.DocumentAuthor = App.MacroStart + NovaUtil.MacroTemplates.DocumentName + App.MacroStop;
+                        docInfo.DocumentAuthor = App.MacroStart + NovaPDFUtils.NovaUtil.MacroTemplates.DocumentName + App.MacroStop;
                     }
                     docInfo.DocumentCreator = parser.GetSetting(profileName, "Document Creator");
                     if (docInfo.DocumentCreator.Equals("<Default>"))
                     {
-                        docInfo.DocumentCreator = App.MacroStart + NovaUtil.MacroTemplates.DocumentName + App.MacroStop;
+                        docInfo.DocumentCreator = App.MacroStart + NovaPDFUtils.NovaUtil.MacroTemplates.DocumentName + App.MacroStop;
                     }
                     docInfo.DocumentKeywords = parser.GetSetting(profileName, "Document Keywords");
                     docInfo.DocumentSubject = parser.GetSetting(profileName, "Document Subject");
                     docInfo.DocumentTitle = parser.GetSetting(profileName, "Document Title");
                     if (docInfo.DocumentTitle.Equals("<Default>"))
                     {
-                        docInfo.DocumentTitle = App.MacroStart + NovaUtil.MacroTemplates.DocumentName + App.MacroStop;
+                        docInfo.DocumentTitle = App.MacroStart + NovaPDFUtils.NovaUtil.MacroTemplates.DocumentName + App.MacroStop;
                     }
 
                     // Codes 0 to 3 map to page layouts. Any other code leaves the layout set by
@@ -207,16 +207,16 @@ namespace ProfileManager
                     switch (value)
                     {
                         case 0:
-                            viewerOptions.PageLayout = ViewerOptionsComponent.PageLayoutType.SINGLE_PAGE;
+                            viewerOptions.PageLayout = ViewerOptionsComponent.PageLayoutType.SinglePageView;
                             break;
                         case 1:
-                            viewerOptions.PageLayout = ViewerOptionsComponent.PageLayoutType.CONTINUOUS;
+                            viewerOptions.PageLayout = ViewerOptionsComponent.PageLayoutType.SinglePageScrolling;
                             break;
                         case 2:
-                            viewerOptions.PageLayout = ViewerOptionsComponent.PageLayoutType.TWO_PAGE_LEFT;
+                            viewerOptions.PageLayout = ViewerOptionsComponent.PageLayoutType.TwoPageViewLeft;
                             break;
                         case 3:
-                            viewerOptions.PageLayout = ViewerOptionsComponent.PageLayoutType.TWO_PAGE_RIGHT;
+                            viewerOptions.PageLayout = ViewerOptionsComponent.PageLayoutType.TwoPageViewRight;
                             break;
                     }
 
@@ -225,10 +225,10 @@ namespace ProfileManager
                     switch (value)
                     {
                         case 0:
-                            viewerOptions.PageScaling = ViewerOptionsComponent.PageScalingType.APP_DEFAULT;
+                            viewerOptions.PageScaling = ViewerOptionsComponent.PageScalingType.ViewerDefault;
                             break;
                         case 1:
-                            viewerOptions.PageScaling = ViewerOptionsComponent.PageScalingType.NONE;
+                            viewerOptions.PageScaling = ViewerOptionsComponent.PageScalingType.None;
                             break;
                     }
 
@@ -238,16 +238,16 @@ namespace ProfileManager
                     switch (value)
                     {
                         case 0:
-                            viewerOptions.PageMode = ViewerOptionsComponent.PageModeType.NONE;
+                            viewerOptions.PageMode = ViewerOptionsComponent.PageModeType.ShowNone;
                             break;
                         case 1:
-                            viewerOptions.PageMode = ViewerOptionsComponent.PageModeType.BOOKMARKS;
+                            viewerOptions.PageMode = ViewerOptionsComponent.PageModeType.ShowBookmarks;
                             break;
                         case 2:
-                            viewerOptions.PageMode = ViewerOptionsComponent.PageModeType.THUMBNAILS;
+                            viewerOptions.PageMode = ViewerOptionsComponent.PageModeType.ShowPageThumbnails;
                             break;
                         case 5:
-                            viewerOptions.PageMode = ViewerOptionsComponent.PageModeType.FULL_SCREEN;
+                            viewerOptions.PageMode = ViewerOptionsComponent.PageModeType.FullScreenMode;
                             break;
                     }
 
@@ -263,44 +263,44 @@ namespace ProfileManager
                     switch (value)
                     {
                         case 0:
-                            viewerOptions.Zoom = ViewerOptionsComponent.ZoomType.ACTUAL_SIZE;
+                            viewerOptions.Zoom = ViewerOptionsComponent.ZoomType.ActualSize;
                             break;
                         case 1:
-                            viewerOptions.Zoom = ViewerOptionsComponent.ZoomType.FITV;
+                            viewerOptions.Zoom = ViewerOptionsComponent.ZoomType.FitHeight;
                             break;
                         case 2:
-                            viewerOptions.Zoom = ViewerOptionsComponent.ZoomType.FITH;
+                            viewerOptions.Zoom = ViewerOptionsComponent.ZoomType.FitWidth;
                             break;
                         case 3:
-                            viewerOptions.Zoom = ViewerOptionsComponent.ZoomType.FIT;
+                            viewerOptions.Zoom = ViewerOptionsComponent.ZoomType.FitPage;
                             break;
                         case 4:
                             value = Convert.ToInt32(parser.GetSetting(profileName, "Document Magnification Percent"));
                             switch (value)
                             {
                                 case 25:
-                                    viewerOptions.Zoom = ViewerOptionsComponent.ZoomType.PERCENT_25;
+                                    viewerOptions.Zoom = ViewerOptionsComponent.ZoomType.Percent25;
                                     break;
                                 case 50:
-                                    viewerOptions.Zoom = ViewerOptionsComponent.ZoomType.PERCENT_50;
+                                    viewerOptions.Zoom = ViewerOptionsComponent.ZoomType.Percent50;
                                     break;
                                 case 75:
-                                    viewerOptions.Zoom = ViewerOptionsComponent.ZoomType.PERCENT_75;
+                                    viewerOptions.Zoom = ViewerOptionsComponent.ZoomType.Percent75;
                                     break;
                                 case 100:
-                                    viewerOptions.Zoom = ViewerOptionsComponent.ZoomType.PERCENT_100;
+                                    viewerOptions.Zoom = ViewerOptionsComponent.ZoomType.Percent100;
                                     break;
                                 case 150:
-                                    viewerOptions.Zoom = ViewerOptionsComponent.ZoomType.PERCENT_150;
+                                    viewerOptions.Zoom = ViewerOptionsComponent.ZoomType.Percent150;
                                     break;
                                 case 200:
-                                    viewerOptions.Zoom = ViewerOptionsComponent.ZoomType.PERCENT_150;
+                                    viewerOptions.Zoom = ViewerOptionsComponent.ZoomType.Percent200;
                                     break;
                                 case 300:
-                                    viewerOptions.Zoom = ViewerOptionsComponent.ZoomType.PERCENT_300;
+                                    viewerOptions.Zoom = ViewerOptionsComponent.ZoomType.Percent300;
                                     break;
                                 case 400:
-                                    viewerOptions.Zoom = ViewerOptionsComponent.ZoomType.PERCENT_400;
+                                    viewerOptions.Zoom = ViewerOptionsComponent.ZoomType.Percent400;
                                     break;
                             }
                             break;
@@ -313,15 +313,15 @@ namespace ProfileManager
                     int advSaveDlg = Convert.ToInt32(parser.GetSetting(profileName, "Save Use Advanced Dialog"));
                     if (openInReader == 1 && advSaveDlg == 1)
                     {
-                        saveOptions.PromptSaveType = SaveOptionsComponent.PromptSaveDialogTypes.ADVANCED;
+                        saveOptions.PromptSaveType = SaveOptionsComponent.PromptSaveDialogTypes.Extended;
                     }
                     else if (openInReader == 1 && advSaveDlg == 0)
                     {
-                        saveOptions.PromptSaveType = SaveOptionsComponent.PromptSaveDialogTypes.SIMPLE;
+                        saveOptions.PromptSaveType = SaveOptionsComponent.PromptSaveDialogTypes.Basic;
                     }
                     else if (openInReader == 0)
                     {
-                        saveOptions.PromptSaveType = SaveOptionsComponent.PromptSaveDialogTypes.NONE;
+                        saveOptions.PromptSaveType = SaveOptionsComponent.PromptSaveDialogTypes.None;
                     }
 
                     Utils.WriteLog(App.LogMonitor.LogModules, App.LogMonitor.ModuleID, App.LogMonitor.IsEnabled, Utils.LogClient, System.IO.Path.GetFileName(new System.Diagnostics.StackFrame(true).GetFileName()), new System.Diagnostics.StackFrame(true).GetFileLineNumber(), "INFO", "ReadProfiles: Save type for profile " + profileName.Key + " is " + saveOptions.PromptSaveType.ToString());
@@ -332,7 +332,7 @@ namespace ProfileManager
                     // The conflict strategy, fixed file name and fixed folder apply only when the
                     // advanced dialog is not used. The advanced dialog takes its name and folder
                     // from the "Ask" keys instead.
-                    if (saveOptions.PromptSaveType == SaveOptionsComponent.PromptSaveDialogTypes.NONE || saveOptions.PromptSaveType == SaveOptionsComponent.PromptSaveDialogTypes.SIMPLE)
+                    if (saveOptions.PromptSaveType == SaveOptionsComponent.PromptSaveDialogTypes.None || saveOptions.PromptSaveType == SaveOptionsComponent.PromptSaveDialogTypes.Basic)
                     {
                         value = Convert.ToInt32(parser.GetSetting(profileName, "File Conflict Strategy"));
                         // Codes 0 to 4 and 7 set the file-exists action directly. Codes 5 and 6
@@ -341,23 +341,23 @@ namespace ProfileManager
                         // changes nothing.
                         if (value == 0)
                         {
-                            saveOptions.FileExistsAction = SaveOptionsComponent.FileExistsActionTypes.OVERWRITE;
+                            saveOptions.FileExistsAction = SaveOptionsComponent.FileExistsActionTypes.Overwrite;
                         }
                         else if (value == 1)
                         {
-                            saveOptions.FileExistsAction = SaveOptionsComponent.FileExistsActionTypes.APPEND;
+                            saveOptions.FileExistsAction = SaveOptionsComponent.FileExistsActionTypes.AppendDate;
                         }
                         else if (value == 2)
                         {
-                            saveOptions.FileExistsAction = SaveOptionsComponent.FileExistsActionTypes.SWITCH;
+                            saveOptions.FileExistsAction = SaveOptionsComponent.FileExistsActionTypes.PromptSave;
                         }
                         else if (value == 3)
                         {
-                            saveOptions.FileExistsAction = SaveOptionsComponent.FileExistsActionTypes.GENERATE;
+                            saveOptions.FileExistsAction = SaveOptionsComponent.FileExistsActionTypes.AutoNumberNew;
                         }
                         else if (value == 4)
                         {
-                            saveOptions.FileExistsAction = SaveOptionsComponent.FileExistsActionTypes.CANCEL;
+                            saveOptions.FileExistsAction = SaveOptionsComponent.FileExistsActionTypes.DoNotSave;
                         }
                         else if (value == 5 || value == 6)
                         {
@@ -366,11 +366,11 @@ namespace ProfileManager
                             merge.MergeWithExistingFile = true;
                             if (value == 5)
                             {
-                                merge.MergeType = MergeComponent.MergeType.ALL;
+                                merge.MergeType = MergeComponent.MergeType.AppendAtTheEnd;
                             }
                             else
                             {
-                                merge.MergeType = MergeComponent.MergeType.CURRENT_DOCUMENT;
+                                merge.MergeType = MergeComponent.MergeType.InsertAtTheBeginning;
                             }
                             // The merge password is stored as the encrypted form of an empty
                             // string rather than a value read from the file. The other password
@@ -379,7 +379,7 @@ namespace ProfileManager
                         }
                         else if (value == 7)
                         {
-                            saveOptions.FileExistsAction = SaveOptionsComponent.FileExistsActionTypes.ENUMERATE;
+                            saveOptions.FileExistsAction = SaveOptionsComponent.FileExistsActionTypes.AutoNumberExisting;
                         }
 
                         saveOptions.FileName = parser.GetSetting(profileName, "Save File");
@@ -442,7 +442,7 @@ namespace ProfileManager
                             habitatRun.UserName = parser.GetSetting(profileName, "Action Net User Name");
                             Utils.WriteLog(App.LogMonitor.LogModules, App.LogMonitor.ModuleID, App.LogMonitor.IsEnabled, Utils.LogClient, System.IO.Path.GetFileName(new System.Diagnostics.StackFrame(true).GetFileName()), new System.Diagnostics.StackFrame(true).GetFileLineNumber(), "INFO", "ReadProfiles: before reading string Action Net Password");
                             habitatRun.Password = CryptUtil.NovaCryptUtil.EncryptString(String.Empty, CryptUtil.NovaCryptUtil.STRING_ENCRYPTION_PASSWORD);
-                            habitatRun.RunAs = AfterSaveActionComponent.RunType.USER;
+                            habitatRun.RunAs = AfterSaveActionComponent.RunType.Normal;
                             Utils.WriteLog(App.LogMonitor.LogModules, App.LogMonitor.ModuleID, App.LogMonitor.IsEnabled, Utils.LogClient, System.IO.Path.GetFileName(new System.Diagnostics.StackFrame(true).GetFileName()), new System.Diagnostics.StackFrame(true).GetFileLineNumber(), "INFO", "ReadProfiles: after reading and encrypting string Action Net Password");
 
                             action = new ActionComponent.ActionPreset() { IsDefault = false, IsTemporary = true, IsPrivate = profile.IsPrivate, Creator = profile.Creator, Id = Guid.NewGuid(), Execute = true };
@@ -452,7 +452,7 @@ namespace ProfileManager
 
                             // The run preset owns its action, and the ordering step below looks
                             // for it under the ACTION semantic.
-                            habitatRun.AddReference(NovaUtil.Semantics.ACTION, action);
+                            habitatRun.AddReference(WAFramework.Semantics.ACTION, action);
                         }
                     }
 
@@ -509,32 +509,32 @@ namespace ProfileManager
                         // level at their defaults while the compression stays on.
                         if (value == 0)
                         {
-                            imageCompression.CompressTypeTG = ContentCompressionComponent.CompressType.FLATE;
+                            imageCompression.CompressTypeTG = ContentCompressionComponent.CompressType.ZIP;
                             value = Convert.ToInt32(parser.GetSetting(profileName, "Text Compression Level"));
                             // A Flate level of 5 is medium, below 5 is minimum and above 5 is
                             // maximum. For example, 9 gives MAXIMUM and 1 gives MINIMUM.
                             if (value == 5)
                             {
-                                imageCompression.CompressLevelTG = ContentCompressionComponent.CompressLevel.MEDIUM;
+                                imageCompression.CompressLevelTG = ContentCompressionComponent.CompressLevel.Medium;
                             }
                             else
                             {
-                                imageCompression.CompressLevelTG = value < 5 ? ContentCompressionComponent.CompressLevel.MINIMUM : ContentCompressionComponent.CompressLevel.MAXIMUM;
+                                imageCompression.CompressLevelTG = value < 5 ? ContentCompressionComponent.CompressLevel.Minimum : ContentCompressionComponent.CompressLevel.Maximum;
                             }
                         }
                         else if (value == 1)
                         {
-                            imageCompression.CompressTypeTG = ContentCompressionComponent.CompressType.LZW;
+                            imageCompression.CompressTypeTG = ContentCompressionComponent.CompressType.JPEG;
                             value = Convert.ToInt32(parser.GetSetting(profileName, "Text Compression Level"));
                             // LZW uses 77 as its middle level instead of 5. For example, 50 gives
                             // MINIMUM, 77 gives MEDIUM and 100 gives MAXIMUM.
                             if (value == 77)
                             {
-                                imageCompression.CompressLevelTG = ContentCompressionComponent.CompressLevel.MEDIUM;
+                                imageCompression.CompressLevelTG = ContentCompressionComponent.CompressLevel.Medium;
                             }
                             else
                             {
-                                imageCompression.CompressLevelTG = value < 77 ? ContentCompressionComponent.CompressLevel.MINIMUM : ContentCompressionComponent.CompressLevel.MAXIMUM;
+                                imageCompression.CompressLevelTG = value < 77 ? ContentCompressionComponent.CompressLevel.Minimum : ContentCompressionComponent.CompressLevel.Maximum;
                             }
                         }
 
@@ -542,28 +542,28 @@ namespace ProfileManager
                         value = Convert.ToInt32(parser.GetSetting(profileName, "Image Compression Method"));
                         if (value == 0)
                         {
-                            imageCompression.CompressTypeHC = ContentCompressionComponent.CompressType.FLATE;
+                            imageCompression.CompressTypeHC = ContentCompressionComponent.CompressType.ZIP;
                             value = Convert.ToInt32(parser.GetSetting(profileName, "Image Compression Level"));
                             if (value == 5)
                             {
-                                imageCompression.CompressLevelHC = ContentCompressionComponent.CompressLevel.MEDIUM;
+                                imageCompression.CompressLevelHC = ContentCompressionComponent.CompressLevel.Medium;
                             }
                             else
                             {
-                                imageCompression.CompressLevelHC = value < 5 ? ContentCompressionComponent.CompressLevel.MINIMUM : ContentCompressionComponent.CompressLevel.MAXIMUM;
+                                imageCompression.CompressLevelHC = value < 5 ? ContentCompressionComponent.CompressLevel.Minimum : ContentCompressionComponent.CompressLevel.Maximum;
                             }
                         }
                         else if (value == 1)
                         {
-                            imageCompression.CompressTypeHC = ContentCompressionComponent.CompressType.LZW;
+                            imageCompression.CompressTypeHC = ContentCompressionComponent.CompressType.JPEG;
                             value = Convert.ToInt32(parser.GetSetting(profileName, "Image Compression Level"));
                             if (value == 77)
                             {
-                                imageCompression.CompressLevelHC = ContentCompressionComponent.CompressLevel.MEDIUM;
+                                imageCompression.CompressLevelHC = ContentCompressionComponent.CompressLevel.Medium;
                             }
                             else
                             {
-                                imageCompression.CompressLevelHC = value < 77 ? ContentCompressionComponent.CompressLevel.MINIMUM : ContentCompressionComponent.CompressLevel.MAXIMUM;
+                                imageCompression.CompressLevelHC = value < 77 ? ContentCompressionComponent.CompressLevel.Minimum : ContentCompressionComponent.CompressLevel.Maximum;
                             }
                         }
 
@@ -571,28 +571,28 @@ namespace ProfileManager
                         value = Convert.ToInt32(parser.GetSetting(profileName, "Indexed Compression Method"));
                         if (value == 0)
                         {
-                            imageCompression.CompressTypeI = ContentCompressionComponent.CompressType.FLATE;
+                            imageCompression.CompressTypeI = ContentCompressionComponent.CompressType.ZIP;
                             value = Convert.ToInt32(parser.GetSetting(profileName, "Indexed Compression Level"));
                             if (value == 5)
                             {
-                                imageCompression.CompressLevelI = ContentCompressionComponent.CompressLevel.MEDIUM;
+                                imageCompression.CompressLevelI = ContentCompressionComponent.CompressLevel.Medium;
                             }
                             else
                             {
-                                imageCompression.CompressLevelI = value < 5 ? ContentCompressionComponent.CompressLevel.MINIMUM : ContentCompressionComponent.CompressLevel.MAXIMUM;
+                                imageCompression.CompressLevelI = value < 5 ? ContentCompressionComponent.CompressLevel.Minimum : ContentCompressionComponent.CompressLevel.Maximum;
                             }
                         }
                         else if (value == 1)
                         {
-                            imageCompression.CompressTypeI = ContentCompressionComponent.CompressType.LZW;
+                            imageCompression.CompressTypeI = ContentCompressionComponent.CompressType.JPEG;
                             value = Convert.ToInt32(parser.GetSetting(profileName, "Indexed Compression Level"));
                             if (value == 77)
                             {
-                                imageCompression.CompressLevelI = ContentCompressionComponent.CompressLevel.MEDIUM;
+                                imageCompression.CompressLevelI = ContentCompressionComponent.CompressLevel.Medium;
                             }
                             else
                             {
-                                imageCompression.CompressLevelI = value < 77 ? ContentCompressionComponent.CompressLevel.MINIMUM : ContentCompressionComponent.CompressLevel.MAXIMUM;
+                                imageCompression.CompressLevelI = value < 77 ? ContentCompressionComponent.CompressLevel.Minimum : ContentCompressionComponent.CompressLevel.Maximum;
                             }
                         }
 
@@ -600,28 +600,28 @@ namespace ProfileManager
                         value = Convert.ToInt32(parser.GetSetting(profileName, "Monochrome Compression Method"));
                         if (value == 0)
                         {
-                            imageCompression.CompressTypeM = ContentCompressionComponent.CompressType.FLATE;
+                            imageCompression.CompressTypeM = ContentCompressionComponent.CompressType.ZIP;
                             value = Convert.ToInt32(parser.GetSetting(profileName, "Monochrome Compression Level"));
                             if (value == 5)
                             {
-                                imageCompression.CompressLevelM = ContentCompressionComponent.CompressLevel.MEDIUM;
+                                imageCompression.CompressLevelM = ContentCompressionComponent.CompressLevel.Medium;
                             }
                             else
                             {
-                                imageCompression.CompressLevelM = value < 5 ? ContentCompressionComponent.CompressLevel.MINIMUM : ContentCompressionComponent.CompressLevel.MAXIMUM;
+                                imageCompression.CompressLevelM = value < 5 ? ContentCompressionComponent.CompressLevel.Minimum : ContentCompressionComponent.CompressLevel.Maximum;
                             }
                         }
                         else if (value == 1)
                         {
-                            imageCompression.CompressTypeM = ContentCompressionComponent.CompressType.LZW;
+                            imageCompression.CompressTypeM = ContentCompressionComponent.CompressType.JPEG;
                             value = Convert.ToInt32(parser.GetSetting(profileName, "Monochrome Compression Level"));
                             if (value == 77)
                             {
-                                imageCompression.CompressLevelM = ContentCompressionComponent.CompressLevel.MEDIUM;
+                                imageCompression.CompressLevelM = ContentCompressionComponent.CompressLevel.Medium;
                             }
                             else
                             {
-                                imageCompression.CompressLevelM = value < 77 ? ContentCompressionComponent.CompressLevel.MINIMUM : ContentCompressionComponent.CompressLevel.MAXIMUM;
+                                imageCompression.CompressLevelM = value < 77 ? ContentCompressionComponent.CompressLevel.Minimum : ContentCompressionComponent.CompressLevel.Maximum;
                             }
                         }
                     }
@@ -703,28 +703,28 @@ namespace ProfileManager
                             value = Convert.ToInt32(parser.GetSetting(profileName, "Text Compression Method"));
                             if (value == 0)
                             {
-                                imageCompression.CompressTypeTG = ContentCompressionComponent.CompressType.FLATE;
+                                imageCompression.CompressTypeTG = ContentCompressionComponent.CompressType.ZIP;
                                 value = Convert.ToInt32(parser.GetSetting(profileName, "Text Compression Level"));
                                 if (value == 5)
                                 {
-                                    imageCompression.CompressLevelTG = ContentCompressionComponent.CompressLevel.MEDIUM;
+                                    imageCompression.CompressLevelTG = ContentCompressionComponent.CompressLevel.Medium;
                                 }
                                 else
                                 {
-                                    imageCompression.CompressLevelTG = value < 5 ? ContentCompressionComponent.CompressLevel.MINIMUM : ContentCompressionComponent.CompressLevel.MAXIMUM;
+                                    imageCompression.CompressLevelTG = value < 5 ? ContentCompressionComponent.CompressLevel.Minimum : ContentCompressionComponent.CompressLevel.Maximum;
                                 }
                             }
                             else if (value == 1)
                             {
-                                imageCompression.CompressTypeTG = ContentCompressionComponent.CompressType.LZW;
+                                imageCompression.CompressTypeTG = ContentCompressionComponent.CompressType.JPEG;
                                 value = Convert.ToInt32(parser.GetSetting(profileName, "Text Compression Level"));
                                 if (value == 77)
                                 {
-                                    imageCompression.CompressLevelTG = ContentCompressionComponent.CompressLevel.MEDIUM;
+                                    imageCompression.CompressLevelTG = ContentCompressionComponent.CompressLevel.Medium;
                                 }
                                 else
                                 {
-                                    imageCompression.CompressLevelTG = value < 77 ? ContentCompressionComponent.CompressLevel.MINIMUM : ContentCompressionComponent.CompressLevel.MAXIMUM;
+                                    imageCompression.CompressLevelTG = value < 77 ? ContentCompressionComponent.CompressLevel.Minimum : ContentCompressionComponent.CompressLevel.Maximum;
                                 }
                             }
                         }
@@ -735,28 +735,28 @@ namespace ProfileManager
                             value = Convert.ToInt32(parser.GetSetting(profileName, "Image Compression Method"));
                             if (value == 0)
                             {
-                                imageCompression.CompressTypeHC = ContentCompressionComponent.CompressType.FLATE;
+                                imageCompression.CompressTypeHC = ContentCompressionComponent.CompressType.ZIP;
                                 value = Convert.ToInt32(parser.GetSetting(profileName, "Image Compression Level"));
                                 if (value == 5)
                                 {
-                                    imageCompression.CompressLevelHC = ContentCompressionComponent.CompressLevel.MEDIUM;
+                                    imageCompression.CompressLevelHC = ContentCompressionComponent.CompressLevel.Medium;
                                 }
                                 else
                                 {
-                                    imageCompression.CompressLevelHC = value < 5 ? ContentCompressionComponent.CompressLevel.MINIMUM : ContentCompressionComponent.CompressLevel.MAXIMUM;
+                                    imageCompression.CompressLevelHC = value < 5 ? ContentCompressionComponent.CompressLevel.Minimum : ContentCompressionComponent.CompressLevel.Maximum;
                                 }
                             }
                             else if (value == 1)
                             {
-                                imageCompression.CompressTypeHC = ContentCompressionComponent.CompressType.LZW;
+                                imageCompression.CompressTypeHC = ContentCompressionComponent.CompressType.JPEG;
                                 value = Convert.ToInt32(parser.GetSetting(profileName, "Image Compression Level"));
                                 if (value == 77)
                                 {
-                                    imageCompression.CompressLevelHC = ContentCompressionComponent.CompressLevel.MEDIUM;
+                                    imageCompression.CompressLevelHC = ContentCompressionComponent.CompressLevel.Medium;
                                 }
                                 else
                                 {
-                                    imageCompression.CompressLevelHC = value < 77 ? ContentCompressionComponent.CompressLevel.MINIMUM : ContentCompressionComponent.CompressLevel.MAXIMUM;
+                                    imageCompression.CompressLevelHC = value < 77 ? ContentCompressionComponent.CompressLevel.Minimum : ContentCompressionComponent.CompressLevel.Maximum;
                                 }
                             }
                         }
@@ -767,28 +767,28 @@ namespace ProfileManager
                             value = Convert.ToInt32(parser.GetSetting(profileName, "Indexed Compression Method"));
                             if (value == 0)
                             {
-                                imageCompression.CompressTypeI = ContentCompressionComponent.CompressType.FLATE;
+                                imageCompression.CompressTypeI = ContentCompressionComponent.CompressType.ZIP;
                                 value = Convert.ToInt32(parser.GetSetting(profileName, "Indexed Compression Level"));
                                 if (value == 5)
                                 {
-                                    imageCompression.CompressLevelI = ContentCompressionComponent.CompressLevel.MEDIUM;
+                                    imageCompression.CompressLevelI = ContentCompressionComponent.CompressLevel.Medium;
                                 }
                                 else
                                 {
-                                    imageCompression.CompressLevelI = value < 5 ? ContentCompressionComponent.CompressLevel.MINIMUM : ContentCompressionComponent.CompressLevel.MAXIMUM;
+                                    imageCompression.CompressLevelI = value < 5 ? ContentCompressionComponent.CompressLevel.Minimum : ContentCompressionComponent.CompressLevel.Maximum;
                                 }
                             }
                             else if (value == 1)
                             {
-                                imageCompression.CompressTypeI = ContentCompressionComponent.CompressType.LZW;
+                                imageCompression.CompressTypeI = ContentCompressionComponent.CompressType.JPEG;
                                 value = Convert.ToInt32(parser.GetSetting(profileName, "Indexed Compression Level"));
                                 if (value == 77)
                                 {
-                                    imageCompression.CompressLevelI = ContentCompressionComponent.CompressLevel.MEDIUM;
+                                    imageCompression.CompressLevelI = ContentCompressionComponent.CompressLevel.Medium;
                                 }
                                 else
                                 {
-                                    imageCompression.CompressLevelI = value < 77 ? ContentCompressionComponent.CompressLevel.MINIMUM : ContentCompressionComponent.CompressLevel.MAXIMUM;
+                                    imageCompression.CompressLevelI = value < 77 ? ContentCompressionComponent.CompressLevel.Minimum : ContentCompressionComponent.CompressLevel.Maximum;
                                 }
                             }
                         }
@@ -799,28 +799,28 @@ namespace ProfileManager
                             value = Convert.ToInt32(parser.GetSetting(profileName, "Monochrome Compression Method"));
                             if (value == 0)
                             {
-                                imageCompression.CompressTypeM = ContentCompressionComponent.CompressType.FLATE;
+                                imageCompression.CompressTypeM = ContentCompressionComponent.CompressType.ZIP;
                                 value = Convert.ToInt32(parser.GetSetting(profileName, "Monochrome Compression Level"));
                                 if (value == 5)
                                 {
-                                    imageCompression.CompressLevelM = ContentCompressionComponent.CompressLevel.MEDIUM;
+                                    imageCompression.CompressLevelM = ContentCompressionComponent.CompressLevel.Medium;
                                 }
                                 else
                                 {
-                                    imageCompression.CompressLevelM = value < 5 ? ContentCompressionComponent.CompressLevel.MINIMUM : ContentCompressionComponent.CompressLevel.MAXIMUM;
+                                    imageCompression.CompressLevelM = value < 5 ? ContentCompressionComponent.CompressLevel.Minimum : ContentCompressionComponent.CompressLevel.Maximum;
                                 }
                             }
                             else if (value == 1)
                             {
-                                imageCompression.CompressTypeM = ContentCompressionComponent.CompressType.LZW;
+                                imageCompression.CompressTypeM = ContentCompressionComponent.CompressType.JPEG;
                                 value = Convert.ToInt32(parser.GetSetting(profileName, "Monochrome Compression Level"));
                                 if (value == 77)
                                 {
-                                    imageCompression.CompressLevelM = ContentCompressionComponent.CompressLevel.MEDIUM;
+                                    imageCompression.CompressLevelM = ContentCompressionComponent.CompressLevel.Medium;
                                 }
                                 else
                                 {
-                                    imageCompression.CompressLevelM = value < 77 ? ContentCompressionComponent.CompressLevel.MINIMUM : ContentCompressionComponent.CompressLevel.MAXIMUM;
+                                    imageCompression.CompressLevelM = value < 77 ? ContentCompressionComponent.CompressLevel.Minimum : ContentCompressionComponent.CompressLevel.Maximum;
                                 }
                             }
                         }
@@ -1045,12 +1045,12 @@ namespace ProfileManager
                     value = Convert.ToInt32(parser.GetSetting(profileName, "Level"));
                     if (value == 1)
                     {
-                        security.SelectedEncryptionLevel = SecurityComponent.EncryptionLevel.ENCR_LEV_HIGH_128_BIT;
+                        security.SelectedEncryptionLevel = SecurityComponent.EncryptionLevel.HighLevel;
                         profile.EnableSecurity = true;
                     }
                     else if (value == 2)
                     {
-                        security.SelectedEncryptionLevel = SecurityComponent.EncryptionLevel.ENCR_LEV_EXTRA_HIGH_128_BIT;
+                        security.SelectedEncryptionLevel = SecurityComponent.EncryptionLevel.AES128;
                         profile.EnableSecurity = true;
                     }
                     else
@@ -1078,13 +1078,13 @@ namespace ProfileManager
                             case 0:
                                 emailMAPI = new EmailMapiComponent.EmailMapiPreset() { IsDefault = false, IsTemporary = false, IsPrivate = profile.IsPrivate, Creator = profile.Creator, Id = Guid.NewGuid() };
                                 emailMAPI.Default();
-                                emailMAPI.SendAction = EmailMapiComponent.SendEmailAction.EDIT;
+                                emailMAPI.SendAction = EmailMapiComponent.SendEmailAction.OpenDefaultClient;
                                 emailMAPI.Metadata.Name = profile.Metadata.Name + " " + App._resources["ImportFrom7MapiName"].ToString();
                                 break;
                             case 1:
                                 emailMAPI = new EmailMapiComponent.EmailMapiPreset() { IsDefault = false, IsTemporary = false, IsPrivate = profile.IsPrivate, Creator = profile.Creator, Id = Guid.NewGuid() };
                                 emailMAPI.Default();
-                                emailMAPI.SendAction = EmailMapiComponent.SendEmailAction.SEND;
+                                emailMAPI.SendAction = EmailMapiComponent.SendEmailAction.SendDefaultClient;
                                 emailMAPI.Metadata.Name = profile.Metadata.Name + " " + App._resources["ImportFrom7MapiName"].ToString();
                                 break;
                             case 2:
@@ -1128,7 +1128,7 @@ namespace ProfileManager
                             actionEmail.Metadata = emailMAPI.Metadata;
                             actionEmail.ActionName = emailMAPI.Metadata.Name;
 
-                            emailMAPI.AddReference(NovaUtil.Semantics.ACTION, actionEmail);
+                            emailMAPI.AddReference(WAFramework.Semantics.ACTION, actionEmail);
 
                         }
                         else
@@ -1167,7 +1167,7 @@ namespace ProfileManager
                             actionEmail.Metadata = emailSmtp.Metadata;
                             actionEmail.ActionName = emailSmtp.Metadata.Name;
 
-                            emailSmtp.AddReference(NovaUtil.Semantics.ACTION, actionEmail);
+                            emailSmtp.AddReference(WAFramework.Semantics.ACTION, actionEmail);
                         }
 
                         // Deleting the PDF is only imported together with sending an e-mail. It
@@ -1185,7 +1185,7 @@ namespace ProfileManager
                             autoDeleteAction.Metadata = delete.Metadata;
                             autoDeleteAction.ActionName = delete.Metadata.Name;
 
-                            delete.AddReference(NovaUtil.Semantics.ACTION, autoDeleteAction);
+                            delete.AddReference(WAFramework.Semantics.ACTION, autoDeleteAction);
                         }
                     }
 
@@ -1232,16 +1232,16 @@ namespace ProfileManager
                         // The first preset of a semantic creates the reference entry. Further
                         // presets are added to the existing collection so that earlier ones are
                         // kept.
-                        if (!profile.References.ContainsKey(NovaUtil.Semantics.OVERLAY))
+                        if (!profile.References.ContainsKey(WAFramework.Semantics.OVERLAY))
                         {
-                            profile.AddReference(NovaUtil.Semantics.OVERLAY, overlay);
+                            profile.AddReference(WAFramework.Semantics.OVERLAY, overlay);
                         }
                         else
                         {
-                            profile.References[NovaUtil.Semantics.OVERLAY].Add(overlay);
+                            profile.References[WAFramework.Semantics.OVERLAY].Add(overlay);
                         }
 
-                        overlay.AddReference(NovaUtil.Semantics.LAYOUT, overlayLayout);
+                        overlay.AddReference(WAFramework.Semantics.LAYOUT, overlayLayout);
                         Utils.WriteLog(App.LogMonitor.LogModules, App.LogMonitor.ModuleID, App.LogMonitor.IsEnabled, Utils.LogClient, System.IO.Path.GetFileName(new System.Diagnostics.StackFrame(true).GetFileName()), new System.Diagnostics.StackFrame(true).GetFileLineNumber(), "INFO", "ReadProfiles: after saving Overlay layout preset");
 
                     }
@@ -1251,12 +1251,12 @@ namespace ProfileManager
                     {
                         // Type 1 means a certificate file. Any other value uses the system
                         // certificate store.
-                        signature.CertificateType = SignaturesComponent.CertificateType.FILE;
+                        signature.CertificateType = SignaturesComponent.CertificateType.File;
 
                     }
                     else
                     {
-                        signature.CertificateType = SignaturesComponent.CertificateType.SYSTEM;
+                        signature.CertificateType = SignaturesComponent.CertificateType.System;
                     }
 
                     signature.SystemCertificateData.IssuedBy = parser.GetSetting(profileName, "Signature Cert IssuedBy");
@@ -1385,16 +1385,16 @@ namespace ProfileManager
                             signatureLayout.Pages = 0;
                         }
 
-                        if (!profile.References.ContainsKey(NovaUtil.Semantics.SIGNATURE))
+                        if (!profile.References.ContainsKey(WAFramework.Semantics.SIGNATURE))
                         {
-                            profile.AddReference(NovaUtil.Semantics.SIGNATURE, signature);
+                            profile.AddReference(WAFramework.Semantics.SIGNATURE, signature);
                         }
                         else
                         {
-                            profile.References[NovaUtil.Semantics.SIGNATURE].Add(signature);
+                            profile.References[WAFramework.Semantics.SIGNATURE].Add(signature);
                         }
 
-                        signature.AddReference(NovaUtil.Semantics.LAYOUT, signatureLayout);
+                        signature.AddReference(WAFramework.Semantics.LAYOUT, signatureLayout);
 
                         Utils.WriteLog(App.LogMonitor.LogModules, App.LogMonitor.ModuleID, App.LogMonitor.IsEnabled, Utils.LogClient, System.IO.Path.GetFileName(new System.Diagnostics.StackFrame(true).GetFileName()), new System.Diagnostics.StackFrame(true).GetFileLineNumber(), "INFO", "ReadProfiles: after saving Signature layout preset");
                     }
@@ -1406,7 +1406,7 @@ namespace ProfileManager
                     profile.PDFARGB = parser.GetSetting(profileName, "PDFA1BCompliant") == "0" ? false : true;
                     if (profile.PDFARGB)
                     {
-                        profile.PDFAVersion = NovaProfileComponent.PDFAVersion.PDFA1B;
+                        profile.PDFAVersion = NovaProfileComponent.PDFAVersion.PDFA1b;
                     }
 
                     advancedOptions.SilentPrint = parser.GetSetting(profileName, "SilentPrint") == "0" ? false : true;
@@ -1425,7 +1425,7 @@ namespace ProfileManager
                         textWatermarks.FontName = parser.GetSetting(profileName, "TextWM" + i.ToString() + "_Font");
                         // The font size is stored in thousandths. For example, 36000 becomes 36.0.
                         textWatermarks.FontSize = Convert.ToDouble(parser.GetSetting(profileName, "TextWM" + i.ToString() + "_Size")) / 1000;
-                        textWatermarks.FontType = (NovaUtil.FontType)Convert.ToInt32(parser.GetSetting(profileName, "TextWM" + i.ToString() + "_FontType"));
+                        textWatermarks.FontType = (NovaPDFUtils.NovaUtil.FontType)Convert.ToInt32(parser.GetSetting(profileName, "TextWM" + i.ToString() + "_FontType"));
 
                         textWatermarks.Bold = parser.GetSetting(profileName, "TextWM" + i.ToString() + "_Bold") == "0" ? false : true;
                         textWatermarks.Italic = parser.GetSetting(profileName, "TextWM" + i.ToString() + "_Italic") == "0" ? false : true;
@@ -1470,16 +1470,16 @@ namespace ProfileManager
                             tWMLayout.ZIndex = zIndex;
                             zIndex += 5;
                             
-                            if (!profile.References.ContainsKey(NovaUtil.Semantics.TEXT_WATERMARK))
+                            if (!profile.References.ContainsKey(WAFramework.Semantics.TEXT_WATERMARK))
                             {
-                                profile.AddReference(NovaUtil.Semantics.TEXT_WATERMARK, textWatermarks);
+                                profile.AddReference(WAFramework.Semantics.TEXT_WATERMARK, textWatermarks);
                             }
                             else
                             {
-                                profile.References[NovaUtil.Semantics.TEXT_WATERMARK].Add(textWatermarks);
+                                profile.References[WAFramework.Semantics.TEXT_WATERMARK].Add(textWatermarks);
                             }
                             
-                            textWatermarks.AddReference(NovaUtil.Semantics.LAYOUT, tWMLayout);
+                            textWatermarks.AddReference(WAFramework.Semantics.LAYOUT, tWMLayout);
                             Utils.WriteLog(App.LogMonitor.LogModules, App.LogMonitor.ModuleID, App.LogMonitor.IsEnabled, Utils.LogClient, System.IO.Path.GetFileName(new System.Diagnostics.StackFrame(true).GetFileName()), new System.Diagnostics.StackFrame(true).GetFileLineNumber(), "INFO", "ReadProfiles: after saving text watermark preset with name " + textWatermarks.Metadata.Name);
                         }
                     }
@@ -1562,65 +1562,65 @@ namespace ProfileManager
                             iWMLayout.ZIndex = zIndex;
                             zIndex += 5;
 
-                            if (!profile.References.ContainsKey(NovaUtil.Semantics.IMAGE_WATERMARK))
+                            if (!profile.References.ContainsKey(WAFramework.Semantics.IMAGE_WATERMARK))
                             {
-                                profile.AddReference(NovaUtil.Semantics.IMAGE_WATERMARK, imageWatermarks);
+                                profile.AddReference(WAFramework.Semantics.IMAGE_WATERMARK, imageWatermarks);
                             }
                             else
                             {
-                                profile.References[NovaUtil.Semantics.IMAGE_WATERMARK].Add(imageWatermarks);
+                                profile.References[WAFramework.Semantics.IMAGE_WATERMARK].Add(imageWatermarks);
                             }
                             
-                            imageWatermarks.AddReference(NovaUtil.Semantics.LAYOUT, iWMLayout);
+                            imageWatermarks.AddReference(WAFramework.Semantics.LAYOUT, iWMLayout);
                             Utils.WriteLog(App.LogMonitor.LogModules, App.LogMonitor.ModuleID, App.LogMonitor.IsEnabled, Utils.LogClient, System.IO.Path.GetFileName(new System.Diagnostics.StackFrame(true).GetFileName()), new System.Diagnostics.StackFrame(true).GetFileLineNumber(), "INFO", "ReadProfiles: after saving image watermark preset with name " + imageWatermarks.Metadata.Name);
                         }
                     }
 
                     // All sub-presets are linked to the profile before anything is saved, so that
                     // saving the profile stores a complete reference tree.
-                    links.AddReference(NovaUtil.Semantics.BORDER, borders);
-                    profile.AddReference(NovaUtil.Semantics.LINK, links);
-                    profile.AddReference(NovaUtil.Semantics.VIEWER_OPTION, viewerOptions);
-                    profile.AddReference(NovaUtil.Semantics.ADVANCED_OPTION, advancedOptions);
-                    profile.AddReference(NovaUtil.Semantics.CONTENT_COMPRESSION, imageCompression);
-                    profile.AddReference(NovaUtil.Semantics.DOCUMENT_INFO, docInfo);
-                    profile.AddReference(NovaUtil.Semantics.IMAGE_CONVERSION, imageConversion);
-                    profile.AddReference(NovaUtil.Semantics.IMAGE_DOWNSAMPLING, imageDownsampling);
-                    profile.AddReference(NovaUtil.Semantics.SAVE, saveOptions);
-                    profile.AddReference(NovaUtil.Semantics.SECURITY, security);
-                    profile.AddReference(NovaUtil.Semantics.FONT, fonts);
-                    profile.AddReference(NovaUtil.Semantics.BOOKMARKS, bookmarks);
-                    profile.AddReference(NovaUtil.Semantics.CONTENT, content);
-                    content.AddReference(NovaUtil.Semantics.LAYOUT, layout);
-                    layout.AddReference(NovaUtil.Semantics.BORDER, layoutBorders);
+                    links.AddReference(WAFramework.Semantics.BORDER, borders);
+                    profile.AddReference(WAFramework.Semantics.LINK, links);
+                    profile.AddReference(WAFramework.Semantics.VIEWER_OPTION, viewerOptions);
+                    profile.AddReference(WAFramework.Semantics.ADVANCED_OPTION, advancedOptions);
+                    profile.AddReference(WAFramework.Semantics.CONTENT_COMPRESSION, imageCompression);
+                    profile.AddReference(WAFramework.Semantics.DOCUMENT_INFO, docInfo);
+                    profile.AddReference(WAFramework.Semantics.IMAGE_CONVERSION, imageConversion);
+                    profile.AddReference(WAFramework.Semantics.IMAGE_DOWNSAMPLING, imageDownsampling);
+                    profile.AddReference(WAFramework.Semantics.SAVE, saveOptions);
+                    profile.AddReference(WAFramework.Semantics.SECURITY, security);
+                    profile.AddReference(WAFramework.Semantics.FONT, fonts);
+                    profile.AddReference(WAFramework.Semantics.BOOKMARKS, bookmarks);
+                    profile.AddReference(WAFramework.Semantics.CONTENT, content);
+                    content.AddReference(WAFramework.Semantics.LAYOUT, layout);
+                    layout.AddReference(WAFramework.Semantics.BORDER, layoutBorders);
                     // At most one e-mail preset is attached. MAPI is preferred, and SMTP is used
                     // only when there is no MAPI preset.
                     if (emailMAPI != null)
                     {
-                        profile.AddReference(NovaUtil.Semantics.MAPI, emailMAPI);
+                        profile.AddReference(WAFramework.Semantics.MAPI, emailMAPI);
                         NovaUtil.Instance.SavePreset(emailMAPI, true);
                     }
                     else if (emailSmtp != null)
                     {
-                        profile.AddReference(NovaUtil.Semantics.SMTP, emailSmtp);
+                        profile.AddReference(WAFramework.Semantics.SMTP, emailSmtp);
                         NovaUtil.Instance.SavePreset(emailSmtp, true);
                     }
 
                     if (delete != null)
                     {
-                        profile.AddReference(NovaUtil.Semantics.DELETE, delete);
+                        profile.AddReference(WAFramework.Semantics.DELETE, delete);
                         NovaUtil.Instance.SavePreset(delete, true);
                     }
 
                     if (habitatRun != null)
                     {
-                        profile.AddReference(NovaPDFUtils.NovaUtil.Semantics.RUN, habitatRun);
+                        profile.AddReference(WAFramework.Semantics.RUN, habitatRun);
                         NovaUtil.Instance.SavePreset(habitatRun, true);
                     }
 
                     if (merge != null)
                     {
-                        profile.AddReference(NovaPDFUtils.NovaUtil.Semantics.MERGE, merge);
+                        profile.AddReference(WAFramework.Semantics.MERGE, merge);
                         // The merge feature is turned on only when a merge preset exists.
                         profile.EnableMerge = true;
                         NovaUtil.Instance.SavePreset(merge, true);
@@ -1648,16 +1648,16 @@ namespace ProfileManager
                     int executionOrder = 0;
                     // put order
                     WAFramework.Preset importProfile = NovaUtil.Instance.LoadPreset(profile.Id, false, false);
-                    foreach (KeyValuePair<String, System.Collections.ObjectModel.Collection<WAFramework.Preset>> pair in generateTemplate.References)
+                    foreach (KeyValuePair<String, List<WAFramework.Preset>> pair in generateTemplate.References)
                     {
                         // A semantic from the template is copied in when the profile lacks it. In
                         // the OEM version, an imported RUN reference is also removed and replaced
                         // with the template's.
-                        if (!importProfile.References.ContainsKey(pair.Key) || (pair.Key == NovaPDFUtils.NovaUtil.Semantics.RUN && importProfile.References.ContainsKey(pair.Key) && App.IsOEMVersion))
+                        if (!importProfile.References.ContainsKey(pair.Key) || (pair.Key == WAFramework.Semantics.RUN && importProfile.References.ContainsKey(pair.Key) && App.IsOEMVersion))
                         {
-                            if (pair.Key == NovaPDFUtils.NovaUtil.Semantics.RUN && importProfile.References.ContainsKey(pair.Key) && App.IsOEMVersion)
+                            if (pair.Key == WAFramework.Semantics.RUN && importProfile.References.ContainsKey(pair.Key) && App.IsOEMVersion)
                             {
-                                importProfile.References.Remove(NovaPDFUtils.NovaUtil.Semantics.RUN);
+                                importProfile.References.Remove(WAFramework.Semantics.RUN);
                             }
                             foreach (WAFramework.Preset member in pair.Value)
                             {
@@ -1673,67 +1673,67 @@ namespace ProfileManager
                     // run, MAPI, SMTP, delete. For example, with all of them present except MAPI,
                     // the order is generate 0, open 1, run 2, SMTP 3, delete 4. A missing category
                     // is skipped and the rest move up.
-                    if (importProfile.References.ContainsKey(NovaUtil.Semantics.GENERATE))
+                    if (importProfile.References.ContainsKey(WAFramework.Semantics.GENERATE))
                     {
-                        (importProfile.References[NovaUtil.Semantics.GENERATE][0].References[NovaUtil.Semantics.ACTION][0] as ActionComponent.ActionPreset).ExecutionIndex = executionOrder++;
+                        (importProfile.References[WAFramework.Semantics.GENERATE][0].References[WAFramework.Semantics.ACTION][0] as ActionComponent.ActionPreset).ExecutionIndex = executionOrder++;
                     }
 
-                    if (importProfile.References.ContainsKey(NovaUtil.Semantics.OPEN))
+                    if (importProfile.References.ContainsKey(WAFramework.Semantics.OPEN))
                     {
                         // Without a custom viewer run, the template's open action stays enabled.
                         // When a custom run exists, the open action is turned off but still gets
                         // an index.
                         if (!useDefault)
                         {
-                            (importProfile.References[NovaUtil.Semantics.OPEN][0].References[NovaUtil.Semantics.ACTION][0] as ActionComponent.ActionPreset).Execute = false;
+                            (importProfile.References[WAFramework.Semantics.OPEN][0].References[WAFramework.Semantics.ACTION][0] as ActionComponent.ActionPreset).Execute = false;
                         }
-                        (importProfile.References[NovaUtil.Semantics.OPEN][0].References[NovaUtil.Semantics.ACTION][0] as ActionComponent.ActionPreset).ExecutionIndex = executionOrder++;
+                        (importProfile.References[WAFramework.Semantics.OPEN][0].References[WAFramework.Semantics.ACTION][0] as ActionComponent.ActionPreset).ExecutionIndex = executionOrder++;
                     }
 
-                    if (importProfile.References.ContainsKey(NovaUtil.Semantics.RUN))
+                    if (importProfile.References.ContainsKey(WAFramework.Semantics.RUN))
                     {
                         // A RUN preset without references gets a new action. A failure in this
                         // action does not stop the actions that follow it, and the action takes
                         // the RUN preset's name, privacy and creator.
-                        if (importProfile.References[NovaUtil.Semantics.RUN][0].References.Count == 0)
+                        if (importProfile.References[WAFramework.Semantics.RUN][0].References.Count == 0)
                         {
-                            ActionComponent.ActionPreset newAction = NovaUtil.CreateNewContextualPreset(WAFramework.Semantics.PROFILE + "/" + WAFramework.Semantics.GENERATE + "/" + NovaUtil.Semantics.ACTION) as ActionComponent.ActionPreset;
-                            newAction.ActionName = importProfile.References[NovaUtil.Semantics.RUN][0].Metadata.Name;
-                            newAction.Metadata = importProfile.References[NovaUtil.Semantics.RUN][0].Metadata;
-                            newAction.FailAction = ActionComponent.FailActionType.CONTINUE_ON_FAIL;
+                            ActionComponent.ActionPreset newAction = NovaUtil.CreateNewContextualPreset(WAFramework.Semantics.PROFILE + "/" + WAFramework.Semantics.GENERATE + "/" + WAFramework.Semantics.ACTION) as ActionComponent.ActionPreset;
+                            newAction.ActionName = importProfile.References[WAFramework.Semantics.RUN][0].Metadata.Name;
+                            newAction.Metadata = importProfile.References[WAFramework.Semantics.RUN][0].Metadata;
+                            newAction.FailAction = ActionComponent.FailActionType.Continue;
                             newAction.IsDefault = false;
                             newAction.IsTemporary = true;
-                            newAction.IsPrivate = importProfile.References[NovaUtil.Semantics.RUN][0].IsPrivate;
-                            newAction.Creator = importProfile.References[NovaUtil.Semantics.RUN][0].Creator;
+                            newAction.IsPrivate = importProfile.References[WAFramework.Semantics.RUN][0].IsPrivate;
+                            newAction.Creator = importProfile.References[WAFramework.Semantics.RUN][0].Creator;
                             newAction.Id = Guid.NewGuid();
 
-                            importProfile.References[NovaUtil.Semantics.RUN][0].AddReference(NovaUtil.Semantics.ACTION, newAction);
+                            importProfile.References[WAFramework.Semantics.RUN][0].AddReference(WAFramework.Semantics.ACTION, newAction);
                         }
-                        (importProfile.References[NovaUtil.Semantics.RUN][0].References[NovaUtil.Semantics.ACTION][0] as ActionComponent.ActionPreset).ExecutionIndex = executionOrder++;
+                        (importProfile.References[WAFramework.Semantics.RUN][0].References[WAFramework.Semantics.ACTION][0] as ActionComponent.ActionPreset).ExecutionIndex = executionOrder++;
                     }
 
 
-                    if (importProfile.References.ContainsKey(NovaUtil.Semantics.MAPI))
+                    if (importProfile.References.ContainsKey(WAFramework.Semantics.MAPI))
                     {
-                        foreach (WAFramework.Preset preset in importProfile.References[NovaUtil.Semantics.MAPI])
+                        foreach (WAFramework.Preset preset in importProfile.References[WAFramework.Semantics.MAPI])
                         {
-                            (((preset as EmailMapiComponent.EmailMapiPreset).References[NovaUtil.Semantics.ACTION][0] as ActionComponent.ActionPreset)).ExecutionIndex = executionOrder++;
+                            (((preset as EmailMapiComponent.EmailMapiPreset).References[WAFramework.Semantics.ACTION][0] as ActionComponent.ActionPreset)).ExecutionIndex = executionOrder++;
                         }
                     }
 
-                    if (importProfile.References.ContainsKey(NovaUtil.Semantics.SMTP))
+                    if (importProfile.References.ContainsKey(WAFramework.Semantics.SMTP))
                     {
-                        foreach (WAFramework.Preset preset in importProfile.References[NovaUtil.Semantics.SMTP])
+                        foreach (WAFramework.Preset preset in importProfile.References[WAFramework.Semantics.SMTP])
                         {
-                            (((preset as EmailSmtpComponent.EmailSmtpPreset).References[NovaUtil.Semantics.ACTION][0] as ActionComponent.ActionPreset)).ExecutionIndex = executionOrder++;
+                            (((preset as EmailSmtpComponent.EmailSmtpPreset).References[WAFramework.Semantics.ACTION][0] as ActionComponent.ActionPreset)).ExecutionIndex = executionOrder++;
                         }
                     }
 
-                    if (importProfile.References.ContainsKey(NovaUtil.Semantics.DELETE))
+                    if (importProfile.References.ContainsKey(WAFramework.Semantics.DELETE))
                     {
-                        foreach (WAFramework.Preset preset in importProfile.References[NovaUtil.Semantics.DELETE])
+                        foreach (WAFramework.Preset preset in importProfile.References[WAFramework.Semantics.DELETE])
                         {
-                            (((preset as AfterSaveDeleteComponent.AfterSaveDeletePreset).References[NovaUtil.Semantics.ACTION][0] as ActionComponent.ActionPreset)).ExecutionIndex = executionOrder++;
+                            (((preset as AfterSaveDeleteComponent.AfterSaveDeletePreset).References[WAFramework.Semantics.ACTION][0] as ActionComponent.ActionPreset)).ExecutionIndex = executionOrder++;
                         }
                     }
 

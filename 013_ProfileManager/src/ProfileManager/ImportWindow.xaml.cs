@@ -13,7 +13,6 @@ using NovaPDFComponent.AfterSaveDeleteComponentNamespace;
 using NovaPDFComponent.EmailMapiComponentNamespace;
 using NovaPDFComponent.EmailSmtpComponentNamespace;
 using NovaPDFComponent.LayoutComponentNamespace;
-using NovaPDFComponent.SaveComponentNamespace;
 using NovaPDFComponent.NovaProfileComponentNamespace;
 
 namespace ProfileManager
@@ -214,11 +213,11 @@ namespace ProfileManager
                                         mergePreset.Default();
                                         if (fileExistsAction == "AppendToExisting")
                                         {
-                                            mergePreset.MergeType = MergeData.MergeType.AddToEnd;
+                                            mergePreset.MergeType = MergeData.MergeType.AppendAtTheEnd;
                                         }
                                         else
                                         {
-                                            mergePreset.MergeType = MergeData.MergeType.InsertBefore;
+                                            mergePreset.MergeType = MergeData.MergeType.InsertAtTheBeginning;
                                         }
 
                                         mergePreset.PDFPassword = GetPresetXmlData(preset.Data, "PDFPassword");
@@ -285,9 +284,9 @@ namespace ProfileManager
                                 semantic = Semantics.MAPI;
                                 if (sendAction.Equals("OpenDefaultClient"))
                                 {
-                                    (emailPreset as EmailMapiPreset).SendAction = SendEmailAction.OpenEmailClient;
+                                    (emailPreset as EmailMapiPreset).SendAction = SendEmailAction.OpenDefaultClient;
                                 }
-                                else (emailPreset as EmailMapiPreset).SendAction = SendEmailAction.SendEmailClient;
+                                else (emailPreset as EmailMapiPreset).SendAction = SendEmailAction.SendDefaultClient;
                             }
                             else
                             {
@@ -301,7 +300,7 @@ namespace ProfileManager
                             emailPreset.Metadata.Description = GetPresetXmlData(GetPresetXmlData(presetData, "Metadata"), "Description");
                             emailPreset.IsTemporary = false;
                             emailPreset.IsPrivate = Convert.ToBoolean(GetPresetXmlData(presetData, "IsPrivate"));
-                            emailPreset.Creator = GetPresetXmlData(presetData, "Creator").Equals("Administrator") ? PresetCreator.ADMIN : PresetCreator.USER;
+                            emailPreset.Creator = GetPresetXmlData(presetData, "Creator").Equals("Administrator") ? PresetCreator.Administrator : PresetCreator.User;
                             break;
                         }
                     }
@@ -433,7 +432,7 @@ namespace ProfileManager
         {
             ActionPreset actionPreset = NovaUtil.CreateNewContextualPreset(Semantics.PROFILE + "/" + Semantics.GENERATE + "/" + Semantics.ACTION) as ActionPreset;
             actionPreset.ActionName = parentPreset.Name;
-            actionPreset.FailAction = FailActionType.AbortAndUndo;
+            actionPreset.FailAction = FailActionType.Stop;
             actionPreset.IsDefault = false;
             actionPreset.IsTemporary = true;
             actionPreset.IsPrivate = parentPreset.IsPrivate;
@@ -550,7 +549,7 @@ namespace ProfileManager
                         {
                             if (!Convert.ToBoolean(GetPresetXmlData(presetData, "EvenPage")))
                             {
-                                pages = PagesType.Custom;
+                                pages = PagesType.Range;
                                 rangeNumber = GetPresetXmlData(presetData, "RangePages");
                             }
                             else

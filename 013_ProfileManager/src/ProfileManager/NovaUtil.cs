@@ -202,9 +202,13 @@ namespace ProfileManager
 
                     RsaKeyParameters publicKey = Cryptography.DecodeRSAPublicKey();
                     ISigner sig = SignerUtilities.GetSigner("Sha1WithRSAEncryption");
-                    sig.Init(false, publicKey);
-                    sig.BlockUpdate(data, 0, data.Length);
-                    if (sig.VerifySignature(signature))
+                    // Without the maker's key no licence verifies.
+                    if (publicKey != null)
+                    {
+                        sig.Init(false, publicKey);
+                        sig.BlockUpdate(data, 0, data.Length);
+                    }
+                    if (publicKey != null && sig.VerifySignature(signature))
                     {
                         lines = dataEncoded.Split(new string[] { "\n" }, StringSplitOptions.None);
                         foreach (string iter in lines)
@@ -1416,13 +1420,13 @@ namespace ProfileManager
                             if (saveTokens)
                             {
                                 if (linkData.Child is NovaPDFComponent.EmailOAuthComponentNamespace.EmailOAuthPreset)
-                                    if ((linkData.Child as NovaPDFComponent.EmailOAuthComponentNamespace.EmailOAuthPreset).AccountType == NovaPDFComponent.EmailOAuthComponentNamespace.AccountUsageType.Shared)
+                                    if ((linkData.Child as NovaPDFComponent.EmailOAuthComponentNamespace.EmailOAuthPreset).AccountType == NovaPDFComponent.EmailOAuthComponentNamespace.AccountUsageType.SameAccount)
                                         refAndAccessTokens = client.GetPresetTokens(App.OEMID, linkData.Child.Id);
                             }
                             linkData.Child.Id = Guid.NewGuid();
-                            if (linkData.Child.Creator == WAFramework.PresetCreator.VendorDefault && !App.VendorMode)
+                            if (linkData.Child.Creator == WAFramework.PresetCreator.Vendor && !App.VendorMode)
                             {
-                                linkData.Child.Creator = NovaUtil.Instance.AdminMode ? WAFramework.PresetCreator.AdministratorDefault : WAFramework.PresetCreator.UserDefined;
+                                linkData.Child.Creator = NovaUtil.Instance.AdminMode ? WAFramework.PresetCreator.Administrator : WAFramework.PresetCreator.User;
                             }
                             if (saveTokens && refAndAccessTokens != null)
                             {
@@ -1439,11 +1443,11 @@ namespace ProfileManager
                     if (saveTokens)
                     {
                         if (deserializedPresets[id] is NovaPDFComponent.EmailOAuthComponentNamespace.EmailOAuthPreset)
-                            if ((deserializedPresets[id] as NovaPDFComponent.EmailOAuthComponentNamespace.EmailOAuthPreset).AccountType == NovaPDFComponent.EmailOAuthComponentNamespace.AccountUsageType.Shared)
+                            if ((deserializedPresets[id] as NovaPDFComponent.EmailOAuthComponentNamespace.EmailOAuthPreset).AccountType == NovaPDFComponent.EmailOAuthComponentNamespace.AccountUsageType.SameAccount)
                                 refAndAccessTokens = client.GetPresetTokens(App.OEMID, deserializedPresets[id].Id);
                     }
                     deserializedPresets[id].IsDefault = false;
-                    deserializedPresets[id].Creator = WAFramework.PresetCreator.UserDefined;
+                    deserializedPresets[id].Creator = WAFramework.PresetCreator.User;
                     deserializedPresets[id].IsPrivate = true;
                     deserializedPresets[id].Id = Guid.NewGuid();
                     if (saveTokens && refAndAccessTokens != null)
@@ -1457,7 +1461,7 @@ namespace ProfileManager
                 {
                     foreach (WAFramework.Preset p in deserializedPresets.Values)
                     {
-                        if (p.Creator == WAFramework.PresetCreator.VendorDefault && !p.IsRoot)
+                        if (p.Creator == WAFramework.PresetCreator.Vendor && !p.IsRoot)
                         {
                             if (!MainWindow.ConsiderVendor)
                             {
@@ -1568,7 +1572,7 @@ namespace ProfileManager
             if (regenerate && deserializedPresets[id].IsTemporary)
             {
                 deserializedPresets[id].IsDefault = false;
-                deserializedPresets[id].Creator = WAFramework.PresetCreator.UserDefined;
+                deserializedPresets[id].Creator = WAFramework.PresetCreator.User;
                 deserializedPresets[id].IsPrivate = true;
                 deserializedPresets[id].Id = Guid.NewGuid();
             }
@@ -1590,13 +1594,13 @@ namespace ProfileManager
                 IsPrivate = preset.IsPrivate,
                 IsProfile = preset.IsRoot,
                 IsTemporary = preset.IsTemporary,
-                IsVendor = preset.Creator == WAFramework.PresetCreator.VendorDefault,
+                IsVendor = preset.Creator == WAFramework.PresetCreator.Vendor,
                 LastSave = setCurrentTime ? DateTime.UtcNow : preset.LastSaved,
                 TypeGuid = preset.Component,
                 Name = preset.Metadata.Name
             };
         }
-        public void SavePreset(WAFramework.Preset preset, bool saveTree)
+        public void SavePreset(WAFramework.Preset preset, bool saveTree = true)
         {
             Utils.WriteLog(App.LogMonitor.LogModules, App.LogMonitor.ModuleID, App.LogMonitor.IsEnabled, Utils.LogClient, Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "SavePreset: start saving preset with id: " + preset.Id.ToString());
             WAFServiceContract client;
@@ -1613,7 +1617,7 @@ namespace ProfileManager
 
             if (NovaUtil.Instance.AdminMode)
             {
-                preset.Creator = WAFramework.PresetCreator.AdministratorDefault;
+                preset.Creator = WAFramework.PresetCreator.Administrator;
 
                     if (preset.IsDefault)
                     {
@@ -1622,7 +1626,7 @@ namespace ProfileManager
             }
             if (App.VendorMode)
             {
-                preset.Creator = WAFramework.PresetCreator.VendorDefault;
+                preset.Creator = WAFramework.PresetCreator.Vendor;
                 preset.IsPrivate = false;
             }
 
@@ -2029,7 +2033,7 @@ namespace ProfileManager
                     {
                         if (!App.VendorMode)
                         {
-                            if (preset.Creator == WAFramework.PresetCreator.VendorDefault && !preset.IsRoot)
+                            if (preset.Creator == WAFramework.PresetCreator.Vendor && !preset.IsRoot)
                             {
                                 if (!MainWindow.ConsiderVendor)
                                 {
@@ -2051,8 +2055,8 @@ namespace ProfileManager
                             }
                         }
                         if (App.VendorMode ||
-                                (MainWindow.ConsiderVendor && (!preset.IsDefault || preset.Creator != WAFramework.PresetCreator.VendorDefault))
-                                || (preset.Creator != WAFramework.PresetCreator.VendorDefault || !MainWindow.ConsiderVendor
+                                (MainWindow.ConsiderVendor && (!preset.IsDefault || preset.Creator != WAFramework.PresetCreator.Vendor))
+                                || (preset.Creator != WAFramework.PresetCreator.Vendor || !MainWindow.ConsiderVendor
                                     && semanticPath == WAFramework.Semantics.PROFILE + "/"
                                         && profilePreset.References.Keys.Contains(Instance.Views[componentGuid].Semantic) && profilePreset.References[Instance.Views[componentGuid].Semantic][0].Id == preset.Id))
                         {
@@ -2089,7 +2093,7 @@ namespace ProfileManager
         }
         public void GetSemanticPaths(WAFramework.Preset root, ObservableCollection<string> paths, ObservableCollection<WAFramework.Preset> targets, string currentPath)
         {
-            foreach (KeyValuePair<string,Collection<WAFramework.Preset>> child in root.References)
+            foreach (KeyValuePair<string,List<WAFramework.Preset>> child in root.References)
             {
                 foreach (var item in child.Value)
                 {

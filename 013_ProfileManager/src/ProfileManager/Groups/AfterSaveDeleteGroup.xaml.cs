@@ -2,8 +2,6 @@ namespace ProfileManager.Groups {
     using System.Windows;
     using NovaPDFComponent.AfterSaveDeleteComponentNamespace;
     using WAFramework;
-    using Value = NovaPDFComponent.AfterSaveDeleteComponentNamespace.Value;
-    using Base = WAFramework.Base;
     /// <summary>
     /// Interaction logic for AfterSaveDeleteGroup.xaml
     /// </summary>

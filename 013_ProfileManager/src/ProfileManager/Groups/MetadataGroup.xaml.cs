@@ -3,8 +3,6 @@ namespace ProfileManager.Groups {
     using System.Windows.Controls;
     using NovaPDFComponent.MetadataComponentNamespace;
     using WAFramework;
-    using Value = NovaPDFComponent.MetadataComponentNamespace.Value;
-    using Base = WAFramework.Base;
 
     public partial class MetadataGroup : NovaWork {
         public MetadataGroup() {

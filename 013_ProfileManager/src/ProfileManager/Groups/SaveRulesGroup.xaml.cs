@@ -3,8 +3,6 @@ namespace ProfileManager.Groups {
     using System.Windows.Controls;
     using NovaPDFComponent.SaveRulesComponentNamespace;
     using WAFramework;
-    using Value = NovaPDFComponent.SaveRulesComponentNamespace.Value;
-    using Base = WAFramework.Base;
     /// <summary>
     /// Interaction logic for SaveRulesGroup.xaml
     /// </summary>
