@@ -92,7 +92,7 @@ namespace ScaleLayoutPlugin.Tests
         [Fact]
         public void SavedImageWatermarkGoesThroughScaleLayoutAndStaysAsSaved()
         {
-            // What the Profile Manager's SavePreset sends for an image watermark, then its special operation.
+            // What NovaUtil.SavePreset sends for an image watermark, then its special operation.
             Preset watermark = new Preset
             {
                 Id = Guid.NewGuid(), TypeGuid = new Guid("{6A75C3BA-38B0-4ed4-97B1-8610CFE74BAC}"), Name = "Logo",
