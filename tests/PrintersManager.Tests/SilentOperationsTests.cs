@@ -1,44 +1,18 @@
 using System;
 using System.Diagnostics;
 using System.IO;
-using System.Net;
-using System.Net.Sockets;
 using System.ServiceModel;
-using System.Threading;
 using NovaPDFUtils.NovaUtil;
 using ServiceClient.WAFService;
 using Xunit;
 
 namespace PrintersManager.Tests
 {
-    /// <summary>
-    /// Runs the WAF service in this process, opened as the host opens it; Mono's ServiceHost leaves
-    /// a transaction on the thread that closes it, so it is closed on a thread of its own.
-    /// </summary>
-    public class ServiceFixture : IDisposable
+    /// <summary>The WAF service in this process, for the tests' OEM.</summary>
+    public class ServiceFixture : global::Tests.Shared.InProcessService
     {
-        public readonly ServiceHost Host;
-        public readonly string Address;
-
-        public ServiceFixture()
+        public ServiceFixture() : base(SilentOperationsTests.Oem)
         {
-            CreateDatabases.Program.Create(SilentOperationsTests.Oem);
-            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            Uri baseAddress = new Uri("http://localhost:" + port + "/TestService");
-            Host = new ServiceHost(typeof(WAFServiceNamespace.WafService), baseAddress);
-            Host.AddServiceEndpoint(typeof(WAFServiceNamespace.WAFServiceContract), new BasicHttpBinding(), "Soap");
-            Host.Open();
-            Address = baseAddress + "/Soap";
-        }
-
-        public void Dispose()
-        {
-            var closing = new Thread(Host.Close);
-            closing.Start();
-            closing.Join();
         }
     }
 

@@ -1,7 +1,5 @@
 using System;
 using System.Collections.ObjectModel;
-using System.Net;
-using System.Net.Sockets;
 using System.ServiceModel;
 using ServiceClient.WAFService;
 using Xunit;
@@ -15,28 +13,19 @@ namespace ServiceClient.Tests
     public class WAFServiceClientTests : IDisposable
     {
         private const string Oem = "TestClient";
-        private readonly ServiceHost host;
+        private readonly global::Tests.Shared.InProcessService service;
         private readonly string address;
 
         public WAFServiceClientTests()
         {
             System.IO.File.Delete(CreateDatabases.Program.Create(Oem));
-            CreateDatabases.Program.Create(Oem);
-
-            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            Uri baseAddress = new Uri("http://localhost:" + port + "/TestService");
-            host = new ServiceHost(typeof(WAFServiceNamespace.WafService), baseAddress);
-            host.AddServiceEndpoint(typeof(WAFServiceNamespace.WAFServiceContract), new BasicHttpBinding(), "Soap");
-            host.Open();
-            address = baseAddress + "/Soap";
+            service = new global::Tests.Shared.InProcessService(Oem);
+            address = service.Address;
         }
 
         public void Dispose()
         {
-            host.Close();
+            service.Dispose();
         }
 
         [Fact]

@@ -1,45 +1,17 @@
 using System;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.ServiceModel;
-using System.Threading;
 using ServiceClient.WAFService;
 using Telemetry;
 using Xunit;
 
 namespace Telemetry.Tests
 {
-    /// <summary>
-    /// Runs the WAF service in this process, opened as the host opens it. Mono's ServiceHost.Close
-    /// leaves a completed TransactionScope as its thread's ambient one, which makes any later
-    /// SQLite Open on that thread throw, so the host is opened once and closed at the end on a
-    /// thread of its own.
-    /// </summary>
-    public class ServiceFixture : IDisposable
+    /// <summary>The WAF service in this process, for the tests' OEM.</summary>
+    public class ServiceFixture : global::Tests.Shared.InProcessService
     {
-        public readonly ServiceHost Host;
-        public readonly string Address;
-
-        public ServiceFixture()
+        public ServiceFixture() : base(ControlsManagementTests.Oem)
         {
-            CreateDatabases.Program.Create(ControlsManagementTests.Oem);
-            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            Uri baseAddress = new Uri("http://localhost:" + port + "/TestService");
-            Host = new ServiceHost(typeof(WAFServiceNamespace.WafService), baseAddress);
-            Host.AddServiceEndpoint(typeof(WAFServiceNamespace.WAFServiceContract), new BasicHttpBinding(), "Soap");
-            Host.Open();
-            Address = baseAddress + "/Soap";
-        }
-
-        public void Dispose()
-        {
-            var closing = new Thread(Host.Close);
-            closing.Start();
-            closing.Join();
         }
     }
 
