@@ -359,7 +359,7 @@ namespace UpdateApplication
                 {
                     // lastUpdate is shown with the month name, a two-digit day, a four-digit year
                     // and 24-hour time.
-                    MessageBox.Show(String.Format(UpdateApplication.MainWindow._resources["ErrorUpdateMessage"].ToString(), Convert.ToDateTime(mainWindow.lastUpdate).ToString("MMMM dd, yyyy H:mm:ss")),
+                    MessageBox.Show(String.Format(UpdateApplication.MainWindow._resources["ErrorUpdateMessage"].ToString(), DateTime.FromFileTimeUtc(Convert.ToInt64(mainWindow.lastUpdate)).ToString("MMMM dd, yyyy H:mm:ss")),
                             String.Format(UpdateApplication.MainWindow._resources["MainWindowTitle"].ToString(), productName, MajorVersion), MessageBoxButton.OK, MessageBoxImage.Hand);
                 }
                 return true;
