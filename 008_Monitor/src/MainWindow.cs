@@ -702,27 +702,8 @@ namespace Monitor
 					WindowStartupLocation = WindowStartupLocation.CenterOwner
 				};
                 box.ShowDialog();
-				// Close does not return from this method, so the lines below still run once the
-				// window has been asked to close.
 				this.Close();
 			}
-			// Falls back to 8501 when the registry key is missing. If the key exists but has no
-			// ServicePort value, GetValue returns null and ToString throws.
-			string port = "8501";
-			string path = @"SOFTWARE\Prilaria\novaPDF " + App.MajorVersion;
-			Microsoft.Win32.RegistryKey key = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(path);
-			if (key != null)
-				port = key.GetValue("ServicePort").ToString();
-
-			toolsControl.Port = Convert.ToInt32(port);
-			toolsControl.OemID = OEMID;
-			toolsControl.Client = client;
-			toolsControl.ParentWindow = this;
-			if (About.IsOEMVersion || About.IsSDKVersion)
-				toolsControl.Edition = ActivationClientLibrary.ProductEdition.Standard;
-			else
-				toolsControl.Edition = ActivationClientLibrary.ProductEdition.Professional;
-			toolsControl.ctrlMng = controlsManagement;
 		}
 
 		private void RealTimeMonitorListView_PreviewMouseUp(object sender, MouseButtonEventArgs e)

@@ -491,6 +491,23 @@ namespace Monitor
                 ServiceClient.Utils.WriteLog(App.LogMonitor.LogModules, App.LogMonitor.ModuleID, App.LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, System.IO.Path.GetFileName(new System.Diagnostics.StackFrame(true).GetFileName()), new System.Diagnostics.StackFrame(true).GetFileLineNumber(), "TRACE", "MainWindow: after GetPrintersByOEMID");
                 ServiceClient.Utils.WriteLog(App.LogMonitor.LogModules, App.LogMonitor.ModuleID, App.LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, System.IO.Path.GetFileName(new System.Diagnostics.StackFrame(true).GetFileName()), new System.Diagnostics.StackFrame(true).GetFileLineNumber(), "TRACE", "MainWindow: after selecting FirstPrinter");
 
+                // Falls back to 8501 when the registry key is missing. If the key exists but has no
+                // ServicePort value, GetValue returns null and ToString throws.
+                string port = "8501";
+                string path = @"SOFTWARE\Prilaria\novaPDF " + App.MajorVersion;
+                Microsoft.Win32.RegistryKey key = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(path);
+                if (key != null)
+                    port = key.GetValue("ServicePort").ToString();
+
+                toolsControl.Port = Convert.ToInt32(port);
+                toolsControl.OemID = OEMID;
+                toolsControl.Client = client;
+                toolsControl.ParentWindow = this;
+                if (isOEMEdition || isSDKEdition)
+                    toolsControl.Edition = ActivationClientLibrary.ProductEdition.Standard;
+                else
+                    toolsControl.Edition = ActivationClientLibrary.ProductEdition.Professional;
+
                 periodsComboBox.Items.Add(App._resources["RecentHourPeriod"].ToString());
                 periodsComboBox.Items.Add(App._resources["LastHourPeriod"].ToString());
                 periodsComboBox.Items.Add(App._resources["TodayPeriod"].ToString());
@@ -697,6 +714,7 @@ namespace Monitor
 
             HwndSource source = PresentationSource.FromVisual(this) as HwndSource;
             source.AddHook(WndProc);
+            toolsControl.ctrlMng = controlsManagement;
         }
 
         /// <summary>
