@@ -92,6 +92,7 @@ namespace Startup
                 (this.DataContext as SettingsViewModel).ShowSelectProfile = false;
                 (this.DataContext as SettingsViewModel).UseDefaultSettings = false;
                 (this.DataContext as SettingsViewModel).UseProfile = false;
+                (this.DataContext as SettingsViewModel).LoadPrinterChoice(MainWindow.OemID, PrinterName);
                 // Every option starts disabled and the hint hidden. Each branch below re-enables
                 // only what the policy allows.
                 showSelectProfileRadioButton.IsEnabled = false;

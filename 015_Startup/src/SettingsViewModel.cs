@@ -43,19 +43,43 @@ namespace Startup
         /// Keeps the choice for the printer where PrintingSettingsWindow reads it back and the
         /// Profile Manager shares it, HKCU SOFTWARE\Prilaria\&lt;product&gt; &lt;major&gt;\&lt;oem&gt;\&lt;printer,
         /// its backslashes as commas&gt;: ShowSelectProfileDialog "1" to ask each time, else "0";
-        /// ActiveProfileGUID the profile chosen ("{id}"), or empty for the default settings.
+        /// ActiveProfileGUID the profile chosen ("{id}"), or empty for the default settings, which
+        /// keep MergeAllDocs and ConvertEachDoc ("1" or "0"), FolderName and FileName beside it.
         /// </summary>
         public void SavePrinterChoice(string oemID, string printerName)
         {
-            string product = Path.GetFileName(Path.GetDirectoryName(UtilOps.GetOemFolder(oemID)));
-            using (RegistryKey key = Registry.CurrentUser.CreateSubKey(@"SOFTWARE\Prilaria\" + product + "\\" + oemID + "\\" + printerName.Replace('\\', ',')))
+            using (RegistryKey key = Registry.CurrentUser.CreateSubKey(PrinterKey(oemID, printerName)))
             {
                 key.SetValue("ShowSelectProfileDialog", ShowSelectProfile ? "1" : "0");
                 if (UseProfile)
                     key.SetValue("ActiveProfileGUID", "{" + SelectedProfileGuid + "}");
                 else if (UseDefaultSettings)
+                {
                     key.SetValue("ActiveProfileGUID", string.Empty);
+                    key.SetValue("MergeAllDocs", MergeAllDocs ? "1" : "0");
+                    key.SetValue("ConvertEachDoc", ConvertEachDoc ? "1" : "0");
+                    key.SetValue("FolderName", FolderName ?? string.Empty);
+                    key.SetValue("FileName", FileName ?? string.Empty);
+                }
             }
+        }
+
+        /// <summary>Gives back the default settings SavePrinterChoice kept for the printer; unset when it kept none.</summary>
+        public void LoadPrinterChoice(string oemID, string printerName)
+        {
+            using (RegistryKey key = Registry.CurrentUser.OpenSubKey(PrinterKey(oemID, printerName)))
+            {
+                MergeAllDocs = key?.GetValue("MergeAllDocs") as string == "1";
+                ConvertEachDoc = key?.GetValue("ConvertEachDoc") as string == "1";
+                FolderName = key?.GetValue("FolderName") as string;
+                FileName = key?.GetValue("FileName") as string;
+            }
+        }
+
+        private static string PrinterKey(string oemID, string printerName)
+        {
+            string product = Path.GetFileName(Path.GetDirectoryName(UtilOps.GetOemFolder(oemID)));
+            return @"SOFTWARE\Prilaria\" + product + "\\" + oemID + "\\" + printerName.Replace('\\', ',');
         }
     }
 }

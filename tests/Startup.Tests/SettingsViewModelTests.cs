@@ -63,5 +63,18 @@ namespace Startup.Tests
             Assert.Equal("0", Stored("ShowSelectProfileDialog"));
             Assert.Equal("", Stored("ActiveProfileGUID"));
         }
+
+        [Fact]
+        public void DefaultSettingsComeBackForTheSamePrinter()
+        {
+            new SettingsViewModel { UseDefaultSettings = true, MergeAllDocs = true, FolderName = @"C:\out", FileName = "report" }.SavePrinterChoice(Oem, Printer);
+            var settings = new SettingsViewModel { ConvertEachDoc = true };
+            settings.LoadPrinterChoice(Oem, Printer);
+
+            Assert.True(settings.MergeAllDocs);
+            Assert.False(settings.ConvertEachDoc);
+            Assert.Equal(@"C:\out", settings.FolderName);
+            Assert.Equal("report", settings.FileName);
+        }
     }
 }
