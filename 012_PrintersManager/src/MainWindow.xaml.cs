@@ -65,7 +65,7 @@ namespace PrintersManager
             ToBeShown = true;
         }
 
-        /// <summary>Lists the printers of the spooler that belong to the OEM, and their ports.</summary>
+        /// <summary>Lists the printers of the spooler that belong to the OEM, with their settings, and their ports.</summary>
         public void GetPrintersByOEMID(string oem)
         {
             PrintersData = new List<PrinterData>();
@@ -83,7 +83,7 @@ namespace PrintersManager
                     Guid = PrinterUtils.GetPrinterGUID(printer),
                     SharedPrinter = (info.Attributes & PrinterUtils.PRINTER_ATTRIBUTE_SHARED) != 0,
                     SharedPrinterName = info.pShareName
-                });
+                }.ReadSettings(PrinterUtils.GetPrinterSettings(printer)));
             }
             printersList.ItemsSource = PrintersData;
         }

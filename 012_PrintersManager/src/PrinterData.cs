@@ -1,9 +1,12 @@
+using System;
+using System.Collections.Generic;
+
 namespace PrintersManager
 {
     /// <summary>
     /// A printer of the OEM as the main window lists it and as the add/modify dialog edits it (its
-    /// DataContext); AddPrinter hands every value on to the driver's utility. The values the spooler
-    /// does not tell (the page, copies, resolution and permission defaults) start as a new printer's.
+    /// DataContext); AddPrinter hands every value on to the driver's utility. The values the printer
+    /// does not tell (ReadSettings) stay as a new printer's.
     /// </summary>
     public class PrinterData
     {
@@ -39,6 +42,41 @@ namespace PrintersManager
         public bool AllowCollateChange { get; set; } = true;
         public bool AllowResolutionChange { get; set; } = true;
         public bool AllowScaleChange { get; set; } = true;
+
+        /// <summary>
+        /// Takes the printer's settings (PrinterUtils.GetPrinterSettings: by the names of the
+        /// arguments AddPrinter sends), so that a modified printer keeps what the user did not change.
+        /// </summary>
+        public PrinterData ReadSettings(Dictionary<string, string> values)
+        {
+            string value;
+            int Number(string key, int current, double factor = 1) { double d; return values.TryGetValue(key, out value) && double.TryParse(value, out d) ? Convert.ToInt32(d * factor) : current; }
+            bool Flag(string key, bool current) { return values.TryGetValue(key, out value) && value.Length > 0 ? value == "1" || value == "Yes" : current; }
+
+            DefaultPrinter = Flag("dp", DefaultPrinter);
+            PageSizeID = Number("dps", PageSizeID);
+            if (values.TryGetValue("dpn", out value))
+                PageName = value;
+            if (values.TryGetValue("dpd", out value))
+                PageDescription = value;
+            // The dialog asks a name for a custom page size only.
+            UseCustomPageSize = !string.IsNullOrEmpty(PageName);
+            PageHeight = Number("dpl", PageHeight, 100);
+            PageWidth = Number("dpw", PageWidth, 100);
+            SelectedPageResolution = Number("dpr", SelectedPageResolution);
+            Copies = Number("dco", Copies);
+            Orientation = Number("dor", 1) == 2 ? PaperOrientation.Landscape : PaperOrientation.Portrait;
+            Collate = Flag("dcl", Collate);
+            Scale = Number("dsc", Scale);
+            MaxCopies = Number("mco", MaxCopies);
+            AllowPaperChange = Flag("acp", AllowPaperChange);
+            AllowResolutionChange = Flag("acr", AllowResolutionChange);
+            AllowCopiesChange = Flag("acc", AllowCopiesChange);
+            AllowCollateChange = Flag("acl", AllowCollateChange);
+            AllowScaleChange = Flag("acs", AllowScaleChange);
+            AllowOrientationChange = Flag("aco", AllowOrientationChange);
+            return this;
+        }
     }
 
     public enum PaperOrientation { Portrait, Landscape }

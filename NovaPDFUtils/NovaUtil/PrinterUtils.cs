@@ -64,6 +64,20 @@ namespace NovaPDFUtils.NovaUtil
             public uint AveragePPM;
         }
 
+        /// <summary>The leading fields of a DEVMODEW, up to the form's name.</summary>
+        [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Unicode)]
+        private struct DEVMODE
+        {
+            [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 32)]
+            public string dmDeviceName;
+            public short dmSpecVersion, dmDriverVersion, dmSize, dmDriverExtra;
+            public int dmFields;
+            public short dmOrientation, dmPaperSize, dmPaperLength, dmPaperWidth, dmScale, dmCopies, dmDefaultSource, dmPrintQuality;
+            public short dmColor, dmDuplex, dmYResolution, dmTTOption, dmCollate;
+            [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 32)]
+            public string dmFormName;
+        }
+
         private static bool NoSpooler
         {
             get { return Environment.OSVersion.Platform == PlatformID.Unix; }
@@ -80,7 +94,15 @@ namespace NovaPDFUtils.NovaUtil
         /// <summary>The spooler's description of a printer (PRINTER_INFO_2); empty when it can't be read.</summary>
         public static PRINTER_INFO_2 GetPrinterInfo(string printer)
         {
+            DEVMODE devMode;
+            return GetPrinterInfo(printer, out devMode);
+        }
+
+        /// <summary>The printer's PRINTER_INFO_2 and the spooler's default DEVMODE it points to (empty where there is no spooler).</summary>
+        private static PRINTER_INFO_2 GetPrinterInfo(string printer, out DEVMODE devMode)
+        {
             PRINTER_INFO_2 info = new PRINTER_INFO_2();
+            devMode = new DEVMODE();
             if (NoSpooler)
             {
                 Dictionary<string, string> values;
@@ -104,11 +126,44 @@ namespace NovaPDFUtils.NovaUtil
             {
                 IntPtr buffer = Marshal.AllocHGlobal(needed);
                 if (GetPrinter(handle, 2, buffer, needed, out needed))
+                {
                     info = (PRINTER_INFO_2)Marshal.PtrToStructure(buffer, typeof(PRINTER_INFO_2));
+                    if (info.pDevMode != IntPtr.Zero)
+                        devMode = (DEVMODE)Marshal.PtrToStructure(info.pDevMode, typeof(DEVMODE));
+                }
                 Marshal.FreeHGlobal(buffer);
             }
             ClosePrinter(handle);
             return info;
+        }
+
+        /// <summary>
+        /// The printer's settings by the names of the driver utility's arguments ("dps" for /dps=):
+        /// where there is no spooler, every argument the utility was given for it; else whether it is
+        /// the default printer and the fields the driver set in its DEVMODE, sizes in centimetres as
+        /// the utility takes them, the form's name only for a custom form (DMPAPER_USER and above).
+        /// </summary>
+        public static Dictionary<string, string> GetPrinterSettings(string printer)
+        {
+            Dictionary<string, string> values;
+            if (NoSpooler)
+                return ReadRecord().TryGetValue(printer, out values) ? values : new Dictionary<string, string>();
+
+            DEVMODE dm;
+            GetPrinterInfo(printer, out dm);
+            values = new Dictionary<string, string> { { "dp", new PrinterSettings { PrinterName = printer }.IsDefaultPrinter ? "Yes" : "No" } };
+            void Set(int field, string key, object value) { if ((dm.dmFields & field) != 0) values[key] = value.ToString(); }
+            // dmFields: DM_ORIENTATION, DM_PAPERSIZE, DM_PAPERLENGTH, DM_PAPERWIDTH, DM_SCALE, DM_COPIES, DM_PRINTQUALITY, DM_COLLATE, DM_FORMNAME
+            Set(0x1, "dor", dm.dmOrientation);
+            Set(0x2, "dps", dm.dmPaperSize);
+            Set(0x4, "dpl", dm.dmPaperLength / (double)100);
+            Set(0x8, "dpw", dm.dmPaperWidth / (double)100);
+            Set(0x10, "dsc", dm.dmScale);
+            Set(0x100, "dco", dm.dmCopies);
+            Set(0x400, "dpr", dm.dmPrintQuality);
+            Set(0x8000, "dcl", dm.dmCollate);
+            Set(dm.dmPaperSize >= 256 ? 0x10000 : 0, "dpn", dm.dmFormName);
+            return values;
         }
 
         /// <summary>Whether the printer is one of the product's printers of this OEM.</summary>

@@ -6,8 +6,9 @@
 // Instead of the spooler it keeps a record of the printers, at NovaUtil.PrinterUtils.RecordPath
 // (<CommonApplicationData>/printerutils/printers.txt): one printer a line, its name, then the other
 // arguments as key=value, separated by tabs. An added printer keeps the /pg GUID it is given, else
-// gets a new one; adding a name that is recorded replaces it. PrinterUtils reads its printer list,
-// their OEM ids, GUIDs and ports from this record where there is no spooler.
+// gets a new one; adding a name that is recorded replaces it; one added as the default printer (/dp=Yes)
+// is the only one. PrinterUtils reads its printer list, their OEM ids, GUIDs, ports and settings from
+// this record where there is no spooler.
 // Exit code 0 when done, 1 when the operation is unknown, has no printer name, or removes a printer
 // that is not recorded.
 using System;
@@ -44,6 +45,9 @@ namespace PrinterUtilsStandIn
                 string guid;
                 if (!values.TryGetValue("pg", out guid) || guid.Length == 0)
                     values["pg"] = "{" + Guid.NewGuid().ToString().ToUpper() + "}";
+                string dp;
+                if (values.TryGetValue("dp", out dp) && dp == "Yes")
+                    lines = lines.Select(line => line.Replace("\tdp=Yes", "\tdp=No")).ToList();
                 lines.Add(printer + "\t" + string.Join("\t", values.Where(v => v.Key != "op" && v.Key != "pn").Select(v => v.Key + "=" + v.Value)));
             }
             else if (op != "5" || removed == 0)

@@ -20,7 +20,8 @@ namespace PrintersManager.Tests
     /// The silent runs of the printers manager (App.Application_Startup: /add, /set, /remove) live in
     /// WPF classes, which cannot run under Mono. These follow their steps outside them: the driver
     /// utility (its stand-in) started with the arguments App and PrinterAction build, the printer
-    /// read back through PrinterUtils, and its profile data stored in the WAF service.
+    /// read back through PrinterUtils, and its profile data stored in the WAF service; so also the
+    /// printer's settings as the main window lists them for the Modify dialog.
     /// </summary>
     public class SilentOperationsTests : IClassFixture<ServiceFixture>
     {
@@ -72,6 +73,41 @@ namespace PrintersManager.Tests
                 Assert.Equal(0, Remove(printer));
                 Assert.DoesNotContain(printer, PrinterUtils.GetPrinters());
                 Assert.False(PrinterUtils.IsPrinterOemId(printer, Oem));
+            }
+            finally
+            {
+                Remove(printer);
+            }
+        }
+
+        [Fact]
+        public void ListedPrinterCarriesTheSettingsItWasAddedWith()
+        {
+            string printer = "Test Printer " + Guid.NewGuid().ToString("N").Substring(0, 8);
+            try
+            {
+                // The arguments of PrinterAction.AddPrinter for a printer with other values than a new one's.
+                Assert.Equal(0, RunPrinterUtils("/op=2 /po=TestPort3 /dn=Driver 10 /pn=" + printer + " /oem=" + Oem + " /sp=8501 /dp=Yes"
+                    + " /dps=8 /dpn=Poster /dpd=A poster /dpl=" + (5940 / (double)100) + " /dpw=" + (4200 / (double)100)
+                    + " /dpr=300 /dco=3 /dor=2 /dcl=1 /dsc=80 /mco=50 /acp=0 /acr=0 /acc=1 /acl=0 /acs=0 /aco=0 /shp=0 /shn="));
+
+                // As MainWindow.GetPrintersByOEMID fills it, so that Modify sends these values again.
+                PrinterData data = new PrinterData { Printer = printer }.ReadSettings(PrinterUtils.GetPrinterSettings(printer));
+                Assert.True(data.DefaultPrinter);
+                Assert.Equal(8, data.PageSizeID);
+                Assert.True(data.UseCustomPageSize);
+                Assert.Equal("Poster", data.PageName);
+                Assert.Equal("A poster", data.PageDescription);
+                Assert.Equal(5940, data.PageHeight);
+                Assert.Equal(4200, data.PageWidth);
+                Assert.Equal(300, data.SelectedPageResolution);
+                Assert.Equal(3, data.Copies);
+                Assert.Equal(PaperOrientation.Landscape, data.Orientation);
+                Assert.True(data.Collate);
+                Assert.Equal(80, data.Scale);
+                Assert.Equal(50, data.MaxCopies);
+                Assert.Equal(new[] { false, false, true, false, false, false }, new[] { data.AllowPaperChange, data.AllowResolutionChange,
+                    data.AllowCopiesChange, data.AllowCollateChange, data.AllowScaleChange, data.AllowOrientationChange });
             }
             finally
             {
