@@ -36,7 +36,7 @@ namespace WAFramework
         public Component()
         {
             StoreEnabled = true;
-            GlobalValues = new Dictionary<string, object>();
+            GlobalValues = WafGlobalInformation.Instance.Values;
             Presets = new ObservableCollection<Preset>();
         }
 
@@ -46,7 +46,7 @@ namespace WAFramework
         public bool StoreEnabled { get; set; }
         /// <summary>Vendor name of the predefined preset chosen last (read by the caller).</summary>
         public string PredefinedSelectedValue { get; set; }
-        /// <summary>Run-time values pushed by the program (macroStart, oemID, filesPath, MainWindow …).</summary>
+        /// <summary>The program's run-time values (macroStart, oemID, filesPath, MainWindow …), as set so far.</summary>
         public Dictionary<string, object> GlobalValues { get; private set; }
         /// <summary>The presets offered in the page's selection combo box.</summary>
         public ObservableCollection<Preset> Presets { get; private set; }

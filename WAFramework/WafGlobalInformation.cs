@@ -5,13 +5,14 @@ namespace WAFramework
     public delegate void WafGlobalEventHandler(Dictionary<string, object> values);
 
     /// <summary>
-    /// The program's run-time values (oemID, filesPath, macroStart …). Components subscribe their
-    /// GlobalInformationUpdated to ValuesUpdated and receive them in GlobalValues.
+    /// The program's run-time values (oemID, filesPath, macroStart …), which every component reads
+    /// as its GlobalValues; ValuesUpdated tells the subscribed components that they changed.
     /// </summary>
     public class WafGlobalInformation
     {
         private static WafGlobalInformation _instance;
         private readonly Dictionary<string, object> _values = new Dictionary<string, object>();
+        internal Dictionary<string, object> Values { get { return _values; } }
 
         public event WafGlobalEventHandler ValuesUpdated;
 

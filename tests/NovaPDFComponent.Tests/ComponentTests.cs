@@ -102,16 +102,15 @@ namespace NovaPDFComponent.Tests
         }
 
         [Fact]
-        public void Program_values_reach_the_page()
+        public void Program_values_reach_the_page_made_before_or_after_they_are_set()
         {
-            AfterSaveActionComponent page = new AfterSaveActionComponent();
-            WafGlobalInformation.Instance.ValuesUpdated += page.GlobalInformationUpdated;
             WafGlobalInformation.Instance.SetValue("oemID", "oem1");
+            AfterSaveActionComponent page = new AfterSaveActionComponent();
 
-            WafGlobalInformation.Instance.OnValuesUpdated();
+            WafGlobalInformation.Instance.SetValue("macroStart", "[");
 
             Assert.Equal("oem1", page.GlobalValues["oemID"]);
-            WafGlobalInformation.Instance.ValuesUpdated -= page.GlobalInformationUpdated;
+            Assert.Equal("[", page.GlobalValues["macroStart"]);
         }
 
         [Fact]
