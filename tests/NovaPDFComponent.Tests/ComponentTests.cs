@@ -85,6 +85,26 @@ namespace NovaPDFComponent.Tests
             Assert.Equal(expected, PresetTests.Xml(preset));
         }
 
+        #region Security, text watermark, document information, profile, run and signature pages
+
+        /// <summary>
+        /// The pages of these areas whose load and store need no WPF object (the text watermark page is
+        /// among Pages; the security, profile and signature pages load resource dictionaries).
+        /// </summary>
+        public static IEnumerable<object[]> FieldPages()
+        {
+            return new[] { typeof(AfterSaveActionComponent), typeof(DocumentInfoComponentNamespace.DocumentInfoComponent) }.Select(t => new object[] { t });
+        }
+
+        [Theory]
+        [MemberData(nameof(FieldPages))]
+        public void Document_information_and_run_pages_store_back_every_value_they_loaded(Type type)
+        {
+            Page_stores_back_every_value_it_loaded(type);
+        }
+
+        #endregion
+
         [Fact]
         public void Choosing_the_other_radio_button_stores_the_choice_once()
         {

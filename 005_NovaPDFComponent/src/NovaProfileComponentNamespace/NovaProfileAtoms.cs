@@ -163,4 +163,22 @@ namespace NovaPDFComponent.NovaProfileComponentNamespace
             InitializeComponent();
         }
     }
+
+    /// <summary>Code-behind of SaveFolderAccountAtom.xaml: the account of the save folder, its password through PasswordBinding.</summary>
+    public partial class SaveFolderAccountAtom : Atom
+    {
+        public SaveFolderAccountAtom()
+        {
+            InitializeComponent();
+        }
+    }
+
+    /// <summary>Code-behind of ExistingPDFAtom.xaml: appending to or inserting before an existing PDF, and its password.</summary>
+    public partial class ExistingPDFAtom : Atom
+    {
+        public ExistingPDFAtom()
+        {
+            InitializeComponent();
+        }
+    }
 }
