@@ -19,8 +19,11 @@ namespace CryptUtil
         private static readonly byte[] KeySalt = Encoding.ASCII.GetBytes("CryptUtil.NovaCryptUtil");
         private const int Iterations = 1000;
 
+        /// <summary>An empty text stays empty, as the callers' checks for a password not set expect.</summary>
         public static string EncryptString(string text, string password)
         {
+            if (string.IsNullOrEmpty(text))
+                return string.Empty;
             using (Aes aes = Aes.Create())
             {
                 aes.Key = DeriveKey(password);
