@@ -85,6 +85,14 @@ namespace NovaPDFComponent.Tests
             Assert.Equal(expected, PresetTests.Xml(preset));
         }
 
+        #region Links page: its views reach the preset and back
+        [Fact]
+        public void Links_page_stores_back_every_value_it_loaded()
+        {
+            Page_stores_back_every_value_it_loaded(typeof(LinksComponentNamespace.LinksComponent));
+        }
+        #endregion
+
         [Fact]
         public void Choosing_the_other_radio_button_stores_the_choice_once()
         {

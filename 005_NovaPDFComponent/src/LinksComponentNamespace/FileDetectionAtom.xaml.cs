@@ -10,8 +10,8 @@ namespace NovaPDFComponent.LinksComponentNamespace
     public partial class FileDetectionAtom : WAFramework.Atom
     {
         /// <summary>
-        /// The two checkboxes bind DetectFileNamesView and CheckFileExistsView. Nothing else
-        /// happens here.
+        /// The checkboxes bind DetectFileNamesView, CheckFileExistsView and DetectPhoneLinksView.
+        /// Nothing else happens here.
         /// </summary>
         public FileDetectionAtom()
         {

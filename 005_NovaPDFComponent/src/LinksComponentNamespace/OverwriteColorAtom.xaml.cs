@@ -11,8 +11,8 @@ namespace NovaPDFComponent.LinksComponentNamespace
     {
 
         /// <summary>
-        /// The checkbox binds OverwriteColorView on the data context. There is no code-behind
-        /// logic.
+        /// The checkbox binds OverwriteColorView and the picker LinkBorderColorView on the data
+        /// context. There is no code-behind logic.
         /// </summary>
         public OverwriteColorAtom()
         {
