@@ -366,7 +366,7 @@ namespace ProfileManager
                     Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, Utils.LogClient, System.IO.Path.GetFileName(new System.Diagnostics.StackFrame(true).GetFileName()), new System.Diagnostics.StackFrame(true).GetFileLineNumber(), "TRACE", "AppStartup: after checking CTM");
 
                     // Admin tools are offered for "mode=adm" or when VendorMode is set. VendorMode
-                    // is never set to true in this file.
+                    // is set only while CreateDefaults runs, after this.
                     canEditLicense = parameters.Mode == "adm" || VendorMode == true;
                     // The layout editor shows SDK values for "mode=sdk" or when the "layout"
                     // argument was given.
@@ -487,6 +487,12 @@ namespace ProfileManager
 
                             NovaUtil.Instance.GenerateDictionaries();
                             Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, Utils.LogClient, System.IO.Path.GetFileName(new System.Diagnostics.StackFrame(true).GetFileName()), new System.Diagnostics.StackFrame(true).GetFileLineNumber(), "TRACE", "AppStartup: after GenerateDictionaries");
+
+                            // A database without the vendor's default profile gets the defaults
+                            // once, stored as the vendor's while VendorMode is set.
+                            VendorMode = true;
+                            CreateDefaults();
+                            VendorMode = false;
 
                             window.ManageProfilePages.SetHeaders();
                             window.HideUnnecessaryTabs();
@@ -1586,6 +1592,17 @@ namespace ProfileManager
                     NovaUtil.Instance.SavePreset(emailPreset, true);
                     NovaUtil.Instance.SavePreset(emailSmtpPreset, true);
                     #endregion
+
+                    // The areas not made above get their defaults from their helpers. The other
+                    // helpers repeat presets made above; the e-mail OAuth default is the service's.
+                    CreateActionsDefaults();
+                    CreateEmailOutlookDefaultPresets();
+                    CreateFTPDefaultPresets();
+                    CreateDocumentRightsDefaultPreset();
+                    CreateMetadataDefaultPreset();
+                    CreateSaveRulesDefaultPreset();
+                    CreateUserTagsDefaultPreset();
+                    CreateMergeDefaultPreset();
                 }
             }
             catch(Exception ex)
