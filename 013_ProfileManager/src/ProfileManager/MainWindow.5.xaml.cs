@@ -113,6 +113,9 @@ namespace ProfileManager
 				// The registry monitors are stopped before Environment.Exit, which ends the
 				// process at once instead of running the normal WPF shutdown.
 				TrySaveBeforeClosing(true, e);
+				// Cancel in the save question keeps the window open.
+				if (e.Cancel)
+					return;
 
 				App.LogMonitor.StopRegistryMonitoring();
 				LayoutEditorControl.LogMonitor.StopRegistryMonitoring();
@@ -167,8 +170,8 @@ namespace ProfileManager
 				messageBox.WindowStartupLocation = System.Windows.WindowStartupLocation.CenterOwner;
 				messageBox.Icon = this.Icon;
 
-				// Nothing is saved or cancelled unless the dialog returns non-empty input.
-				if (messageBox.ShowDialog().HasValue && messageBox.Input != string.Empty && messageBox.Input != null)
+				// When a name was asked, nothing is saved or cancelled unless one was typed.
+				if (messageBox.ShowDialog().HasValue && (!saveName || messageBox.Input != string.Empty && messageBox.Input != null))
 				{
 					if (messageBox.Result == MessageBoxWindow.ActualResult.Yes)
 					{
