@@ -4,11 +4,8 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Net.Sockets;
 using System.Reflection;
-using System.ServiceModel;
 using System.Text;
-using System.Threading.Tasks;
 using System.Web;
 using System.Xml.Linq;
 using CryptUtil;
@@ -27,30 +24,24 @@ namespace GoogleAnalytics.Tests
         private readonly string oem = "GaTest" + Process.GetCurrentProcess().Id;
         private readonly string hitsFile = Path.GetTempFileName();
         private readonly string registry = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
-        private readonly string databases;
         private readonly string customization;
-        private readonly ServiceHost host;
+        private readonly global::Tests.Shared.InProcessService service;
         private readonly HttpListener collector;
 
         public GoogleAnalyticsTests()
         {
-            databases = Path.GetDirectoryName(CreateDatabases.Program.Create(oem));
-            host = new ServiceHost(typeof(WafService), new Uri("http://localhost:" + FreePort() + "/WafTest"));
-            host.AddServiceEndpoint(typeof(WAFServiceContract), new BasicHttpBinding(), "Soap");
-            // Under Mono, opening and closing a ServiceHost leave an ambient transaction on the
-            // thread, which SQLite then joins; so both run on a thread of their own.
-            Task.Factory.StartNew(host.Open, TaskCreationOptions.LongRunning).Wait();
-            int collectorPort = FreePort();
+            service = new global::Tests.Shared.InProcessService(oem);
+            int collectorPort = global::Tests.Shared.InProcessService.FreePort();
             collector = AnalyticsCollector.Program.Start(collectorPort, hitsFile);
 
             XDocument config = XDocument.Load(exe + ".config");
             config.Descendants("add").Single(e => (string)e.Attribute("key") == "AnalyticsCollectorURL").SetAttributeValue("value", "http://localhost:" + collectorPort + "/batch");
-            config.Descendants("endpoint").Single().SetAttributeValue("address", host.BaseAddresses[0] + "/Soap");
+            config.Descendants("endpoint").Single().SetAttributeValue("address", service.Address);
             config.Save(exe + ".config");
 
             // The OEM's customization file (tracking id, product name) in the program's folder:
             // the product folder is named as the service's, with the program's major version.
-            string product = Path.GetFileName(Path.GetDirectoryName(databases));
+            string product = Path.GetFileName(Path.GetDirectoryName(service.Databases));
             product = product.Substring(0, product.LastIndexOf(' ') + 1) + AssemblyName.GetAssemblyName(exe).Version.Major;
             customization = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "Prilaria", product, oem);
             Directory.CreateDirectory(customization);
@@ -60,22 +51,13 @@ namespace GoogleAnalytics.Tests
 
         public void Dispose()
         {
-            Task.Factory.StartNew(host.Close, TaskCreationOptions.LongRunning).Wait();
+            service.Dispose();
             collector.Stop();
             File.Delete(hitsFile);
-            Directory.Delete(databases, true);
+            Directory.Delete(service.Databases, true);
             Directory.Delete(customization, true);
             if (Directory.Exists(registry))
                 Directory.Delete(registry, true);
-        }
-
-        private static int FreePort()
-        {
-            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            return port;
         }
 
         /// <summary>

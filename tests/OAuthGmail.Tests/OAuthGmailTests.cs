@@ -4,10 +4,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Net.Sockets;
-using System.ServiceModel;
 using System.Text;
-using System.Threading.Tasks;
 using System.Xml.Linq;
 using CryptUtil;
 using Ionic.Zip;
@@ -29,10 +26,8 @@ namespace OAuthGmail.Tests
         private readonly Guid preset = Guid.NewGuid();
         private readonly string files = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
         private readonly string drop;
-        private readonly string databases;
         private readonly string tokens;
-        private readonly int port = FreePort();
-        private readonly ServiceHost host;
+        private readonly global::Tests.Shared.InProcessService service;
         private readonly HttpListener signIn;
 
         public OAuthGmailTests()
@@ -45,17 +40,12 @@ namespace OAuthGmail.Tests
 
             // The service answers at the address the program builds: its product name (that of the
             // service's data folder) and the program's major version.
-            databases = Path.GetDirectoryName(CreateDatabases.Program.Create(oem));
-            string product = Path.GetFileName(Path.GetDirectoryName(databases));
+            string product = Path.GetFileName(Path.GetDirectoryName(Path.GetDirectoryName(CreateDatabases.Program.Create(oem))));
             product = product.Substring(0, product.LastIndexOf(' '));
-            host = new ServiceHost(typeof(WafService), new Uri("http://localhost:" + port + "/" + product + "10Service"));
-            host.AddServiceEndpoint(typeof(WAFServiceContract), new BasicHttpBinding(), "Soap");
-            // Under Mono, opening and closing a ServiceHost leave an ambient transaction on the
-            // thread, which SQLite then joins; so both run on a thread of their own.
-            Task.Factory.StartNew(host.Open, TaskCreationOptions.LongRunning).Wait();
+            service = new global::Tests.Shared.InProcessService(oem, product + "10Service");
             tokens = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "Softland", product + " 10", oem);
 
-            int signInPort = FreePort();
+            int signInPort = global::Tests.Shared.InProcessService.FreePort();
             signIn = GoogleSignIn.Program.Start(signInPort, "Ann", "http://localhost/ann.png");
             XDocument config = XDocument.Load(exe + ".config");
             var settings = config.Descendants("add").ToDictionary(e => (string)e.Attribute("key"));
@@ -68,21 +58,12 @@ namespace OAuthGmail.Tests
 
         public void Dispose()
         {
-            Task.Factory.StartNew(host.Close, TaskCreationOptions.LongRunning).Wait();
+            service.Dispose();
             signIn.Stop();
             Directory.Delete(files, true);
-            Directory.Delete(databases, true);
+            Directory.Delete(service.Databases, true);
             if (Directory.Exists(tokens))
                 Directory.Delete(tokens, true);
-        }
-
-        private static int FreePort()
-        {
-            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            return port;
         }
 
         /// <summary>
@@ -107,7 +88,7 @@ namespace OAuthGmail.Tests
 
         private int Run(string request)
         {
-            ProcessStartInfo start = new ProcessStartInfo("mono", "\"" + exe + "\" *file=" + request + " *oem=" + oem + " *port=" + port + " *printer=PDF Printer *toolCall") { UseShellExecute = false };
+            ProcessStartInfo start = new ProcessStartInfo("mono", "\"" + exe + "\" *file=" + request + " *oem=" + oem + " *port=" + service.Port + " *printer=PDF Printer *toolCall") { UseShellExecute = false };
             start.EnvironmentVariables["MONO_IOMAP"] = "all";
             using (Process process = Process.Start(start))
             {
