@@ -343,13 +343,7 @@ namespace PrintersManager
         public void AddPrinter(PrinterData printerData, bool setGuid)
         {
             string utilsPath = Path.GetDirectoryName(Uri.UnescapeDataString(new UriBuilder(Assembly.GetExecutingAssembly().GetName().CodeBase).Path)) + @"\printerutils.exe";
-            string argumentsPageSize = string.Empty;
-            {
-                // Page-size arguments are always sent, whatever UseCustomPageSize says. Width and
-                // height are divided by 100, so 2159 becomes 21.59.
-                argumentsPageSize = " /dps=" + printerData.PageSizeID.ToString() + " /dpn=" + printerData.PageName + " /dpd=" + printerData.PageDescription
-                                        + " /dpl=" + (printerData.PageHeight / (double)100).ToString() + " /dpw=" + (printerData.PageWidth / (double)100).ToString();
-            }
+            string argumentsPageSize = printerData.PageSizeArguments();
 
             string guid = string.Empty;
             // The Guid is passed only when re-creating a printer during Modify.

@@ -44,6 +44,18 @@ namespace PrintersManager
         public bool AllowScaleChange { get; set; } = true;
 
         /// <summary>
+        /// The page-size arguments of the driver utility (PrinterAction.AddPrinter). They are always
+        /// sent, but the page name only for a custom page size: a name is what marks a size as custom
+        /// when the printer's settings are read back. Width and height are divided by 100, so 2159
+        /// becomes 21.59.
+        /// </summary>
+        public string PageSizeArguments()
+        {
+            return " /dps=" + PageSizeID.ToString() + " /dpn=" + (UseCustomPageSize ? PageName : string.Empty) + " /dpd=" + PageDescription
+                                    + " /dpl=" + (PageHeight / (double)100).ToString() + " /dpw=" + (PageWidth / (double)100).ToString();
+        }
+
+        /// <summary>
         /// Takes the printer's settings (PrinterUtils.GetPrinterSettings: by the names of the
         /// arguments AddPrinter sends), so that a modified printer keeps what the user did not change.
         /// </summary>

@@ -142,11 +142,7 @@ namespace UpdateApplication
                         else
                         {
                             // key to find: HKEY_CURRENT_USER\SOFTWARE\Prilaria\novaPDF X\<OEM ID>
-                            string key;
-                            if (oemID == "doPdf" + MajorVersion + "_Prilaria")
-                                key = @"SOFTWARE\Prilaria\novaPDF " + MajorVersion + @"\" + oemID;
-                            else
-                                key = @"SOFTWARE\Prilaria\" + productName + " " + MajorVersion + @"\" + oemID;
+                            string key = UpdateRegistry.UserKey(productName, MajorVersion, oemID);
 
                             // A missing value makes GetValue return null, so ToString throws. The
                             // catch keeps the default and marks it to be written back. The
@@ -192,11 +188,7 @@ namespace UpdateApplication
                                 }
                             }
 
-                            string path;
-                            if (oemID == "doPdf" + MajorVersion + "_Prilaria")
-                                path = @"HKEY_CURRENT_USER\SOFTWARE\Prilaria\novaPDF " + MajorVersion + @"\" + oemID;
-                            else
-                                path = @"HKEY_CURRENT_USER\SOFTWARE\Prilaria\" + productName + " " + MajorVersion + @"\" + oemID;
+                            string path = @"HKEY_CURRENT_USER\" + key;
 
                             if (mustWrite2AutomaticUpdate)
                             {
@@ -322,11 +314,7 @@ namespace UpdateApplication
                 // if the key already exists. Write failures are ignored.
                 if (mainWindow.mustShowNews)
                 {
-                    string registryKeyPath;
-                    if (this.oemID == "doPdf" + MajorVersion + "_Prilaria")
-                        registryKeyPath = @"SOFTWARE\Prilaria\novaPDF " + MajorVersion + @"\" + oemID;
-                    else
-                        registryKeyPath = @"SOFTWARE\Prilaria\" + productName + " " + MajorVersion + @"\" + oemID;
+                    string registryKeyPath = UpdateRegistry.UserKey(productName, MajorVersion, oemID);
                     RegistryKey registryKeyToFind = Registry.CurrentUser.OpenSubKey(registryKeyPath, true);
 
                     if (registryKeyToFind != null)

@@ -419,7 +419,7 @@ namespace UpdateApplication
 
             //Last Update
 
-            string regKey = @"SOFTWARE\Prilaria\" + productName + " " + App.MajorVersion + "\\" + oemID;
+            string regKey = UpdateRegistry.UserKey(productName, App.MajorVersion, oemID);
 
             RegistryKey masterKey = Registry.CurrentUser.OpenSubKey(regKey);
 
@@ -482,8 +482,8 @@ namespace UpdateApplication
 
                         DateTime now = DateTime.Now;
 
-                        string RegKeyPath = @"HKEY_CURRENT_USER\SOFTWARE\Prilaria\novaPDF " + App.MajorVersion + "\\" + oemID;
-                        Registry.SetValue(RegKeyPath, "UpdatedDate", now.ToFileTimeUtc(), RegistryValueKind.String);
+                        string RegKeyPath = @"HKEY_CURRENT_USER\" + regKey;
+                        Registry.SetValue(RegKeyPath, "UpdatedDate", now.ToFileTimeUtc().ToString(), RegistryValueKind.String);
 
                         LastUpdateLabel.Content = String.Format(_resources["LastUpdateLabel"].ToString(), now.ToString("MMMM dd, yyyy H:mm:ss"));
                     }
@@ -507,7 +507,6 @@ namespace UpdateApplication
                 }
             }
 
-            regKey = @"SOFTWARE\Prilaria\novaPDF " + App.MajorVersion + "\\" + oemID;
             masterKey = Registry.CurrentUser.OpenSubKey(regKey);
 
             if (masterKey != null)

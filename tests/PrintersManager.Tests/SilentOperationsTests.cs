@@ -108,6 +108,14 @@ namespace PrintersManager.Tests
                 Assert.Equal(50, data.MaxCopies);
                 Assert.Equal(new[] { false, false, true, false, false, false }, new[] { data.AllowPaperChange, data.AllowResolutionChange,
                     data.AllowCopiesChange, data.AllowCollateChange, data.AllowScaleChange, data.AllowOrientationChange });
+
+                // Modify back to an existing size: the name stays in its disabled box, yet the printer reopens with that size.
+                data.UseCustomPageSize = false;
+                data.PageSizeID = 9;
+                Assert.Equal(0, RunPrinterUtils("/op=2 /po=TestPort3 /dn=Driver 10 /pn=" + printer + " /oem=" + Oem + data.PageSizeArguments()));
+                data = new PrinterData { Printer = printer }.ReadSettings(PrinterUtils.GetPrinterSettings(printer));
+                Assert.False(data.UseCustomPageSize);
+                Assert.Equal(9, data.PageSizeID);
             }
             finally
             {

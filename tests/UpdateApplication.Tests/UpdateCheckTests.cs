@@ -4,6 +4,7 @@ using System.Net;
 using System.Net.Sockets;
 using System.Text;
 using CryptUtil;
+using Microsoft.Win32;
 using Ops;
 using Xunit;
 
@@ -12,8 +13,8 @@ namespace UpdateApplication.Tests
     /// <summary>
     /// The update check (MainWindow.LoadXML) and the check schedule (App.Application_Startup) live in
     /// WPF classes, which cannot run under Mono; this covers the part of the check that runs without
-    /// them: the changelog address from the customization file, and the changelog's CRC, which decides
-    /// whether the stored copy is replaced and parsed again.
+    /// them: the changelog address from the customization file, the changelog's CRC, which decides
+    /// whether the stored copy is replaced and parsed again, and the key of the last check's date.
     /// </summary>
     public class UpdateCheckTests
     {
@@ -57,6 +58,27 @@ namespace UpdateApplication.Tests
             {
                 server.Stop();
                 Directory.Delete(folder, true);
+            }
+        }
+
+        [Fact]
+        public void DateOfACheckIsReadBackUnderTheKeyOfTheOemsProduct()
+        {
+            // LoadXML writes UpdatedDate after a good check under the key the schedule reads, for an
+            // OEM with its own product name (the .ctm's CPN) as for the doPdf OEM under novaPDF's.
+            string key = UpdateRegistry.UserKey("Acme PDF", "10", Oem);
+            Assert.Equal(@"SOFTWARE\Prilaria\Acme PDF 10\" + Oem, key);
+            Assert.Equal(@"SOFTWARE\Prilaria\novaPDF 10\doPdf10_Prilaria", UpdateRegistry.UserKey("doPDF", "10", "doPdf10_Prilaria"));
+
+            long now = DateTime.Now.ToFileTimeUtc();
+            Registry.SetValue(@"HKEY_CURRENT_USER\" + key, "UpdatedDate", now.ToString(), RegistryValueKind.String);
+            try
+            {
+                Assert.Equal(now, Convert.ToInt64(Registry.CurrentUser.OpenSubKey(key).GetValue("UpdatedDate").ToString()));
+            }
+            finally
+            {
+                Registry.CurrentUser.DeleteSubKeyTree(@"SOFTWARE\Prilaria\Acme PDF 10");
             }
         }
     }
