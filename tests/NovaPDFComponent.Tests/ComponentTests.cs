@@ -62,7 +62,8 @@ namespace NovaPDFComponent.Tests
             return new[] { typeof(AfterSaveCopyComponent), typeof(AfterSaveDeleteComponent), typeof(OpenViewerComponent), typeof(MergeComponent),
                 typeof(BordersComponent), typeof(DocumentRightsComponent), typeof(ViewerOptionsComponent), typeof(TextWatermarksComponent),
                 typeof(MetadataComponent), typeof(AfterSaveActionComponent), typeof(DocumentInfoComponentNamespace.DocumentInfoComponent),
-                typeof(LinksComponentNamespace.LinksComponent) }.Select(t => new object[] { t });
+                typeof(LinksComponentNamespace.LinksComponent), typeof(EmailSmtpComponentNamespace.EmailSmtpComponent),
+                typeof(EmailMapiComponentNamespace.EmailMapiComponent) }.Select(t => new object[] { t });
         }
 
         [Theory]
@@ -72,6 +73,8 @@ namespace NovaPDFComponent.Tests
             Component page = (Component)Activator.CreateInstance(type);
             page.InitView();
             Preset preset = PresetTests.Filled(page.GetPresetType());
+            if (preset is EmailSmtpComponentNamespace.EmailSmtpPreset smtp)
+                smtp.RequiresSSL = false; // one security choice at a time: TLS
             string expected = PresetTests.Xml(preset);
             PropertyInfo[] passwords = preset.GetType().GetProperties().Where(p => p.Name.EndsWith("Password")).ToArray();
             foreach (PropertyInfo p in passwords)

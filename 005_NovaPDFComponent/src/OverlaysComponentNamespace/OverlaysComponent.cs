@@ -84,6 +84,7 @@ namespace NovaPDFComponent.OverlaysComponentNamespace
             UserNameView = preset.UserName;
             PasswordView = NovaCryptUtil.DecryptString(preset.Password, NovaCryptUtil.STRING_ENCRYPTION_PASSWORD);
             OverlayRepeatView = preset.OverlayRepeat;           
+            OverlayOpacityView = preset.OverlayOpacity;
         }
 
         protected override void InternalStoreData()

@@ -14,7 +14,9 @@ namespace ProfileManager.Groups
         public override void InitComponents(bool enableManagement)
         {
             IsAppChanging = true;
-            RootComponent = new SecurityComponent();
+            // The area is behind the pdfSecurity licence key; the page offers all four levels: the
+            // preset's default is AES256 and imported profiles carry the 128-bit RC4 level.
+            RootComponent = new SecurityComponent() { HasAESFeature = true, Has40And128BitFeature = true };
             RootComponent.InitView();
             RootComponent.PreModifyEvent += PreModifyHandler;
             RootComponent.PostModifyEvent += PostModifyValue;
