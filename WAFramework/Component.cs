@@ -47,7 +47,7 @@ namespace WAFramework
         /// <summary>Vendor name of the predefined preset chosen last (read by the caller).</summary>
         public string PredefinedSelectedValue { get; set; }
         /// <summary>The program's run-time values (macroStart, oemID, filesPath, MainWindow …), as set so far.</summary>
-        public Dictionary<string, object> GlobalValues { get; private set; }
+        public GlobalValueDictionary GlobalValues { get; private set; }
         /// <summary>The presets offered in the page's selection combo box.</summary>
         public ObservableCollection<Preset> Presets { get; private set; }
 

@@ -7,12 +7,15 @@ namespace WAFramework
     /// <summary>Who made a preset; stored with it.</summary>
     public enum PresetCreator { User, UserDefined, UserCustomized, Administrator, AdministratorDefault, Vendor, VendorDefault }
 
-    /// <summary>Name and description of a preset, as the user sees them.</summary>
+    /// <summary>
+    /// Name and description of a preset, as the user sees them. A preset stored without them (the
+    /// vendor defaults) reads as "Default" with an empty description.
+    /// </summary>
     [Serializable]
     public partial class PresetMetadata
     {
-        public string Name { get; set; }
-        public string Description { get; set; }
+        public string Name { get; set; } = "Default";
+        public string Description { get; set; } = "";
     }
 
     /// <summary>

@@ -11,8 +11,8 @@ namespace WAFramework
     public class WafGlobalInformation
     {
         private static WafGlobalInformation _instance;
-        private readonly Dictionary<string, object> _values = new Dictionary<string, object>();
-        internal Dictionary<string, object> Values { get { return _values; } }
+        private readonly GlobalValueDictionary _values = new GlobalValueDictionary();
+        internal GlobalValueDictionary Values { get { return _values; } }
 
         public event WafGlobalEventHandler ValuesUpdated;
 
@@ -29,6 +29,16 @@ namespace WAFramework
         public void OnValuesUpdated()
         {
             ValuesUpdated?.Invoke(new Dictionary<string, object>(_values));
+        }
+    }
+
+    /// <summary>The program's values by name; a value not set yet reads as null.</summary>
+    public class GlobalValueDictionary : Dictionary<string, object>
+    {
+        public new object this[string key]
+        {
+            get { object value; TryGetValue(key, out value); return value; }
+            set { base[key] = value; }
         }
     }
 }

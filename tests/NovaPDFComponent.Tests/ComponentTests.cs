@@ -112,6 +112,8 @@ namespace NovaPDFComponent.Tests
 
             Assert.Equal("oem1", page.GlobalValues["oemID"]);
             Assert.Equal("[", page.GlobalValues["macroStart"]);
+            // A value not set yet (the e-mail atoms' "action") reads as null.
+            Assert.Null(page.GlobalValues["action"]);
         }
 
         [Fact]

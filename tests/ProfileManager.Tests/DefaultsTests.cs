@@ -70,7 +70,7 @@ namespace ProfileManager.Tests
         {
             preset.Creator = PresetCreator.Vendor;
             preset.IsPrivate = false;
-            PresetTreeData tree = new PresetTreeData { Presets = new Collection<Preset>(), Links = new Collection<Link>(), User = new User { Name = Environment.UserName, Domain = Environment.UserDomainName, Id = Guid.NewGuid() } };
+            PresetTreeData tree = new PresetTreeData { Presets = new Collection<Preset>(), Links = new Collection<Link>(), User = new User { Name = "Vendor", Domain = "", Id = Guid.NewGuid() } };
             Parse(preset, tree, preset.Id, Guid.Empty);
             Assert.Equal("", client.SavePresetTree(tree, Oem));
         }
@@ -96,6 +96,8 @@ namespace ProfileManager.Tests
             // The start creates the defaults only when the service has no vendor default profile.
             Assert.False(client.CheckDefaultPreset(profile.Component, Oem));
 
+            // As an earlier start stored it: without name and description.
+            save.Metadata.Name = save.Metadata.Description = null;
             profile.AddReference(Semantics.SAVE, save);
             SaveAsVendor(save);
             SaveAsVendor(profile);
@@ -106,6 +108,33 @@ namespace ProfileManager.Tests
             Assert.Equal(profile.Id, client.GetDefaultPresetByTypeGuid(profile.Component, Oem).Id);
             Collection<Preset> list = client.GetPresetsByComponent(new PresetsByUserRequest { ComponentId = save.Component, User = new User { Name = Environment.UserName, Domain = Environment.UserDomainName } }, Oem, false, null, false);
             Assert.Contains(list, p => p.Id == save.Id && p.IsVendor && p.IsDefault);
+            // Both come back named, so the lists and New have a name to show.
+            foreach (KeyValuePair<WAFramework.Preset, Preset> stored in new Dictionary<WAFramework.Preset, Preset> { { profile, client.GetDefaultPresetByTypeGuid(profile.Component, Oem) }, { save, list.Single(p => p.Id == save.Id) } })
+            {
+                PresetMetadata metadata = ((WAFramework.Preset)new XmlSerializer(stored.Key.GetType()).Deserialize(new StringReader(stored.Value.Data))).Metadata;
+                Assert.Equal("Default", metadata.Name);
+                Assert.Equal("", metadata.Description);
+            }
+        }
+
+        [Fact]
+        public void ResetToDefaultsForTheUserLeavesTheVendorDefaultProfile()
+        {
+            WAFramework.Preset profile = NewDefault("NovaProfile"), own = NewDefault("SaveOptions");
+            profile.AddReference(Semantics.SAVE, NewDefault("SaveOptions"));
+            SaveAsVendor(profile);
+            // The user's own preset, stored as NovaUtil.SavePreset does outside vendor mode.
+            User user = new User { Name = Environment.UserName, Domain = Environment.UserDomainName };
+            own.IsDefault = false;
+            PresetTreeData tree = new PresetTreeData { Presets = new Collection<Preset>(), Links = new Collection<Link>(), User = user };
+            Parse(own, tree, own.Id, Guid.Empty);
+            Assert.Equal("", client.SavePresetTree(tree, Oem));
+
+            // As MainWindow.ResetDefaultOption_Click and NovaUtil.ResetDefaults ask it.
+            Assert.Equal("", client.ResetDefaults(user, client.GetPresetsUsedByOtherUsers(user, Oem), Oem));
+
+            Assert.Null(client.GetPreset(own.Id, Oem));
+            Assert.Single(client.LoadPresetTree(profile.Id, Oem).Links);
         }
 
         [Fact]

@@ -1646,10 +1646,12 @@ namespace ProfileManager
             {
                 Links = links,
                 Presets = toBeSaved,
+                // In vendor mode the presets belong to the service's vendor user, not to the
+                // Windows user, so that user's reset to defaults leaves them.
                 User = new ServiceClient.WAFService.User
                 {
-                    Domain = System.Environment.UserDomainName,
-                    Name = System.Environment.UserName,
+                    Domain = App.VendorMode ? "" : System.Environment.UserDomainName,
+                    Name = App.VendorMode ? "Vendor" : System.Environment.UserName,
                     Id = Guid.NewGuid()
                 }
             };
