@@ -433,8 +433,8 @@ namespace Monitor
                 WM_LICENSE_DEACTIVATED = MessageHelper.RegisterWindowMessage(OEMID + "LicenseDeactivated");
                 WM_LANGUAGE_CHANGED = MessageHelper.RegisterWindowMessage(OEMID + "LanguageChanged");
                 WM_SEND_TELEMETRY = MessageHelper.RegisterWindowMessage(OEMID + "SendTelemetry");
-                WM_ADD_PRINTER = MessageHelper.RegisterWindowMessage(OEMID + "novaPDFAddPrinter");
-                WM_DELETE_PRINTER = MessageHelper.RegisterWindowMessage(OEMID + "novaPDFDeletePrinter");
+                WM_ADD_PRINTER = MessageHelper.RegisterWindowMessage(OEMID + ProductName + "AddPrinter");
+                WM_DELETE_PRINTER = MessageHelper.RegisterWindowMessage(OEMID + ProductName + "DeletePrinter");
 
                 ToBeShown = true;
 

@@ -199,18 +199,17 @@ namespace Ops
         /// <summary>
         /// Copies the licence that the installation put beside the programs (&lt;oem&gt;.lic in the
         /// entry program's folder) into the OEM's data folder when that folder lacks it or holds an
-        /// older one. Failures leave the files as they are.
+        /// older one. Failures leave the files as they are. The folder is the one the licence's
+        /// readers read (GetOemFolder), whatever product name (the callers' CPN) is passed.
         /// </summary>
         public static void TryCopyLicFile(string productName, string oemID)
         {
             try
             {
-                Assembly entry = Assembly.GetEntryAssembly() ?? Assembly.GetExecutingAssembly();
                 string source = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, oemID + ".lic");
-                string folder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "Prilaria",
-                    productName + " " + entry.GetName().Version.Major, oemID);
-                string target = Path.Combine(folder, oemID + ".lic");
-                if (File.Exists(source) && Directory.Exists(folder)
+                string folder = GetOemFolder(oemID);
+                string target = Path.Combine(folder ?? string.Empty, oemID + ".lic");
+                if (File.Exists(source) && folder != null
                     && (!File.Exists(target) || File.GetLastWriteTimeUtc(source) > File.GetLastWriteTimeUtc(target)))
                     File.Copy(source, target, true);
             }

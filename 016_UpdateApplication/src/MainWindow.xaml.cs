@@ -1030,7 +1030,7 @@ namespace UpdateApplication
 
         private void ChangeUpdatesFrequencyButton_Click(object sender, RoutedEventArgs e)
         {
-            CheckUpdatesWindow wnd = new CheckUpdatesWindow(this.oemID, this.Icon, "novaPDF");
+            CheckUpdatesWindow wnd = new CheckUpdatesWindow(this.oemID, this.Icon, productName);
             wnd.Owner = this;
             wnd.WindowStartupLocation = WindowStartupLocation.CenterOwner;
 

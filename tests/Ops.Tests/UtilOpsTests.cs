@@ -94,6 +94,23 @@ namespace Ops.Tests
         }
 
         [Fact]
+        public void LicenceBesideTheProgramsIsCopiedIntoTheFolderItsReadersRead()
+        {
+            // The callers pass the .ctm's product name (CPN), here another than the data folder's.
+            string source = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, Oem + ".lic");
+            File.WriteAllText(source, "installed", Encoding.Unicode);
+            try
+            {
+                UtilOps.TryCopyLicFile("Acme PDF", Oem);
+                Assert.Equal("installed", File.ReadAllText(UtilOps.GetFilePath(Oem, FileType.License), Encoding.Unicode));
+            }
+            finally
+            {
+                File.Delete(source);
+            }
+        }
+
+        [Fact]
         public void DidCheckTodayComparesTheStoredDateWithToday()
         {
             Assert.False(UtilOps.DidCheckToday("OpsTestCheck"));
