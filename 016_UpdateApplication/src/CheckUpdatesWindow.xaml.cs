@@ -21,7 +21,7 @@ namespace UpdateApplication
             InitializeComponent();
             Icon = icon;
             Title = productName + " " + App.MajorVersion;
-            keyPath = @"HKEY_CURRENT_USER\" + UpdateRegistry.UserKey(oemID, App.MajorVersion);
+            keyPath = @"HKEY_CURRENT_USER\" + UpdateRegistry.UserKey(productName, App.MajorVersion, oemID);
 
             AutomaticUpdateCheckBox.IsChecked = (Registry.GetValue(keyPath, "AutomaticUpdate", "1") ?? "1").ToString().Trim() == "1";
             string interval = (Registry.GetValue(keyPath, "UpdateInterval", "W") ?? "W").ToString().Trim();

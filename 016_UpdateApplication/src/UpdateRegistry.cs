@@ -13,11 +13,5 @@ namespace UpdateApplication
                 return @"SOFTWARE\Prilaria\novaPDF " + majorVersion + @"\" + oemID;
             return @"SOFTWARE\Prilaria\" + productName + " " + majorVersion + @"\" + oemID;
         }
-
-        /// <summary>The key of the OEM's product as its .ctm names it (CPN), which the start of the program reads the schedule under.</summary>
-        public static string UserKey(string oemID, string majorVersion)
-        {
-            return UserKey(Ops.UtilOps.GetKey(oemID, "CPN", Ops.FileType.CTM), majorVersion, oemID);
-        }
     }
 }

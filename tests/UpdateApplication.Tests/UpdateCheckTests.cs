@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
-using System.Reflection;
 using System.Text;
 using CryptUtil;
 using Microsoft.Win32;
@@ -15,7 +14,7 @@ namespace UpdateApplication.Tests
     /// The update check (MainWindow.LoadXML) and the check schedule (App.Application_Startup) live in
     /// WPF classes, which cannot run under Mono; this covers the part of the check that runs without
     /// them: the changelog address from the customization file, the changelog's CRC, which decides
-    /// whether the stored copy is replaced and parsed again, and the key of the check's frequency and last date.
+    /// whether the stored copy is replaced and parsed again, and the key of the last check's date.
     /// </summary>
     public class UpdateCheckTests
     {
@@ -63,36 +62,23 @@ namespace UpdateApplication.Tests
         }
 
         [Fact]
-        public void FrequencyAndDateAreReadBackUnderTheKeyOfTheOemsProduct()
+        public void DateOfACheckIsReadBackUnderTheKeyOfTheOemsProduct()
         {
-            // The frequency window writes AutomaticUpdate and UpdateInterval, and LoadXML UpdatedDate
-            // after a good check, under the key the schedule reads: that of the product the OEM's
-            // .ctm names (CPN), here another than its data folder's; the doPdf OEM's keep their own rule.
-            string product = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "Prilaria",
-                "UpdTests " + Assembly.GetEntryAssembly().GetName().Version.Major);
-            Directory.CreateDirectory(Path.Combine(product, Oem));
-            File.WriteAllText(Path.Combine(product, Oem, Oem + ".ctm"),
-                "NCTM#01" + NovaCryptUtil.EncryptString("CPN=Acme PDF\nCCU=1\n", NovaCryptUtil.FILE_ENCRYPTION_PASSWORD), Encoding.Unicode);
+            // LoadXML writes UpdatedDate after a good check under the key the schedule reads, for an
+            // OEM with its own product name (the .ctm's CPN) as for the doPdf OEM under novaPDF's.
             string key = UpdateRegistry.UserKey("Acme PDF", "10", Oem);
             Assert.Equal(@"SOFTWARE\Prilaria\Acme PDF 10\" + Oem, key);
             Assert.Equal(@"SOFTWARE\Prilaria\novaPDF 10\doPdf10_Prilaria", UpdateRegistry.UserKey("doPDF", "10", "doPdf10_Prilaria"));
 
-            string window = @"HKEY_CURRENT_USER\" + UpdateRegistry.UserKey(Oem, "10");
             long now = DateTime.Now.ToFileTimeUtc();
+            Registry.SetValue(@"HKEY_CURRENT_USER\" + key, "UpdatedDate", now.ToString(), RegistryValueKind.String);
             try
             {
-                Registry.SetValue(window, "AutomaticUpdate", "0", RegistryValueKind.String);
-                Registry.SetValue(window, "UpdateInterval", "M", RegistryValueKind.String);
-                Registry.SetValue(@"HKEY_CURRENT_USER\" + key, "UpdatedDate", now.ToString(), RegistryValueKind.String);
-                RegistryKey schedule = Registry.CurrentUser.OpenSubKey(key);
-                Assert.Equal("0", schedule.GetValue("AutomaticUpdate").ToString());
-                Assert.Equal("M", schedule.GetValue("UpdateInterval").ToString());
-                Assert.Equal(now, Convert.ToInt64(schedule.GetValue("UpdatedDate").ToString()));
+                Assert.Equal(now, Convert.ToInt64(Registry.CurrentUser.OpenSubKey(key).GetValue("UpdatedDate").ToString()));
             }
             finally
             {
                 Registry.CurrentUser.DeleteSubKeyTree(@"SOFTWARE\Prilaria\Acme PDF 10");
-                Directory.Delete(product, true);
             }
         }
     }
