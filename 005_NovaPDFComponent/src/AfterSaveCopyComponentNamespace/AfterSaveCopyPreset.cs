@@ -10,8 +10,8 @@ namespace NovaPDFComponent.AfterSaveCopyComponentNamespace
     [Serializable]
     public class AfterSaveCopyPreset : Preset
     {
-        // A new GUID: no component of this area was in the tree.
-        public static readonly Guid ComponentGuid = new Guid("{4B047AAA-B29C-4C1E-8AF6-B1E2C6429E63}");
+        // The GUID the Profile Manager's Actions tab asks the copy presets by.
+        public static readonly Guid ComponentGuid = new Guid("{9F680557-C7A0-4410-8E03-B2D41D5E00FC}");
 
         public AfterSaveCopyPreset()
         {

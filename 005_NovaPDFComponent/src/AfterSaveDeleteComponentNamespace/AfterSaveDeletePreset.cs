@@ -7,8 +7,8 @@ namespace NovaPDFComponent.AfterSaveDeleteComponentNamespace
     [Serializable]
     public class AfterSaveDeletePreset : Preset
     {
-        // A new GUID: no component of this area was in the tree.
-        public static readonly Guid ComponentGuid = new Guid("{AC7FEE4B-F9B9-4816-AD72-B4BF84239EB2}");
+        // The GUID the Profile Manager's Actions tab asks the delete presets by.
+        public static readonly Guid ComponentGuid = new Guid("{B016D61F-5B55-4232-8792-714B88414CAC}");
 
         public AfterSaveDeletePreset()
         {

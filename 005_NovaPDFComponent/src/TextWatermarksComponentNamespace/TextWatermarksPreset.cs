@@ -11,8 +11,8 @@ namespace NovaPDFComponent.TextWatermarksComponentNamespace
     [Serializable]
     public class TextWatermarksPreset : Preset
     {
-        // A new GUID: no component of this area was in the tree.
-        public static readonly Guid ComponentGuid = new Guid("{3F11FC39-BD68-4C37-A3F9-4395474A2DD1}");
+        // The GUID the Profile Manager's NovaUtil.SavePreset names for it (ScaleLayout after saving).
+        public static readonly Guid ComponentGuid = new Guid("{FC4A8291-E1C9-4448-B8D8-152445009D12}");
 
         public TextWatermarksPreset()
         {

@@ -1548,7 +1548,7 @@ namespace ProfileManager
                     
                     poPreset.AddReference(Semantics.LINK, linksPreset);
                     poPreset.AddReference(Semantics.VIEWER_OPTION, viewoptPreset);
-                    poPreset.AddReference(Semantics.RUN, asaPreset);
+                    // The run default stays the Run area's own: a profile's run steps are actions (CreateActionsDefaults).
                     poPreset.AddReference(Semantics.ADVANCED_OPTION, aoPreset);
                     poPreset.AddReference(Semantics.CONTENT_COMPRESSION, ccPreset);
                     poPreset.AddReference(Semantics.DOCUMENT_INFO, diPreset);
@@ -1558,7 +1558,7 @@ namespace ProfileManager
                     poPreset.AddReference(Semantics.SECURITY, secPreset);
                     poPreset.AddReference(Semantics.FONT, fontsPreset);
                     poPreset.AddReference(Semantics.BOOKMARKS, bPreset);
-                    poPreset.AddReference(Semantics.SIGNATURE, cnPreset);
+                    poPreset.AddReference(Semantics.CONTENT, cnPreset);
                     cnPreset.AddReference(Semantics.LAYOUT, layPreset1);
                     layPreset1.AddReference(Semantics.BORDER, border1Preset);
 

@@ -1629,6 +1629,10 @@ namespace ProfileManager
                 preset.Creator = WAFramework.PresetCreator.Vendor;
                 preset.IsPrivate = false;
             }
+            // The presets stored here (the preset and the temporary ones stored with it) belong to
+            // this user and name the user as their author.
+            string userName = App.VendorMode ? "Vendor" : System.Environment.UserName;
+            SetAuthor(preset, userName);
 
             if (saveTree)
             {
@@ -1651,7 +1655,7 @@ namespace ProfileManager
                 User = new ServiceClient.WAFService.User
                 {
                     Domain = App.VendorMode ? "" : System.Environment.UserDomainName,
-                    Name = App.VendorMode ? "Vendor" : System.Environment.UserName,
+                    Name = userName,
                     Id = Guid.NewGuid()
                 }
             };
@@ -1725,6 +1729,13 @@ namespace ProfileManager
             client.SaveCompletePresetTree(data, App.OEMID);
             Utils.WriteLog(App.LogMonitor.LogModules, App.LogMonitor.ModuleID, App.LogMonitor.IsEnabled, Utils.LogClient, Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "SavePresetOldDateTime: after save complete tree into db");
 
+        }
+        private static void SetAuthor(WAFramework.Preset preset, string author)
+        {
+            preset.Metadata.Author = author;
+            foreach (var children in preset.References.Values)
+                foreach (var child in children.Where(c => c.IsTemporary))
+                    SetAuthor(child, author);
         }
         private void ParsePreset(WAFramework.Preset preset, ObservableCollection<ServiceClient.WAFService.Preset> presets, ObservableCollection<ServiceClient.WAFService.Link> links, Guid context, Guid parentLink, bool setCurrentTime)
         {
