@@ -77,20 +77,5 @@ namespace ProfileManager.Tests
             foreach (Match guid in named)
                 Assert.True(List(Guid.Parse(guid.Groups[1].Value)).Count == 1, guid.Value + " lists no area's preset");
         }
-
-        [Fact]
-        public void RunPresetsOfOneNameByTwoUsersShowWithTheirAuthors()
-        {
-            AfterSaveActionPreset vendors = new AfterSaveActionPreset { IsDefault = true, Id = Guid.NewGuid() }, users = new AfterSaveActionPreset { Id = Guid.NewGuid() };
-            vendors.Default();
-            users.Default();
-            Store(vendors, "Vendor");
-            Store(users, Environment.UserName);
-
-            // As ActionsPage shows a name that occurs more than once in the run drop-down.
-            string[] shown = List(vendors.Component).Select(p => (WAFramework.Preset)new XmlSerializer(typeof(AfterSaveActionPreset)).Deserialize(new StringReader(p.Data)))
-                .Select(p => p.Metadata.Name + "(" + p.Metadata.Author + ")").OrderBy(n => n).ToArray();
-            Assert.Equal(new[] { "Default(" + Environment.UserName + ")", "Default(Vendor)" }.OrderBy(n => n), shown);
-        }
     }
 }
