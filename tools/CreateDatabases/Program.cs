@@ -2,6 +2,7 @@ using System;
 using System.Data.SQLite;
 using System.IO;
 using System.Linq;
+using Microsoft.Win32;
 using ServiceClient;
 using WAFServiceNamespace;
 
@@ -10,7 +11,8 @@ namespace CreateDatabases
     /// <summary>
     /// Creates the .prf, .mon and .tel databases of the OEMs given as arguments where they are
     /// missing, from the schema files beside the service (schema/prf.sql, mon.sql, tel.sql).
-    /// The folder depends on the entry program's major version, as in the service itself.
+    /// The folder depends on the entry program's major version, as in the service itself. Then it
+    /// puts in place what the installation adds for them (Install).
     /// </summary>
     public static class Program
     {
@@ -22,8 +24,32 @@ namespace CreateDatabases
                 return 1;
             }
             foreach (string oemID in args)
-                Console.WriteLine(Create(oemID));
+            {
+                string prf = Create(oemID);
+                Install(prf);
+                Console.WriteLine(prf);
+            }
             return 0;
+        }
+
+        /// <summary>
+        /// What the installation writes for the product of the databases' folder (&lt;product&gt;
+        /// &lt;major&gt;): the service's port, 8501, as ServicePort in HKLM
+        /// SOFTWARE\Prilaria\&lt;product&gt; &lt;major&gt;, where the host and its clients read it (a
+        /// port set there already stays), and the PDF that the settings areas' test e-mails attach,
+        /// DefaultFiles\sample.pdf in %ProgramData%\Prilaria\&lt;product&gt; &lt;major&gt;.
+        /// </summary>
+        private static void Install(string prf)
+        {
+            string product = Path.GetFileName(Path.GetDirectoryName(Path.GetDirectoryName(prf)));
+            string key = @"HKEY_LOCAL_MACHINE\SOFTWARE\Prilaria\" + product;
+            if (Registry.GetValue(key, "ServicePort", null) == null)
+                Registry.SetValue(key, "ServicePort", 8501);
+            string defaultFiles = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "Prilaria", product, "DefaultFiles");
+            Directory.CreateDirectory(defaultFiles);
+            string sample = Path.Combine(defaultFiles, "sample.pdf");
+            if (!File.Exists(sample))
+                File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "sample.pdf"), sample);
         }
 
         /// <summary>Creates what is missing of the OEM's databases and returns the .prf path.</summary>
