@@ -93,6 +93,13 @@ namespace LayoutEditor
             set { list.ItemsSource = value; }
         }
 
+        /// <summary>The button's text; its Name when none is given.</summary>
+        public object Caption
+        {
+            get { return button.Content; }
+            set { button.Content = value; }
+        }
+
         /// <summary>The list's width.</summary>
         public int PopupWidth
         {

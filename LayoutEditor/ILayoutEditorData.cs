@@ -1,3 +1,5 @@
+using System;
+using System.Collections.ObjectModel;
 using WAFramework;
 
 namespace LayoutEditor
@@ -7,6 +9,21 @@ namespace LayoutEditor
     {
         /// <summary>The profile whose layout is shown; null when none is selected.</summary>
         Preset GetCurrentProfile();
+
+        /// <summary>The presets of an area (its component's GUID), which objects are made from.</summary>
+        Collection<Preset> GetPresetsForComponent(Guid guid);
+
+        /// <summary>A new preset for the semantic path (e.g. profile/text watermark/layout), from the contextual default.</summary>
+        Preset RequestNewContextualPreset(string semanticPath);
+
+        /// <summary>Opens an area's page to make a new preset (createNew) or to manage its presets.</summary>
+        void SendObjectRequest(Guid component, Preset preset, bool createNew, string semanticPath);
+
+        /// <summary>The licence's value of the feature; "1" when it is on.</summary>
+        string GetLicFeature(LicFeatureType featureType);
+
+        /// <summary>Gives a new component the program's values (oem, printer, service …) and their updates.</summary>
+        void RegisterComponentToGlobal(Component component);
     }
 
     /// <summary>What the program is doing with the profile the editor shows.</summary>
