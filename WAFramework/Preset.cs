@@ -29,6 +29,8 @@ namespace WAFramework
         /// <summary>GUID of the component that edits this preset.</summary>
         public Guid Component { get; set; }
         public PresetMetadata Metadata { get; set; }
+        /// <summary>The name the presets combo boxes show (not stored: it is the metadata's).</summary>
+        public string Name { get { return Metadata.Name; } }
         public PresetCreator Creator { get; set; }
         public bool IsDefault { get; set; }
         public bool IsPrivate { get; set; }

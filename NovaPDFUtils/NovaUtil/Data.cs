@@ -11,6 +11,7 @@ using Microsoft.Win32.SafeHandles;
 namespace NovaPDFUtils.NovaUtil
 {
     /// <summary>An entry of a settings combo box: a value (Index) and the text shown (Name).</summary>
+    [Serializable]
     public class ComboData
     {
         public ComboData(int index, string name)

@@ -2,12 +2,16 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using System.Resources;
+using System.Runtime.Serialization;
 using CryptUtil;
 using NovaPDFComponent.AfterSaveActionComponentNamespace;
 using NovaPDFComponent.AfterSaveCopyComponentNamespace;
 using NovaPDFComponent.AfterSaveDeleteComponentNamespace;
+using NovaPDFComponent.BookmarksComponentNamespace.BookmarkDefinition;
 using NovaPDFComponent.BordersComponentNamespace;
 using NovaPDFComponent.DocumentRightsComponentNamespace;
+using NovaPDFComponent.ImageWatermarksComponentNamespace;
 using NovaPDFComponent.LayoutComponentNamespace;
 using NovaPDFComponent.MergeComponentNamespace;
 using NovaPDFComponent.MetadataComponentNamespace;
@@ -136,6 +140,54 @@ namespace NovaPDFComponent.Tests
         {
             Assert.Equal(@"C:\files\DefaultFiles\a.png", MacroTemplates.ExpandMacro(MacroTemplates.DefaultFiles + @"\a.png", "oem1", false, @"C:\files"));
             Assert.Equal(@"C:\files\oem1\DefaultFiles", MacroTemplates.ExpandMacro(MacroTemplates.DefaultFiles, "oem1", true, @"C:\files"));
+        }
+
+        /// <summary>
+        /// Bookmarks → Copy clones the selected heading definition (BookmarksComponent.CopyHeadingDefinition; the
+        /// component holds WPF resources, so it can't be made here). The definition is built field by field, as
+        /// its constructor saves through that component.
+        /// </summary>
+        [Fact]
+        public void Copy_of_a_heading_definition_clones_its_level_and_options()
+        {
+            HeadingDefinition definition = Make<HeadingDefinition>(("_name", "Definition01"), ("_headingLevel", new ComboData(2, "Heading 3")));
+            Set(definition, "_detectionOptions", Make<HeadingDefinitionDetectionOptions>(("_parent", definition), ("_detectionFont", new FontData("Arial", FontType.Normal))));
+            Set(definition, "_displayOptions", Make<HeadingDefinitionDisplayOptions>(("_bold", true)));
+
+            HeadingDefinition copy = ObjectCopier.Clone(definition);
+
+            Assert.NotSame(definition.HeadingLevel, copy.HeadingLevel);
+            Assert.Equal(2, copy.HeadingLevel.Index);
+            Assert.Same(copy, copy.DetectionOptions.Parent);
+            Assert.Equal("Arial", copy.DetectionOptions.DetectionFont.FontName);
+            Assert.True(copy.DisplayOptions.Bold);
+        }
+
+        static T Make<T>(params (string Field, object Value)[] fields)
+        {
+            T made = (T)FormatterServices.GetUninitializedObject(typeof(T));
+            foreach (var f in fields)
+                Set(made, f.Field, f.Value);
+            return made;
+        }
+
+        static void Set(object target, string field, object value)
+        {
+            target.GetType().GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(target, value);
+        }
+
+        /// <summary>The image watermark preview's effect loads its pixel shader from this resource path.</summary>
+        [Fact]
+        public void The_preview_shader_ships_as_a_ps_2_0_program()
+        {
+            Assembly library = typeof(ImageWatermarksPreset).Assembly;
+            using (ResourceReader reader = new ResourceReader(library.GetManifestResourceStream("NovaPDFComponent.g.resources")))
+            {
+                reader.GetResourceData("imagewatermarkscomponent/thresholdeffect.ps", out string type, out byte[] data);
+                byte[] program = data.Skip(4).ToArray(); // a stream resource: its length, then its bytes
+                Assert.Equal(0xFFFF0200, BitConverter.ToUInt32(program, 0));
+                Assert.Equal(0x0000FFFFu, BitConverter.ToUInt32(program, program.Length - 4));
+            }
         }
     }
 }

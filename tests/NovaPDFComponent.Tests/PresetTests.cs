@@ -26,7 +26,9 @@ namespace NovaPDFComponent.Tests
             Type[] types;
             try { types = typeof(AdvancedOptionsPreset).Assembly.GetTypes(); }
             catch (ReflectionTypeLoadException e) { types = e.Types.Where(t => t != null).ToArray(); }
-            return types.Where(t => t.IsSubclassOf(typeof(Preset)) && !t.IsAbstract).OrderBy(t => t.Name).Select(t => new object[] { t });
+            // Under Mono, IsSubclassOf sets up a component holding WPF resources, which fails, and from then on so
+            // does every type with a field of it (the bookmarks' heading definitions): only presets are asked.
+            return types.Where(t => t.Name.EndsWith("Preset") && t.IsSubclassOf(typeof(Preset)) && !t.IsAbstract).OrderBy(t => t.Name).Select(t => new object[] { t });
         }
 
         /// <summary>A preset with its factory values, then every simple value changed, so a value lost on the way shows.</summary>

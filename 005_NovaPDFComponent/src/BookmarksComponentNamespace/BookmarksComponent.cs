@@ -435,9 +435,13 @@ namespace NovaPDFComponent.BookmarksComponentNamespace
             if (headingDefinition != null)
             {
                 // The copy is named from the current count and pointed at the same owning
-                // component as the source.
+                // component as the source, its options too (the component is not serialized).
+                // Its level and font are the source's entries of the lists the combo boxes show.
                 var headingDefinitionCopy = ObjectCopier.Clone(headingDefinition);
                 headingDefinitionCopy.Component = headingDefinition.Component;
+                headingDefinitionCopy.DetectionOptions.Component = headingDefinitionCopy.DisplayOptions.Component = headingDefinition.Component;
+                headingDefinitionCopy.HeadingLevel = headingDefinition.HeadingLevel;
+                headingDefinitionCopy.DetectionOptions.DetectionFont = headingDefinition.DetectionOptions.DetectionFont;
                 headingDefinitionCopy.Name = GetNextHeadingDefinitionName();
                 HeadingDefinitionListView.Add(headingDefinitionCopy);
                 NotifyPropertyChanged("HeadingDefinitionListView");

@@ -133,6 +133,7 @@ namespace NovaPDFComponent.SignaturesComponentNamespace
                         SelectedSystemCertificateView.IssuedBy = preset.SystemCertificateData.IssuedBy;
                         SelectedSystemCertificateView.IssuedTo = preset.SystemCertificateData.IssuedTo;
                         SelectedSystemCertificateView.Subject = preset.SystemCertificateData.Subject;
+                        SelectedSystemCertificateView.SubjectName = preset.SystemCertificateData.SubjectName;
                         ClearFileFields();
                     }
                     break;
@@ -211,6 +212,7 @@ namespace NovaPDFComponent.SignaturesComponentNamespace
                 preset.SystemCertificateData.IssuedBy = SelectedSystemCertificateView.IssuedBy;
                 preset.SystemCertificateData.IssuedTo = SelectedSystemCertificateView.IssuedTo;
                 preset.SystemCertificateData.Subject = SelectedSystemCertificateView.Subject;
+                preset.SystemCertificateData.SubjectName = SelectedSystemCertificateView.SubjectName;
             }
             else if (FileCertificateView)
             {
