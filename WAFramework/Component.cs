@@ -51,13 +51,14 @@ namespace WAFramework
         /// <summary>The presets offered in the page's selection combo box.</summary>
         public ObservableCollection<Preset> Presets { get; private set; }
 
+        /// <summary>The preset picked in the selection combo box; setting it only notifies (NovaWork.PresetSelectionChanged applies a pick).</summary>
         public Preset SelectedPreset
         {
             get { return _selectedPreset; }
             set
             {
                 _selectedPreset = value;
-                NotifyPropertyChanged("SelectedPreset");
+                PropertyChanged?.Invoke(this, new PropertyChangedEventArgs("SelectedPreset"));
             }
         }
 

@@ -4,12 +4,14 @@ using System.Collections.ObjectModel;
 using System.IO;
 using System.Linq;
 using System.ServiceModel;
+using System.Text.RegularExpressions;
 using System.Xml.Serialization;
 using LayoutEditor;
 using NovaPDFComponent.ContentComponentNamespace;
 using NovaPDFComponent.ImageWatermarksComponentNamespace;
 using NovaPDFComponent.LayoutComponentNamespace;
 using NovaPDFComponent.NovaProfileComponentNamespace;
+using NovaPDFComponent.OverlaysComponentNamespace;
 using NovaPDFComponent.SignaturesComponentNamespace;
 using NovaPDFComponent.TextWatermarksComponentNamespace;
 using ServiceClient.WAFService;
@@ -28,7 +30,7 @@ namespace LayoutEditor.Tests
     {
         private const string Oem = "TestLayoutEditor";
         private static readonly Dictionary<Guid, Type> PresetTypes = new Preset[] { new NovaProfilePreset(), new ContentPreset(), new LayoutsPreset(),
-            new TextWatermarksPreset(), new ImageWatermarksPreset(), new SignaturesPreset() }.ToDictionary(p => p.Component, p => p.GetType());
+            new TextWatermarksPreset(), new ImageWatermarksPreset(), new OverlaysPreset(), new SignaturesPreset() }.ToDictionary(p => p.Component, p => p.GetType());
         private static readonly User CurrentUser = new User { Name = Environment.UserName, Domain = Environment.UserDomainName, Id = Guid.NewGuid() };
         private readonly global::Tests.Shared.InProcessService service;
         private readonly WAFServiceContract client;
@@ -41,11 +43,15 @@ namespace LayoutEditor.Tests
             File.Delete(CreateDatabases.Program.Create(Oem));
             service = new global::Tests.Shared.InProcessService(Oem);
             client = new WAFServiceContractClient(new BasicHttpBinding(), new EndpointAddress(service.Address));
-            // The vendor defaults the program's first start stores: the default profile with its
-            // content, placed by the default layout (A4).
+            // The defaults the program's first start stores (App.CreateDefaults, in vendor mode): the
+            // default profile with its content, placed by the default layout (A4). SavePreset makes
+            // the presets it is given the vendor's; the layout, stored only in the content's tree,
+            // keeps the creator CreateDefaults gives it.
+            string app = File.ReadAllText(Path.Combine(Path.GetDirectoryName(GetType().Assembly.Location), "App.xaml.cs"));
+            PresetCreator layoutCreator = (PresetCreator)Enum.Parse(typeof(PresetCreator), Regex.Match(app, @"layPreset1\.Creator = PresetCreator\.(\w+);").Groups[1].Value);
             NovaProfilePreset root = new NovaProfilePreset { IsRoot = true, IsDefault = true, Creator = PresetCreator.Vendor };
             ContentPreset content = new ContentPreset { IsDefault = true, IsTemporary = true, Creator = PresetCreator.Vendor };
-            LayoutsPreset page = new LayoutsPreset { IsDefault = true, IsTemporary = true, Creator = PresetCreator.Vendor };
+            LayoutsPreset page = new LayoutsPreset { IsDefault = true, IsTemporary = true, Creator = layoutCreator };
             root.Default();
             page.Default();
             page.FormWidth = 210000;
@@ -156,6 +162,20 @@ namespace LayoutEditor.Tests
             Assert.Equal(0, changes);
             Assert.Equal(new[] { Semantics.CONTENT }, profile.References.Keys);
             Assert.NotNull(editor.Add(ProfileLayout.Signature, fromSystem));
+        }
+
+        [Fact]
+        public void EveryKindCanBeAddedOnTheProgramsDefaultsAlsoAfterAFactoryReset()
+        {
+            Assert.Equal("", client.ResetFactory(Oem, true));
+            profile = Load(defaultProfileId, true);
+            ProfileLayout editor = new ProfileLayout { Data = this };
+            editor.Load();
+            foreach (LayoutKind kind in ProfileLayout.Kinds.Where(k => k.Feature != null))
+            {
+                LayoutObject added = editor.Add(kind, SaveAreaPreset((Preset)Activator.CreateInstance(PresetTypes[kind.Component]), kind.Label));
+                Assert.Equal(297000, added.Layout.FormHeight);
+            }
         }
 
         /// <summary>What the Save button does: the editor's SaveTransforms and CheckZIndexes, then NovaUtil.SavePreset(profile, true).</summary>

@@ -60,6 +60,24 @@ namespace NovaPDFComponent.Tests
             Assert.Equal("viewer.exe", preset.ApplicationFile);
         }
 
+        [Fact]
+        public void A_pick_in_the_preset_chooser_only_notifies_and_stores_nothing()
+        {
+            AfterSaveActionComponent page = new AfterSaveActionComponent();
+            page.InitView();
+            page.CurrentPreset = page.CreateDefaultPresetInstance();
+            List<string> events = new List<string>();
+            page.PreModifyEvent += () => events.Add("pre");
+            page.PostModifyEvent += () => events.Add("post");
+            page.PropertyChanged += (s, e) => events.Add(e.PropertyName);
+
+            // The chooser's two-way SelectedItem binding writes the pick, then clears it when the list is refilled.
+            page.SelectedPreset = page.CreateDefaultPresetInstance();
+            page.SelectedPreset = null;
+
+            Assert.Equal(new[] { "SelectedPreset", "SelectedPreset" }, events);
+        }
+
         /// <summary>The pages whose load and store need no WPF object.</summary>
         public static IEnumerable<object[]> Pages()
         {

@@ -1490,7 +1490,7 @@ namespace ProfileManager
                     LayoutsPreset layPreset1 = new LayoutsPreset();
                     layPreset1.IsDefault = true;
                     layPreset1.IsPrivate = false;
-                    layPreset1.Creator = PresetCreator.User;
+                    layPreset1.Creator = PresetCreator.Vendor;
                     layPreset1.Id = Guid.NewGuid();
                     layPreset1.IsTemporary = true;
                     layPreset1.Default();

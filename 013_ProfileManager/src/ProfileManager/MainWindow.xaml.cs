@@ -618,6 +618,9 @@ namespace ProfileManager
                         System.IO.Path.GetFileName(new System.Diagnostics.StackFrame(true).GetFileName()),
                         new System.Diagnostics.StackFrame(true).GetFileLineNumber(),
                         "TRACE", "PresetList_SelectionChanged: after set preset");
+                    // An open Layout tab shows the profile just picked.
+                    if (item is NovaPDFComponent.NovaProfileComponentNamespace.NovaProfilePreset)
+                        LayoutEditor.LayoutEditorControl.ListsRefresher.Refresh();
 
                     if (item is NovaPDFComponent.SignaturesComponentNamespace.SignaturesPreset)
                     {
