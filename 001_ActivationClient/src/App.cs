@@ -286,7 +286,18 @@ namespace ActivationClient
                                         Verb = "runas",
                                         WindowStyle = ProcessWindowStyle.Hidden
                                     };
-                                    var process = Process.Start(startInfo);
+                                    Process process;
+                                    try
+                                    {
+                                        process = Process.Start(startInfo);
+                                    }
+                                    catch (System.ComponentModel.Win32Exception)
+                                    {
+                                        // Declining the elevation prompt ends startup, as
+                                        // cancelling the restart dialog does.
+                                        Environment.Exit(0);
+                                        return;
+                                    }
                                     process.WaitForExit();
 
                                     // Exit code 1 from the restart tool ends this process. Any
