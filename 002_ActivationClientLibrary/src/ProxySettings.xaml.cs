@@ -174,7 +174,15 @@ namespace ActivationClientLibrary
                     parentWindow.activationClient.Proxy = null;
                     try
                     {
-                        response = parentWindow.activationClient.GetActivationInfo(activationViewModel.ProductKey, activationViewModel.Oem, hardwareId, installId);
+                        try
+                        {
+                            response = parentWindow.activationClient.GetActivationInfo(activationViewModel.ProductKey, activationViewModel.Oem, hardwareId, installId);
+                        }
+                        catch (Exception exd)
+                        {
+                            response = null;
+                            error = exd.Message;
+                        }
                         if (response != null)
                             responseType = ResponseType.NoProxySuccessfulConnection;
                         else
@@ -216,11 +224,11 @@ namespace ActivationClientLibrary
                 }
                 else if (responseType == ResponseType.NoProxyUnSuccessfulSetConnection)
                 {
-                    resultMessage = string.Format(MainWindow._resources["NoProxyUnSuccessfulSetConnection"].ToString(), error);
+                    resultMessage = string.Format(MainWindow._resources["NoProxyUnSuccessfulSetConnection"].ToString(), error.Replace("{", "{{").Replace("}", "}}"));
                 }
                 else if (responseType == ResponseType.NoProxyUnSuccessfulCheckConnection)
                 {
-                    resultMessage = string.Format(MainWindow._resources["NoProxyUnSuccessfulCheckConnection"].ToString(), error);
+                    resultMessage = string.Format(MainWindow._resources["NoProxyUnSuccessfulCheckConnection"].ToString(), error.Replace("{", "{{").Replace("}", "}}"));
                 }
 
                 MessageBoxWindow msbx = new MessageBoxWindow(MessageBoxWindow.MessageType.question, MessageBoxWindow.BoxType.YesNo);
