@@ -96,9 +96,9 @@ public class Licensing
                 cnn.Open();
                 Utils.WriteLog(logModules, moduleID, isEnabled, Utils.LogClient, Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "SetProxySettings: after opening connection");
                 SQLiteCommand cmd = cnn.CreateCommand();
-                // Clearing the whole table also removes the UseHttpConnection row, so
-                // GetUseHttpSetting reads false until SetUseHttpSetting is called again.
-                cmd.CommandText = "delete from ProxySettings";
+                // Clearing the table keeps the UseHttpConnection row, which SetUseHttpSetting
+                // manages on its own.
+                cmd.CommandText = "delete from ProxySettings where Name<>'UseHttpConnection'";
                 cmd.ExecuteNonQuery();
                 cmd.Parameters.AddWithValue("@proxyServer", proxy.Server);
                 cmd.Parameters.AddWithValue("@proxyUsername", proxy.Username);
