@@ -343,9 +343,10 @@ namespace WAFServiceNamespace
                             Utils.WriteLog(LogRegistryMonitor.LogModules, LogRegistryMonitor.ModuleID, LogRegistryMonitor.IsEnabled, Utils.LogClient,
                              Path.GetFileName(new System.Diagnostics.StackFrame(true).GetFileName()), new System.Diagnostics.StackFrame(true).GetFileLineNumber(), "ERROR",
              "RemovePresetLinksByContext: Exception on bd operations - " + ex.Message);
-                            // On failure neither delete is kept. The error is only logged here, so
-                            // the returned message stays empty.
+                            // On failure neither delete is kept. The error is logged and its
+                            // message is returned.
                             tr.Rollback();
+                            resultMessage = ex.Message;
                         }
                     }
                     db.Close();
