@@ -278,7 +278,8 @@ namespace WAFServiceNamespace
                                     ids += "'" + Guid.Parse(id).ToString("D") + "',";
                                 }
                                 ids = ids.Substring(0, ids.Length - 1) + ")";
-                                sql = "delete from tokens where PresetGuid not in" + ids;
+                                sql = "delete from tokens where PresetGuid not in" + ids + " and replace(PresetGuid,'-','') in (select PKGuid from preset where FKOwner=@owner and IsVendor=0)";
+                                cmd.Parameters.AddWithValue("@owner", userId.ToString("N"));
                                 cmd.CommandText = sql;
                                 cmd.ExecuteNonQuery();
                                 ids = "(";
