@@ -51,9 +51,9 @@ namespace NovaPDFComponent.ContentComponentNamespace
             rootTable.ObjectType = ObjectType.UNKNOWN;
             // Divides by 1000, by 2.54 and by 10 and multiplies by 96 to get WPF
             // device-independent units at 96 per inch; e.g. 210000 gives about 79.4. The default
-            // of -1 gives a small negative size.
-            rootTable.Width = width / 1000 * 96 / 2.54 / 10;
-            rootTable.Height = height / 1000 * 96 / 2.54 / 10;
+            // of -1 gives a size of zero.
+            rootTable.Width = Math.Max(0, width / 1000 * 96 / 2.54 / 10);
+            rootTable.Height = Math.Max(0, height / 1000 * 96 / 2.54 / 10);
             // The margin is a tenth of the width, and the top offset is a tenth of the height.
             double edge = rootTable.Width / 10;            
             double xOffset = rootTable.Height / 10;
@@ -78,8 +78,8 @@ namespace NovaPDFComponent.ContentComponentNamespace
 
             Rectangle leftRect = new Rectangle();
             leftRect.Width = rootTable.Width / 2 - edge;
-            // If the preview is small enough this height goes negative.
-            leftRect.Height = rootTable.Height / 2 - xOffset - lineHeight;
+            // If the preview is small enough this height is held at zero.
+            leftRect.Height = Math.Max(0, rootTable.Height / 2 - xOffset - lineHeight);
 
             leftRect.StrokeThickness = 3;
             leftRect.Stroke = Brushes.Black;
