@@ -97,10 +97,10 @@ namespace NovaPDFComponent.EmailOutlookComponentNamespace
             this.SendAsTextView = emailOutlookPreset.SendAsText;
             this.AddDefaultSignatureView = emailOutlookPreset.AddDefaultSignature;
             this.RequestDeliveryReceiptView = emailOutlookPreset.RequestDeliveryReceipt;
-            // This indexes by list position while the sensitivity list stores Private as Index 2
+            // This looks up the item by Index, since the sensitivity list stores Private as Index 2
             // at position 1 and Personal as Index 1 at position 2; keep that in mind before
             // reordering either the list or the enum.
-            this.SensitivityView = this.SensitivityListView[(int)emailOutlookPreset.Sensitivity];
+            this.SensitivityView = this.SensitivityListView.Find(item => item.Index == (int)emailOutlookPreset.Sensitivity);
         }
 
         /// <summary>
