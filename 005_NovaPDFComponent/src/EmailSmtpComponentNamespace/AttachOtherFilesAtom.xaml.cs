@@ -56,7 +56,7 @@ namespace NovaPDFComponent.EmailSmtpComponentNamespace
 
                     // A separator is added only when the list already has entries, so no empty
                     // first line appears.
-                    if (component.OtherFilesView.Length > 0)
+                    if (!string.IsNullOrEmpty(component.OtherFilesView))
                     {
                         component.OtherFilesView = component.OtherFilesView + "\n";
                     }
