@@ -150,8 +150,7 @@ namespace NovaPDFComponent.ImageWatermarksComponentNamespace
             try
             {
                 // A null or empty file name clears the preview instead of falling back to the
-                // default image; GetPreview then reads GraphicalImageView and expects it to be
-                // set.
+                // default image; GetPreview then returns an empty image.
                 if (ImageFileView == null || ImageFileView.Length == 0)
                 {
                     GraphicalImageView = null;
@@ -263,6 +262,11 @@ namespace NovaPDFComponent.ImageWatermarksComponentNamespace
             UpdateImageDetails(false);
 
             ServiceClient.Utils.WriteLog(logMonitor.LogModules, logMonitor.ModuleID, logMonitor.IsEnabled, ServiceClient.Utils.LogClient, System.IO.Path.GetFileName(new System.Diagnostics.StackFrame(true).GetFileName()), new System.Diagnostics.StackFrame(true).GetFileLineNumber(), "TRACE", "GetPreview IMageWTM: after update details");
+
+            if (GraphicalImageView == null)
+            {
+                return new Image();
+            }
 
             // The decode size is set after the image has been created and initialised.
             GraphicalImageView.DecodePixelWidth = 125;
