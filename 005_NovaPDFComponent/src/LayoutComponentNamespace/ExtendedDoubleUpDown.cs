@@ -9,7 +9,7 @@ namespace NovaPDFComponent.LayoutComponentNamespace
         public TextBox tb;
         public ExtendedDoubleUpDown() : base()
         {
-            // Read once here; sp and tb don't follow later changes to Spinner or TextBox.
+            // Read here and again once the template is applied.
             sp = Spinner;
             tb = TextBox;
         }
@@ -17,6 +17,8 @@ namespace NovaPDFComponent.LayoutComponentNamespace
         public override  void OnApplyTemplate()
         {
             base.OnApplyTemplate();
+            sp = Spinner;
+            tb = TextBox;
         }
     }
 }
