@@ -1825,8 +1825,8 @@ namespace NovaPDFComponent.LayoutComponentNamespace
             }
             else
             {
-                temp = Math.Abs(Math.Cos(rotation * Math.PI / 180)) * Convertors.PercentToOffset((MeasurementUnit) unitView.Index, size, formSize) +
-                   Math.Abs(Math.Sin(rotation * Math.PI / 180)) * Convertors.PercentToOffset((MeasurementUnit) unitView.Index, otherSize, formOtherSize) *
+                temp = (Math.Abs(Math.Cos(rotation * Math.PI / 180)) * Convertors.PercentToOffset((MeasurementUnit) unitView.Index, size, formSize) +
+                   Math.Abs(Math.Sin(rotation * Math.PI / 180)) * Convertors.PercentToOffset((MeasurementUnit) unitView.Index, otherSize, formOtherSize)) *
                    rotationStretch * stretch;
             }
             return temp;
@@ -1853,6 +1853,7 @@ namespace NovaPDFComponent.LayoutComponentNamespace
             // guard. A branch clears it before its nested assignments and sets it again
             // afterwards, so most branches are skipped during those nested calls. Any exception
             // from any branch is swallowed here, so a setter never throws because of this method.
+            bool finishedOnEntry = _finishedUpdate;
             try
             {
                 // This runs before the sender-specific branches on every call. It acts only when
@@ -2471,6 +2472,7 @@ namespace NovaPDFComponent.LayoutComponentNamespace
             }
             catch
             { 
+                _finishedUpdate = finishedOnEntry;
             }
         }
 
