@@ -605,26 +605,26 @@ namespace NovaPDFComponent.SFTPComponentNamespace
             // Requires InitFeatures to have created the list, because Clear on a null collection
             // throws. Refilling in place keeps bindings attached.
             AuthenticationsListView.Clear();
-            // Adds the preset's own FeatureInfo objects, not copies. InternalStoreData later
+            // Adds copies of the preset's FeatureInfo objects. InternalStoreData later
             // writes fresh copies back into the preset's lists.
             foreach (FeatureInfo feature in temp.AuthenticationsList)
             {
-                AuthenticationsListView.Add(feature);
+                AuthenticationsListView.Add(new FeatureInfo(feature));
             }
             CiphersListView.Clear();
             foreach (FeatureInfo cipher in temp.CiphersList)
             {
-                CiphersListView.Add(cipher);
+                CiphersListView.Add(new FeatureInfo(cipher));
             }
             MACsListView.Clear();
             foreach (FeatureInfo mac in temp.MACsList)
             {
-                MACsListView.Add(mac);
+                MACsListView.Add(new FeatureInfo(mac));
             }
             CompressionsListView.Clear();
             foreach (FeatureInfo comp in temp.CompressionsList)
             {
-                CompressionsListView.Add(comp);
+                CompressionsListView.Add(new FeatureInfo(comp));
             }
 
             RetryView = temp.Retry;
