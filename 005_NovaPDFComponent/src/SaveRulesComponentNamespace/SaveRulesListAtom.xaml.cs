@@ -69,9 +69,8 @@ namespace NovaPDFComponent.SaveRulesComponentNamespace
             SaveRulesComponent comp = this.DataContext as SaveRulesComponent;
             int selectedIndex = comp.SelectedRuleIndexView;
             
-            // The last rule cannot move down; with no selection the index is -1, which passes this
-            // check.
-            if(selectedIndex<comp.RulesView.Count -1)
+            // The last rule cannot move down, and -1 (no selection) is also excluded here.
+            if(selectedIndex>=0 && selectedIndex<comp.RulesView.Count -1)
             {
                 RuleDefinition definition = comp.SelectedRuleView;
                 comp.RulesView.Remove(definition);
