@@ -121,7 +121,8 @@ namespace NovaPDFComponent.SecurityComponentNamespace
 
             // The combo index is cast straight to EncryptionLevel, so the indexes 0 to 3 in
             // InternalInitView must stay in step with that enum.
-            s.SelectedEncryptionLevel = (EncryptionLevel)SelectedEncryptionLevelView.Index;
+            if (SelectedEncryptionLevelView != null)
+                s.SelectedEncryptionLevel = (EncryptionLevel)SelectedEncryptionLevelView.Index;
             // The passwords are encrypted again on every store, so the preset never holds the
             // plain text typed into the view.
             s.UserPassword = NovaCryptUtil.EncryptString(UserPasswordView, NovaCryptUtil.STRING_ENCRYPTION_PASSWORD);
