@@ -395,12 +395,12 @@ namespace NovaPDFComponent.SignaturesComponentNamespace
                 {
                     isServer = (bool)GlobalValues["isServer"];
                 }
-                // The server-location test uses FileLocationView (the certificate file's
-                // location), not ImageLocationView. When the client is not the server, the default
-                // image is shown together with the "on server" notice.
-                if ((FileLocationView.Key.Index == (int)LocationType.Server) && (!isServer))
+                // The server-location test uses ImageLocationView (the image file's location).
+                // When the client is not the server, the default image is shown together with the
+                // "on server" notice.
+                if ((ImageLocationView.Key.Index == (int)LocationType.Server) && (!isServer))
                 {
-                    GraphicalImageView = CreateBitmapImage(new Uri((string)GlobalValues["filesPath"] + "\\DefaultFiles\\default.png", UriKind.Relative));
+                    GraphicalImageView = CreateBitmapImage(new Uri((string)GlobalValues["filesPath"] + "\\DefaultFiles\\default.png", UriKind.RelativeOrAbsolute));
                     GraphicalOnServer = System.Windows.Visibility.Visible;
                     return;
                 }
@@ -467,11 +467,11 @@ namespace NovaPDFComponent.SignaturesComponentNamespace
                     Console.WriteLine(e.Message);
                     if (!isServer)
                     {
-                        GraphicalImageView = CreateBitmapImage(new Uri((string)GlobalValues["filesPath"] + "\\DefaultFiles\\default.png", UriKind.Relative));
+                        GraphicalImageView = CreateBitmapImage(new Uri((string)GlobalValues["filesPath"] + "\\DefaultFiles\\default.png", UriKind.RelativeOrAbsolute));
                     }
                     else
                     {
-                        GraphicalImageView = CreateBitmapImage(new Uri((string)GlobalValues["filesPath"] + "\\" + (string)GlobalValues["oemID"] + "\\DefaultFiles\\default.png", UriKind.Relative));
+                        GraphicalImageView = CreateBitmapImage(new Uri((string)GlobalValues["filesPath"] + "\\" + (string)GlobalValues["oemID"] + "\\DefaultFiles\\default.png", UriKind.RelativeOrAbsolute));
                     }
                     if (message)
                     {
@@ -1320,8 +1320,11 @@ namespace NovaPDFComponent.SignaturesComponentNamespace
             {
                 // Reloads GraphicalImageView so the preview reflects the current file, location
                 // and credentials. GraphicalImageView is null when the file name is empty; in that
-                // case reading Source.Width on the next lines throws.
+                // case the graphical image is skipped.
                 UpdateImageDetails(false);
+            }
+            if (ShowGraphicalImageView && (GraphicalImageView != null))
+            {
                 graphicalImage = new Image();
                 graphicalImage.Source = GraphicalImageView as ImageSource;
                 graphicalImage.Width = graphicalImage.Source.Width;
@@ -1485,14 +1488,16 @@ namespace NovaPDFComponent.SignaturesComponentNamespace
             graphicalImage = new Image();
             graphicalImage.Source = bitmap as ImageSource;
 
+#if DEBUG
             PngBitmapEncoder pngImage = new PngBitmapEncoder();
             pngImage.Frames.Add(BitmapFrame.Create(bitmap));
-            // The PNG is written to a fixed drive path named after i; this throws if that drive or
-            // folder cannot be written.
+            // In debug builds the PNG is written to a fixed drive path named after i; this throws
+            // if that drive or folder cannot be written.
             using (Stream stream = File.Create("D:\\" + i.ToString() + ".png"))
             {
                 pngImage.Save(stream);
             }
+#endif
             Utils.WriteLog(logMonitor.LogModules, logMonitor.ModuleID, logMonitor.IsEnabled, Utils.LogClient, Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "GetImagePreview Signature: end");
 
             return graphicalImage;
