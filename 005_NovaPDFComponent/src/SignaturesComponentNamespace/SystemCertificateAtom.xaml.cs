@@ -54,16 +54,25 @@ namespace NovaPDFComponent.SignaturesComponentNamespace
                     {
                         // With no friendly name, the CN value of the subject name is shown
                         // instead. For example, "CN=Signer A, OU=Sales" gives "Signer A".
-                        int cnIndex = sc.SelectedSystemCertificateView.SubjectName.ToUpper().IndexOf("CN"); //position of the CN string
-                        int equalIndex = sc.SelectedSystemCertificateView.SubjectName.IndexOf("=", cnIndex); //position of the equal after CN
-                        int commaIndex = sc.SelectedSystemCertificateView.SubjectName.IndexOf(',', equalIndex); //position of the comma after equal
-                        // The CN can be the last component with no comma after it, so the value
-                        // runs to the end of the string.
-                        if (commaIndex == -1)
+                        string upperSubject = sc.SelectedSystemCertificateView.SubjectName.ToUpper();
+                        int cnIndex = upperSubject.StartsWith("CN=") ? 0 : upperSubject.IndexOf(", CN="); //position of the CN string
+                        if (cnIndex == -1)
                         {
-                            commaIndex = sc.SelectedSystemCertificateView.SubjectName.Length;
+                            // Without a CN, the platform's simple name of the subject is shown.
+                            sc.SelectedSystemCertificateView.FriendlyName = x509Cert.GetNameInfo(X509NameType.SimpleName, false);
                         }
-                        sc.SelectedSystemCertificateView.FriendlyName = sc.SelectedSystemCertificateView.SubjectName.Substring(equalIndex + 1, commaIndex - equalIndex - 1).Trim();
+                        else
+                        {
+                            int equalIndex = sc.SelectedSystemCertificateView.SubjectName.IndexOf("=", cnIndex); //position of the equal after CN
+                            int commaIndex = sc.SelectedSystemCertificateView.SubjectName.IndexOf(',', equalIndex); //position of the comma after equal
+                            // The CN can be the last component with no comma after it, so the value
+                            // runs to the end of the string.
+                            if (commaIndex == -1)
+                            {
+                                commaIndex = sc.SelectedSystemCertificateView.SubjectName.Length;
+                            }
+                            sc.SelectedSystemCertificateView.FriendlyName = sc.SelectedSystemCertificateView.SubjectName.Substring(equalIndex + 1, commaIndex - equalIndex - 1).Trim();
+                        }
                     }
                     // The view button works only after a certificate has been chosen.
                     if (ViewCertificateButton.IsEnabled == false)
