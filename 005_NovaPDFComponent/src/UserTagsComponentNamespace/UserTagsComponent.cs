@@ -436,7 +436,7 @@ namespace NovaPDFComponent.UserTagsComponentNamespace
         {
             // After removal the selection moves to the previous tag, or to the first one when the
             // removed tag was first. Removing index 2 of 4 selects index 1. If the list is now
-            // empty the selection is left as it was.
+            // empty the selection index is reset to -1.
             int pos = this.SelectedTagIndexView;
             this.TagsView.Remove(this.SelectedTagView);
 
@@ -452,6 +452,10 @@ namespace NovaPDFComponent.UserTagsComponentNamespace
                 }
 
                 this.SelectedTagView = this.TagsView[this.SelectedTagIndexView];
+            }
+            else
+            {
+                this.SelectedTagIndexView = -1;
             }
 
             this.NotifyPropertyChanged("TagsView");
