@@ -40,7 +40,7 @@ namespace WAFHost
                 RegistryKey rk = Registry.LocalMachine.OpenSubKey(keyName);
                 if (rk != null)
                 {
-                    PortNumber = rk.GetValue("ServicePort").ToString();
+                    PortNumber = rk.GetValue("ServicePort", PortNumber).ToString();
                     Utils.WriteLog(logRegistryMonitor.LogModules, logRegistryMonitor.ModuleID, logRegistryMonitor.IsEnabled, Utils.LogClient, Path.GetFileName(new System.Diagnostics.StackFrame(true).GetFileName()), new System.Diagnostics.StackFrame(true).GetFileLineNumber(), "TRACE", "OnStart: Read port from registry: " + PortNumber);
                 }
 
