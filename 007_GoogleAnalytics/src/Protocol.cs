@@ -116,7 +116,7 @@ namespace GoogleAnalytics
                             requestStream.Write(payload);
                         }
                         response = (HttpWebResponse)request.GetResponse();
-                        if (response.StatusCode != HttpStatusCode.OK) try { response.Close(); }
+                        try { response.Close(); }
                             catch { }
                         // Set even when the status is not OK; the record at idx is counted as sent
                         // although on the size path it is only carried into the next payload.
@@ -154,7 +154,7 @@ namespace GoogleAnalytics
                         requestStream.Write(payload);
                     }
                     response = (HttpWebResponse)request.GetResponse();
-                    index = windowData.Count - 1;
+                    index = idx - 1;
                 }
                 catch (Exception)
                 {
