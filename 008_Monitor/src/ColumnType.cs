@@ -7,7 +7,7 @@ namespace Monitor
     /// Contains data about column.
     /// </summary>
     [SettingsSerializeAs(SettingsSerializeAs.Xml)]
-    public class ColumnType
+    public class ColumnType : INotifyPropertyChanged
     {
         #region variables
         /// <summary>

@@ -269,9 +269,7 @@ namespace Monitor
                     {
                         Columns[colIndex].IsVisible = true;
 
-                        // WPF listens to PropertyChanged only through INotifyPropertyChanged,
-                        // which ColumnType does not declare, so the row is removed and reinserted
-                        // at the same index to redraw it.
+                        // The row is removed and reinserted at the same index to redraw it.
                         ColumnType temp = Columns[colIndex];
                         Columns.RemoveAt(colIndex);
                         Columns.Insert(colIndex, temp);
