@@ -31,6 +31,7 @@ namespace Monitor
         private string _orderByPropertyName;
         private ListSortDirection _orderDirection;
         private MonitorType type;
+        private bool _showingMixedWidth;
         /// <summary>
         /// Read by the opener after Close. It is Save only after SaveButton_Click and Cancel
         /// otherwise, including when the window is closed another way.
@@ -186,6 +187,7 @@ namespace Monitor
                     _selectedColumns.Add(column as ColumnType);
                 }
 
+                _selectedColumns.Sort((a, b) => Columns.IndexOf(a).CompareTo(Columns.IndexOf(b)));
                 for (int i = 0; i < _selectedColumns.Count; i++)
                 {
                     int colIndex = Columns.IndexOf(_selectedColumns[i]);
@@ -225,6 +227,7 @@ namespace Monitor
                     _selectedColumns.Add(column as ColumnType);
                 }
 
+                _selectedColumns.Sort((a, b) => Columns.IndexOf(a).CompareTo(Columns.IndexOf(b)));
                 for (int i = _selectedColumns.Count - 1; i >= 0; i--)
                 {
                     int colIndex = Columns.IndexOf(_selectedColumns[i]);
@@ -531,7 +534,9 @@ namespace Monitor
                     // Mixed widths fall back to Fixed with 100 shown, the same as the
                     // constructor's starting value.
                     OffsetRadioButton.IsChecked = true;
+                    _showingMixedWidth = true;
                     OffsetNumericSpin.CurrentValue = 100.0;
+                    _showingMixedWidth = false;
                 }
                 else
                 {
@@ -699,7 +704,7 @@ namespace Monitor
         {
             // Ignored while MainWindow.isAppLoading is set; this window's Loaded handler clears
             // it.
-            if (!MainWindow.isAppLoading && ColumnsListView.SelectedItems != null && ColumnsListView.SelectedItems.Count > 0)
+            if (!MainWindow.isAppLoading && !_showingMixedWidth && ColumnsListView.SelectedItems != null && ColumnsListView.SelectedItems.Count > 0)
             {
                 List<int> indexes = new List<int>();
                 foreach (ColumnType column in ColumnsListView.SelectedItems)
