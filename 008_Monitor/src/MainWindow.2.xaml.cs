@@ -261,7 +261,11 @@ namespace Monitor
                 if (RealTimeSelectedPrinters != null && RealTimeSelectedPrinters.Count > 0
                     && realTimeSelectedStatus != null && realTimeSelectedStatus.Count > 0)
                 {
-                    realTimeData.Clear();
+                    lock (thisLock)
+                    {
+                        if (realTimeData != null)
+                            realTimeData.Clear();
+                    }
                     // The two zeros mean no time range is applied to real-time data.
                     realTimeData = client.GetMonitoringData(RealTimeSelectedPrinters, 0, 0,
                                                                     realTimeSelectedStatus, null, string.Empty, ShowArchived, true, OEMID);
@@ -701,7 +705,7 @@ namespace Monitor
                 }
                 RealTimeMonitoringDataList.Source = realTimeData;
 
-                if (realTimeData != null && realTimeData.Count == 0)
+                if (realTimeData == null || realTimeData.Count == 0)
                     RealTimeShowingLabel.Content = App._resources["NothingToShowLabel"].ToString();
                 else
                     RealTimeShowingLabel.Content = string.Format(App._resources["RealTimeShowingLabel"].ToString(), realTimeData.Count());
@@ -728,8 +732,12 @@ namespace Monitor
             {
                 if (IsMonitoringEnabled)
                 {
-                    ReadRealTimeData();
-                    realTimeWorker.ReportProgress(100, "");
+                    try
+                    {
+                        ReadRealTimeData();
+                        realTimeWorker.ReportProgress(100, "");
+                    }
+                    catch { }
                     Thread.Sleep(5000);
                 }
                 else
@@ -825,10 +833,14 @@ namespace Monitor
                     if (RealTimeSelectedPrinters != null && RealTimeSelectedPrinters.Count > 0
                                     && realTimeSelectedStatus != null && realTimeSelectedStatus.Count > 0)
                     {
-                        newDataCount = client.GetNewMonitoringDataCount(RealTimeSelectedPrinters, realTimeMaxStartTime, realTimeMaxStopTime, realTimeSelectedStatus, ShowArchived, OEMID);
-                        // A count of -1 is not reported, so the header keeps its last value.
-                        if (newDataCount > -1)
-                            realTimeNotificationWorker.ReportProgress(100, "");
+                        try
+                        {
+                            newDataCount = client.GetNewMonitoringDataCount(RealTimeSelectedPrinters, realTimeMaxStartTime, realTimeMaxStopTime, realTimeSelectedStatus, ShowArchived, OEMID);
+                            // A count of -1 is not reported, so the header keeps its last value.
+                            if (newDataCount > -1)
+                                realTimeNotificationWorker.ReportProgress(100, "");
+                        }
+                        catch { }
                     }
                     Thread.Sleep(5000);
                 }
@@ -862,13 +874,15 @@ namespace Monitor
         /// </summary>
         void worker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
+            if (sender != historyWorker)
+                return;
 
             if (HistoryMonitoringDataList.Source != null)
             {
                 (HistoryMonitoringDataList.Source as Collection<MonitoringData>).Clear();
             }
             HistoryMonitoringDataList.Source = historyData;
-            if (historyData.Count() == 0)
+            if (historyData == null || historyData.Count() == 0)
                 HistoryShowingLabel.Content = App._resources["NothingToShowLabel"].ToString();
             else if (historyData.Count() % 1000 == 0)
                 HistoryShowingLabel.Content = string.Format(App._resources["HistoryShowingLabel"].ToString(), historyData.Count) + " " + App._resources["ScrollDownForMoreLabel"].ToString();
