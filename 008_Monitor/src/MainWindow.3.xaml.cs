@@ -91,7 +91,7 @@ namespace Monitor
                 //
                 // Clear the records already in the listview so no duplicates are shown.
                 //
-                if (HistoryMonitoringDataList.Source != null)
+                if (HistoryMonitoringDataList.Source != null && !ReferenceEquals(HistoryMonitoringDataList.Source, historyData))
                 {//necessary for switching from real time to history or vice versa
                     (HistoryMonitoringDataList.Source as Collection<MonitoringData>).Clear();
                 }
