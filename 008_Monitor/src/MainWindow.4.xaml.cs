@@ -263,14 +263,14 @@ namespace Monitor
 
                             startPeriodPicker.SelectedDate = new DateTime(localStartDateTime.Year, localStartDateTime.Month, localStartDateTime.Day);
                             startTimePicker.SelectedTime = new TimeSpan(localStartDateTime.Hour, localStartDateTime.Minute, localStartDateTime.Second);
-                            stopPeriodPicker.SelectedDate = DateTime.UtcNow;
+                            stopPeriodPicker.SelectedDate = DateTime.Now;
                             stopTimePicker.SelectedTime = new TimeSpan(DateTime.Now.Hour, DateTime.Now.Minute, DateTime.Now.Second);
                         }
                         else
                         {
                             startPeriodPicker.SelectedDate = DateTime.Now;
                             startTimePicker.SelectedTime = new TimeSpan(DateTime.Now.Hour, DateTime.Now.Minute, DateTime.Now.Second);
-                            stopPeriodPicker.SelectedDate = DateTime.UtcNow;
+                            stopPeriodPicker.SelectedDate = DateTime.Now;
                             stopTimePicker.SelectedTime = new TimeSpan(DateTime.Now.Hour, DateTime.Now.Minute, DateTime.Now.Second);
                         }
                     }
