@@ -97,20 +97,19 @@ namespace Monitor
 								// loops.
 								if (gridView.Columns[j].DisplayMemberBinding is Binding)
 								{
-									// Values are joined with plain commas and no quoting, so a
-									// value that contains a comma or a line break adds fields or
-									// rows to that line of the CSV.
-									line += GetMonitorigDataPropertyValue(item, (gridView.Columns[j].DisplayMemberBinding as Binding).Path.Path) + ",";
+									// Values are joined with commas; a value that contains a comma or
+									// a line break, or starts with a quote, is quoted so it stays one field.
+									line += CsvField(GetMonitorigDataPropertyValue(item, (gridView.Columns[j].DisplayMemberBinding as Binding).Path.Path)) + ",";
 								}
 								else if (gridView.Columns[j].DisplayMemberBinding is MultiBinding)
 								{
-									line += GetMonitorigDataPropertyValue(item, ((gridView.Columns[j].DisplayMemberBinding as MultiBinding).Bindings[1] as Binding).Path.Path) + ",";
+									line += CsvField(GetMonitorigDataPropertyValue(item, ((gridView.Columns[j].DisplayMemberBinding as MultiBinding).Bindings[1] as Binding).Path.Path)) + ",";
 								}
 								else
 								{
 									var gridContent = gridView.Columns[j].CellTemplate.LoadContent() as TextBlock;
 									var textmulti = BindingOperations.GetMultiBindingExpression(gridContent, TextBlock.TextProperty).ParentMultiBinding.Bindings[0];
-									line += GetMonitorigDataPropertyValue(item, (textmulti as Binding).Path.Path) + ",";							
+									line += CsvField(GetMonitorigDataPropertyValue(item, (textmulti as Binding).Path.Path)) + ",";							
 								}
 							}
 							// Trims the trailing comma; each row holds one value per grid column,
@@ -261,6 +260,15 @@ namespace Monitor
 
 			return string.Empty;
 			
+		}
+
+		private static string CsvField(string value)
+		{
+			if (value == null)
+				return string.Empty;
+			if (value.IndexOfAny(new[] { ',', '\r', '\n' }) < 0 && !value.StartsWith("\""))
+				return value;
+			return "\"" + value.Replace("\"", "\"\"") + "\"";
 		}
 
 		//delete by filter select handler
