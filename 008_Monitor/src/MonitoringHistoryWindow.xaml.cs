@@ -65,9 +65,9 @@ namespace Monitor
         {
             foreach (MonitoringHistoryData data in HistoryList.View)
             {
-                if (parent.startPeriodPicker.SelectedDate == DateTime.FromFileTimeUtc(data.StartDate).Date && parent.startTimePicker.SelectedTime == DateTime.FromFileTimeUtc(data.StartDate).ToLocalTime().TimeOfDay)
+                if (parent.startPeriodPicker.SelectedDate == DateTime.FromFileTimeUtc(data.StartDate).ToLocalTime().Date && parent.startTimePicker.SelectedTime == DateTime.FromFileTimeUtc(data.StartDate).ToLocalTime().TimeOfDay)
                 {
-                    if ((data.StopDate > -1 && parent.stopPeriodPicker.SelectedDate == DateTime.FromFileTimeUtc(data.StopDate).Date && parent.stopTimePicker.SelectedTime == DateTime.FromFileTimeUtc(data.StopDate).ToLocalTime().TimeOfDay) ||
+                    if ((data.StopDate > -1 && parent.stopPeriodPicker.SelectedDate == DateTime.FromFileTimeUtc(data.StopDate).ToLocalTime().Date && parent.stopTimePicker.SelectedTime == DateTime.FromFileTimeUtc(data.StopDate).ToLocalTime().TimeOfDay) ||
                         (data.StopDate == -1 && parent.stopPeriodPicker.SelectedDate.Value.Date == DateTime.Today && parent.stopTimePicker.SelectedTime == new TimeSpan(23, 59, 59)))
                     {
                         HistoryListView.SelectedItem = data;
@@ -114,12 +114,12 @@ namespace Monitor
             if (HistoryListView.SelectedItem != null)
             {
                 parent.periodsComboBox.SelectedIndex = 11;
-                parent.startPeriodPicker.SelectedDate = DateTime.FromFileTimeUtc((HistoryListView.SelectedItem as MonitoringHistoryData).StartDate).Date;
+                parent.startPeriodPicker.SelectedDate = DateTime.FromFileTimeUtc((HistoryListView.SelectedItem as MonitoringHistoryData).StartDate).ToLocalTime().Date;
                 parent.startTimePicker.SelectedTime = DateTime.FromFileTimeUtc((HistoryListView.SelectedItem as MonitoringHistoryData).StartDate).ToLocalTime().TimeOfDay;
 
                 if ((HistoryListView.SelectedItem as MonitoringHistoryData).StopDate > -1)
                 {
-                    parent.stopPeriodPicker.SelectedDate = DateTime.FromFileTimeUtc((HistoryListView.SelectedItem as MonitoringHistoryData).StopDate).Date;
+                    parent.stopPeriodPicker.SelectedDate = DateTime.FromFileTimeUtc((HistoryListView.SelectedItem as MonitoringHistoryData).StopDate).ToLocalTime().Date;
                     parent.stopTimePicker.SelectedTime = DateTime.FromFileTimeUtc((HistoryListView.SelectedItem as MonitoringHistoryData).StopDate).ToLocalTime().TimeOfDay;
                 }
                 else
