@@ -167,6 +167,7 @@ namespace Monitor
                     pdl.Add(pd);
                 }
 
+                pdl = pdl.OrderBy(p => PrintersList.IndexOf(p)).ToList();
                 for (int j = 0; j < pdl.Count; j++)
                 {
                     int i = PrintersList.IndexOf(pdl[j]);
@@ -197,6 +198,7 @@ namespace Monitor
                     pdl.Add(pd);
                 }
 
+                pdl = pdl.OrderBy(p => PrintersList.IndexOf(p)).ToList();
                 // Walks the selection from last to first. An item moves only when the row below it
                 // is not also selected, and the last row stays put.
                 for (int j = pdl.Count - 1; j >= 0; j--)
