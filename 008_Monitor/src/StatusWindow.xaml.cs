@@ -97,6 +97,7 @@ namespace Monitor
                 List<StatusType> toBeSwapped = new List<StatusType>();
                 foreach (StatusType obj in StatusListView.SelectedItems)
                     toBeSwapped.Add(obj);
+                toBeSwapped.Sort((a, b) => States.IndexOf(a).CompareTo(States.IndexOf(b)));
                 for (int i = 0; i < toBeSwapped.Count; i++)
                 {
                     int index = States.IndexOf(toBeSwapped[i]);
@@ -125,6 +126,7 @@ namespace Monitor
                 List<StatusType> toBeSwapped = new List<StatusType>();
                 foreach (StatusType obj in StatusListView.SelectedItems)
                     toBeSwapped.Add(obj);
+                toBeSwapped.Sort((a, b) => States.IndexOf(a).CompareTo(States.IndexOf(b)));
                 // The selection is walked backwards to mirror the up move. The last row cannot go
                 // further down.
                 for (int i = toBeSwapped.Count - 1; i >= 0; i--)
