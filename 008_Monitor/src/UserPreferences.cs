@@ -361,13 +361,17 @@ namespace Monitor
                 }
                 catch (ConfigurationErrorsException ex)
                 {
+                    bool deleted = false;
                     try
                     {
-                        // If the delete fails, the error is ignored and the loop simply tries the
-                        // open again.
+                        // If the delete fails, the original error is rethrown instead of trying
+                        // the open again.
                         File.Delete(ex.Filename);
+                        deleted = true;
                     } // some other process might have deleted the file already
                     catch { }
+                    if (!deleted)
+                        throw;
                 }
             }
         }
