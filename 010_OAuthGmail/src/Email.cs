@@ -106,7 +106,9 @@ namespace OAuthGmail
                 {
                     try
                     {
-                        mail.CC.Add(emailData.OAuthPreset.CCAddress.Trim());
+                        foreach (string adr in emailData.OAuthPreset.CCAddress.Split(';'))
+                            if (!string.IsNullOrEmpty(adr.Trim()))
+                                mail.CC.Add(adr.Trim());
                     }
                     catch (Exception ex)
                     {
@@ -121,7 +123,9 @@ namespace OAuthGmail
                 {
                     try
                     {
-                        mail.Bcc.Add(emailData.OAuthPreset.BCCAddress.Trim());
+                        foreach (string adr in emailData.OAuthPreset.BCCAddress.Split(';'))
+                            if (!string.IsNullOrEmpty(adr.Trim()))
+                                mail.Bcc.Add(adr.Trim());
                     }
                     catch (Exception ex)
                     {
@@ -624,7 +628,15 @@ namespace OAuthGmail
             new FileDataStore(tokensPath, true),
             codeReceiver);
 
-            userCredentials = authorization.Result;
+            try
+            {
+                userCredentials = authorization.Result;
+            }
+            catch (Exception ex)
+            {
+                userCredentials = null;
+                Utils.WriteLog(App.logMonitor.LogModules, App.logMonitor.ModuleID, App.logMonitor.IsEnabled, Utils.LogClient, Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "ERROR", "TryAuthorize : authorization error - " + ex.Message);
+            }
 
             Utils.WriteLog(App.logMonitor.LogModules, App.logMonitor.ModuleID, App.logMonitor.IsEnabled, Utils.LogClient, Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "TryAuthorize : after calling AuthorizeAsync ");
 
@@ -695,8 +707,7 @@ namespace OAuthGmail
                                     ApplicationName = applicationName,
                                 });
 
-                                TrySendEmail(message, newService, user, tokensPath);
-                                return 0;
+                                return TrySendEmail(message, newService, user, tokensPath);
                             }
                             catch (Exception e)
                             {
