@@ -280,7 +280,18 @@ namespace PrintersManager
                             info.Verb = "runas";
                             info.WindowStyle = ProcessWindowStyle.Hidden;
 
-                            Process wExProc = Process.Start(info);
+                            Process wExProc;
+                            try
+                            {
+                                wExProc = Process.Start(info);
+                            }
+                            catch (System.ComponentModel.Win32Exception)
+                            {
+                                mainWindow.singleClient.releaseMutex();
+                                mainWindow.Close();
+                                Environment.Exit(0);
+                                return;
+                            }
 
                             wExProc.WaitForExit();
 
