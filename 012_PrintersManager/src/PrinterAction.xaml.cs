@@ -34,6 +34,7 @@ namespace PrintersManager
         public Action DoAction;
         public string oldPrinterName;
         private PORT_INFO_2[] existingPorts;
+        private Exception addPrinterError;
 
         /// <summary>
         /// The port snapshot is taken once, here. When hasExtendedSettiong is false the three extra
@@ -255,9 +256,10 @@ namespace PrintersManager
 
                     if (!shouldAdd) return;
 
-                    // AddPrinter reports no failure, so the refresh, DialogResult and broadcast
-                    // below run either way.
+                    // When AddPrinter cannot run the helper, the error is shown and the dialog stays
+                    // open; otherwise the refresh, DialogResult and broadcast below run.
                     AddPrinter(printerData, false);
+                    if (ShowAddPrinterError()) return;
 
                     (parentWindow as MainWindow).GetPrintersByOEMID(MainWindow.OEMID);
 
@@ -287,6 +289,11 @@ namespace PrintersManager
                     // to the re-created printer.
                     DeletePrinter(oldPrinterName);
                     AddPrinter(printerData, true);
+                    if (ShowAddPrinterError())
+                    {
+                        (parentWindow as MainWindow).GetPrintersByOEMID(MainWindow.OEMID);
+                        return;
+                    }
 
                     // The index is captured before the list is reloaded. The same position is
                     // reselected afterwards, and any error from that is swallowed.
@@ -384,13 +391,15 @@ namespace PrintersManager
          };
         
             startInfo.UseShellExecute = true;
+            addPrinterError = null;
             try
             {
                 Process.Start(startInfo).WaitForExit(10 * 1000);
               
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                addPrinterError = ex;
                 return;
             }
          
@@ -408,6 +417,21 @@ namespace PrintersManager
             (parentWindow as MainWindow).controlsManagement.CancelHandler.Cancel(this);
             DialogResult = false;
             Close();
+        }
+
+        private bool ShowAddPrinterError()
+        {
+            if (addPrinterError == null)
+                return false;
+
+            new MessageBoxWindow(CustomControls.MessageBoxWindow.MessageType.error, CustomControls.MessageBoxWindow.BoxType.ok)
+            {
+                MessageCaption = string.Format(MainWindow._resources["MainWindowTitle"].ToString(), MainWindow.ProductName, App.MajorVersion),
+                MessageText = addPrinterError.Message,
+                Icon = this.Icon,
+                Owner = this
+            }.ShowDialog();
+            return true;
         }
 
         private void ComboBox_SelectionChanged(object sender, SelectionChangedEventArgs e)
