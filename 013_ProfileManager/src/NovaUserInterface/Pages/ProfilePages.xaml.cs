@@ -275,7 +275,7 @@ namespace NovaUserInterface.Pages
 
         public override void ShowAdminDefault()
         {
-            this.GeneralPage.AdminDefaultAtom.Visibility = System.Windows.Visibility.Collapsed;
+            this.GeneralPage.AdminDefaultAtom.Visibility = System.Windows.Visibility.Visible;
         }
 
         public override void HideAdminDefault()
