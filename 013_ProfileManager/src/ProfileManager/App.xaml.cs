@@ -268,13 +268,21 @@ namespace ProfileManager
                                 {
                                     String fileNameExe = driverPath + "\\ServerRestart.exe";
 
-                                    Process processCp = Process.Start(new ProcessStartInfo
+                                    Process processCp = null;
+                                    try
+                                    {
+                                        processCp = Process.Start(new ProcessStartInfo
                                     {
                                         FileName = fileNameExe,
                                         UseShellExecute = true,
                                         Verb = "runas",
                                         WindowStyle = ProcessWindowStyle.Hidden
                                     });
+                                    }
+                                    catch (System.ComponentModel.Win32Exception)
+                                    {
+                                        System.Environment.Exit(0);
+                                    }
 
                                     // This blocks the UI thread until the elevated helper exits.
                                     processCp.WaitForExit();
