@@ -274,9 +274,8 @@ namespace ProfileManager
                     ExportToFileName += ".nvd";
                 }
 
-                // A target starting with a backslash, such as a network path, is built in a local
-                // temp file and copied there at the end. Any other target is written in place.
-                string destionationFileName = ExportToFileName.StartsWith("\\") ? Path.GetTempFileName() : ExportToFileName;
+                // The export is built in a local temp file and copied to the target at the end.
+                string destionationFileName = Path.GetTempFileName();
                 // The destination starts as a full overwrite copy of the source database before
                 // any presets are saved into it.
                 File.Create(destionationFileName).Close();
@@ -317,6 +316,7 @@ namespace ProfileManager
 
                     if (!error)
                     {
+                        if (targetPublicProfiles != null)
                         foreach (var tree in targetPublicProfiles)
                         {
                             var preset = client.LoadPresetTreeCustomPath(tree.Id, FileName);
@@ -340,6 +340,7 @@ namespace ProfileManager
                             client.SavePresetTreeCustomPath(preset, destionationFileName);
                         }
 
+                        if (targetPublicPresets != null)
                         foreach (var tree in targetPublicPresets)
                         {
                             var preset = client.LoadPresetTreeCustomPath(tree.Id, FileName);
@@ -369,6 +370,7 @@ namespace ProfileManager
                         {
                             // Runs only for users whose checkbox is still ticked.
                             var targetPrivatePresets = client.GetAllPrivatePresetsCustomPath(FileName, user.UserId);
+                            if (targetPrivatePresets != null)
                             foreach (var tree in targetPrivatePresets)
                             {
                                 var preset = client.LoadPresetTreeCustomPath(tree.Id, FileName);
@@ -417,13 +419,13 @@ namespace ProfileManager
                     }
                 }
 
-                // The temp copy replaces the network target and is then deleted.
-                if (ExportToFileName.StartsWith("\\"))
+                // The temp copy replaces the target and is then deleted.
+                if (!error)
                 {
                     File.Create(ExportToFileName).Close();
                     File.Copy(destionationFileName, ExportToFileName, true);
-                    File.Delete(destionationFileName);
                 }
+                File.Delete(destionationFileName);
             }
 
             // On any error the window stays open so the user can adjust the choices; the first
