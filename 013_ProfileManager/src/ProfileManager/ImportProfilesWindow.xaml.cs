@@ -249,6 +249,8 @@ namespace ProfileManager
                 // too minor to deal with
             }
 
+            importTokens.Clear();
+
             // OK is disabled while reading so a half-read file cannot be confirmed; the caller
             // re-enables it on success.
             OkButton.IsEnabled = false;
