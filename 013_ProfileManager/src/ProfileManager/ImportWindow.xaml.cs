@@ -680,7 +680,7 @@ namespace ProfileManager
             {
                 PublicPrivateButtons.IsEnabled = false;
             }
-            else if(ImportingVersion == Version.Version7)
+            else if(ImportingVersion == Version.Version7 && (sender as ListView).SelectedItem is ImportProfile)
             {
                 IniParser.SectionPair sp;
                 // Only version 7 imports keep public state in the INI data. keyPairs throws if the
@@ -697,6 +697,11 @@ namespace ProfileManager
                     PublicProfileButton.IsEnabled = false;
                     PrivateProfileButton.IsEnabled = true;
                 }
+            }
+            else if(ImportingVersion == Version.Version7)
+            {
+                PublicProfileButton.IsEnabled = false;
+                PrivateProfileButton.IsEnabled = false;
             }
             
             MainWindow.controlsManagement.CancelHandler.Cancel(this);
