@@ -50,9 +50,9 @@ namespace ProfileManager
             var component = NovaUtil.Instance.Views[savedPreset.Component].GuiHandler.RootComponent;
             // ValidateSavePreset failing stops the save before any dialog is shown.
             if (!ValidateSavePreset(component)) { saved = false; return; }
-            // Names over 256 characters are rejected before the empty-name check. The Length call
-            // assumes Name is not null here, even though the null checks come later.
-            if (component.CurrentPreset.Metadata.Name.Length > 256)
+            // Names over 256 characters are rejected before the empty-name check. A null Name is
+            // left to the empty-name checks that come later.
+            if (component.CurrentPreset.Metadata.Name != null && component.CurrentPreset.Metadata.Name.Length > 256)
             {
                 var msgBox = new MessageBoxWindow(MessageBoxWindow.MessageType.Error, MessageBoxWindow.BoxType.Ok)
                 {
