@@ -75,7 +75,7 @@ namespace ProfileManager
             // The layout editor operation is reset first so that no pending operation is applied
             // while the preset is being reloaded or removed.
             LayoutEditor.LayoutEditorControl.Operation = OperationType.None;
-            Preset tempPreset = PresetListBox.SelectedItems[0] as Preset;
+            Preset tempPreset = PresetListBox.SelectedItems.Count > 0 ? PresetListBox.SelectedItems[0] as Preset : null;
             MainWindowViewModel model = this.DataContext as MainWindowViewModel;
 
             // For an existing preset, the edited copy in the list is replaced by a fresh load from
