@@ -239,14 +239,14 @@ public class NovaWork : Atom {
                                 (pnl.Children[i] as NovaWork).Visibility = Visibility.Collapsed;
                             }
                         }
-                        // This runs before the loop below shows the first presetNumber children.
-                        // Visibility here reflects the state before they are made visible.
-                        UpdateRemoveButtons(pnl);
                         for(int j = 0; j < presetNumber; j++) {
                             NovaWork group = pnl.Children[j] as NovaWork;
                             group.Visibility = Visibility.Visible;
                             group.SetPreset(preset.References[refName][j], recursive);
                         }
+                        // This runs after the loop above shows the first presetNumber children.
+                        // Visibility here reflects the state after they are made visible.
+                        UpdateRemoveButtons(pnl);
                     }
                 }
             } catch(Exception) {
