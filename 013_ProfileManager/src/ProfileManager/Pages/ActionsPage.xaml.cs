@@ -2188,6 +2188,9 @@ namespace ProfileManager.Pages
                     newPreset.IsDefault = false;
                     newPreset.IsTemporary = true;
 
+                    // selectedSemantic is set again from the edited preset, since a dropdown
+                    // click may have changed it since this row was selected.
+                    GetObjectStackPanel(currentPreset);
 
                     // and remove the associated action
                     for (int i = 0; i < CurrentProfile.References[selectedSemantic].Count; i++)
