@@ -721,8 +721,8 @@ namespace ProfileManager.Pages
 
         public override void ShowAdminDefault()
         {
-            // This is identical to HideAdminDefault and collapses the atom rather than showing it.
-            GeneralPage.AdminDefaultAtom.Visibility = Visibility.Collapsed;
+            // This is the counterpart of HideAdminDefault and makes the atom visible.
+            GeneralPage.AdminDefaultAtom.Visibility = Visibility.Visible;
         }
 
         /// <summary>
