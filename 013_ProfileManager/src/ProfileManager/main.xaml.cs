@@ -465,9 +465,9 @@ namespace ProfileManager
         {
             string oldPresetName = preset.Metadata.Name;
             // Escapes the regex metacharacters that could appear in a preset name so the name is
-            // matched literally. The dot and the backslash are left unescaped, so a dot in
+            // matched literally. The dot is left unescaped, so a dot in
             // futureName still matches any character.
-            string regexFutureName = futureName.Replace("(", "\\(").Replace(")", "\\)").
+            string regexFutureName = futureName.Replace("\\", "\\\\").Replace("(", "\\(").Replace(")", "\\)").
                                                 Replace("+", "\\+").Replace("?", "\\?").
                                                 Replace("*", "\\*").Replace("{", "\\{").
                                                 Replace("}", "\\}").Replace("[", "\\[").
