@@ -271,6 +271,8 @@ namespace Startup
         {
             if (profilesComboBox.SelectedItem != null)
             {
+                try
+                {
                 var viewModel = this.DataContext as SettingsViewModel;
                 // This is a reverse lookup by display name. If two profiles share a name, the
                 // first matching entry in Profiles wins.
@@ -293,6 +295,13 @@ namespace Startup
                 end = curveData.IndexOf("</PromptSaveType>");
 
                 viewModel.ShowName = curveData.Substring(start, end - start).Trim().ToLower().Equals("none");
+                }
+                catch (Exception ex)
+                {
+                    Utils.WriteLog(App.LogMonitor.LogModules, App.LogMonitor.ModuleID, App.LogMonitor.IsEnabled, Utils.LogClient,
+                        System.IO.Path.GetFileName(new System.Diagnostics.StackFrame(true).GetFileName()), new System.Diagnostics.StackFrame(true).GetFileLineNumber(), "ERROR",
+                    "profilesComboBox_SelectionChanged : Error: " + ex.Message);
+                }
             }
         }
 
