@@ -102,9 +102,10 @@ namespace Startup
 
         private void Application_Startup(object sender, StartupEventArgs e)
         {
+            MainWindow mainWindow = null;
             try
             {
-                MainWindow mainWindow = new MainWindow(OEMID);
+                mainWindow = new MainWindow(OEMID);
                 // When another copy already holds singleClient, this copy only forwards the tab
                 // request and exits.
                 if (!mainWindow.singleClient.existingClient)
@@ -249,11 +250,13 @@ namespace Startup
                     // Bringing to front the already working instance of the app (same OEMID type as this one)
                     ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "INFO", "OnStartup: Bringing to front the already existing instance of this application");
                     Process[] processes = Process.GetProcessesByName("Startup");
-                    if (processes.Length > 0)
+                    int currentId = Process.GetCurrentProcess().Id;
+                    Process other = Array.Find(processes, p => p.Id != currentId);
+                    if (other != null)
                     {
-                        // The window is looked up by the title of the first process named
+                        // The window is looked up by the title of the first other process named
                         // "Startup".
-                        IntPtr MyWindow = FindWindow(null, processes[0].MainWindowTitle);
+                        IntPtr MyWindow = FindWindow(null, other.MainWindowTitle);
                         // The broadcast carries startTab, which is -1 when no /tab was given. Only
                         // windows that registered the same message name act on it.
                         MessageHelper.SendNotifyMessage(MessageHelper.HWND_BROADCAST, App.WM_CHANGE_TAB, startTab, 0);
@@ -268,8 +271,15 @@ namespace Startup
             }
             catch (Exception ex)
             {
-                // Exceptions are only logged, with their message and no stack trace.
+                // Exceptions are logged, with their message and no stack trace. If no window is
+                // shown, the app exits.
                 ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "ERROR", "Application_Startup: error - " + ex.Message);
+                if (mainWindow == null || !mainWindow.IsVisible)
+                {
+                    if (mainWindow != null && mainWindow.singleClient != null && !mainWindow.singleClient.existingClient)
+                        mainWindow.singleClient.releaseMutex();
+                    Environment.Exit(0);
+                }
             }
         }
 
