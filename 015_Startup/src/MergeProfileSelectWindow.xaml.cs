@@ -115,14 +115,14 @@ namespace Startup
                 {
                     // Ask-each-time is forced when it is set and hiding the dialog is not allowed;
                     // the user gets no other choice.
-                    if (printerData.ShowSelectProfile == true && printerData.AllowHideDialog == false)
+                    if (printerData != null && printerData.ShowSelectProfile == true && printerData.AllowHideDialog == false)
                     {
                         Utils.WriteLog(App.LogMonitor.LogModules, App.LogMonitor.ModuleID, App.LogMonitor.IsEnabled, Utils.LogClient, Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "INFO", "LoadPrinterData : Show select profile is set for this printer and Allow Hide Dialog is false");
                         (this.DataContext as SettingsViewModel).ShowSelectProfile = true;
                         showSelectProfileRadioButton.IsEnabled = true;
                         HintLabel.Visibility = Visibility.Visible;
                     }
-                    else if (printerData.ShowSelectProfile == false || (printerData.ShowSelectProfile == true & printerData.AllowHideDialog == true))
+                    else if (printerData == null || printerData.ShowSelectProfile == false || (printerData.ShowSelectProfile == true & printerData.AllowHideDialog == true))
                     {
                         Utils.WriteLog(App.LogMonitor.LogModules, App.LogMonitor.ModuleID, App.LogMonitor.IsEnabled, Utils.LogClient, Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "INFO", "LoadPrinterData : either show select profile is false or allow hide dialog is true");
                         showSelectProfileRadioButton.IsEnabled = true;
