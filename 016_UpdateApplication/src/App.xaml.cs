@@ -365,6 +365,8 @@ namespace UpdateApplication
             string content = string.Empty;
             string fileLocation = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) +
                 "\\Prilaria\\novaPDF " + MajorVersion + "\\" + oemID + "\\" + oemID + ".ctm";
+            if (!File.Exists(fileLocation))
+                return;
             string in_content = File.ReadAllText(fileLocation, System.Text.Encoding.Unicode);
             if (in_content.StartsWith("NCTM#") && in_content.StartsWith("NCTM#01"))
             {
