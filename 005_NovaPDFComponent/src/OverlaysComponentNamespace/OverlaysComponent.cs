@@ -124,7 +124,7 @@ namespace NovaPDFComponent.OverlaysComponentNamespace
             // Incoming sizes are in thousandths of a millimetre: /1000 gives mm, /10 gives cm,
             // /2.54 gives inches, and *96 gives WPF units. An A4 width of 210000 becomes 210 mm,
             // about 8.27 in, or about 794 units.
-            Grid gridPage = new Grid() { Background = Brushes.Honeydew, Height = (height / 1000.0) * 96 / 2.54 / 10, Width = (width / 1000.0) * 96 / 2.54 / 10 };
+            Grid gridPage = new Grid() { Background = Brushes.Honeydew, Height = Math.Max(0, (height / 1000.0) * 96 / 2.54 / 10), Width = Math.Max(0, (width / 1000.0) * 96 / 2.54 / 10) };
             // Expands macros in the file path for display. The result is used only when a path is
             // set; otherwise the "OverlayText" resource is shown.
             string strtroppo = (new MacroPreviewConverter().Convert(new object[] { OverlayFileView, GlobalValues }, null, null, null)).ToString();
