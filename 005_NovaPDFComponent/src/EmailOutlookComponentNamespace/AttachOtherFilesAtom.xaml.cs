@@ -58,7 +58,7 @@ namespace NovaPDFComponent.EmailOutlookComponentNamespace
                     String selectedFile = fileDialog.FileName;
                     // A separator goes in only when the list already has entries, so the list
                     // never starts with an empty line.
-                    if (smtpComponent.OtherFilesView.Length > 0)
+                    if (!string.IsNullOrEmpty(smtpComponent.OtherFilesView))
                         smtpComponent.OtherFilesView = smtpComponent.OtherFilesView + "\n";
                     smtpComponent.OtherFilesView = smtpComponent.OtherFilesView + selectedFile;
                 }
