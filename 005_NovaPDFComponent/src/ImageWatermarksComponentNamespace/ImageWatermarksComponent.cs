@@ -142,7 +142,7 @@ namespace NovaPDFComponent.ImageWatermarksComponentNamespace
             // place that collapses that notice again.
             if (LocationView.Key.Index == 1 && !isServer)
             {
-                GraphicalImageView = CreateBitmapImage(new Uri(GlobalValues["filesPath"] + @"\DefaultFiles\default.png", System.UriKind.Relative));
+                GraphicalImageView = CreateBitmapImage(new Uri(GlobalValues["filesPath"] + @"\DefaultFiles\default.png", System.UriKind.RelativeOrAbsolute));
                 ImageOnServer = Visibility.Visible;
                 return;
             }
@@ -224,11 +224,11 @@ namespace NovaPDFComponent.ImageWatermarksComponentNamespace
                 // error.
                 if (!isServer)
                 {
-                    GraphicalImageView = CreateBitmapImage(new Uri((string)GlobalValues["filesPath"] + @"\DefaultFiles\default.png", System.UriKind.Relative));
+                    GraphicalImageView = CreateBitmapImage(new Uri((string)GlobalValues["filesPath"] + @"\DefaultFiles\default.png", System.UriKind.RelativeOrAbsolute));
                 }
                 else
                 {
-                    GraphicalImageView = CreateBitmapImage(new Uri((string)GlobalValues["filesPath"] + @"\" + (string)GlobalValues["oemID"] + @"\DefaultFiles\default.png", System.UriKind.Relative));
+                    GraphicalImageView = CreateBitmapImage(new Uri((string)GlobalValues["filesPath"] + @"\" + (string)GlobalValues["oemID"] + @"\DefaultFiles\default.png", System.UriKind.RelativeOrAbsolute));
                 }
                 // The warning box is shown only when the caller asks for it; loading and
                 // previewing pass false so they stay silent.
