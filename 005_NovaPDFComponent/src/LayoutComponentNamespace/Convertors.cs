@@ -99,8 +99,8 @@ namespace NovaPDFComponent.LayoutComponentNamespace
             if ((bool)values[3])
                 return (Math.Abs(Math.Cos(radians)) * size * formSize + Math.Abs(Math.Sin(radians)) * otherSize * formOtherSize) * stretch / formSize * 100;
             MeasurementUnit unit = (MeasurementUnit)((ComboData)values[1]).Index;
-            return Math.Abs(Math.Cos(radians)) * Convertors.PercentToOffset(unit, size, formSize)
-                 + Math.Abs(Math.Sin(radians)) * Convertors.PercentToOffset(unit, otherSize, formOtherSize) * stretch;
+            return (Math.Abs(Math.Cos(radians)) * Convertors.PercentToOffset(unit, size, formSize)
+                 + Math.Abs(Math.Sin(radians)) * Convertors.PercentToOffset(unit, otherSize, formOtherSize)) * stretch;
         }
 
         public object[] ConvertBack(object value, Type[] targetTypes, object parameter, CultureInfo culture)
