@@ -169,7 +169,13 @@ namespace NovaPDFComponent.SignaturesComponentNamespace
 
                 // For "CN=Test Signer, O=Example" this takes the text between "=" and the next
                 // comma: "Test Signer". When CN is last, the value runs to the end.
-                cnIndex = subject.ToUpper().IndexOf("CN");
+                cnIndex = subject.ToUpper().StartsWith("CN=") ? 0 : subject.ToUpper().IndexOf(", CN=");
+                if (cnIndex == -1)
+                {
+                    // Without a CN, the platform's simple name of the subject is shown.
+                    CertName = cert.GetNameInfo(X509NameType.SimpleName, false);
+                    return;
+                }
                 indexOf = subject.IndexOf("=", cnIndex);
                 strIndex = subject.IndexOf(',', indexOf);
                 if (strIndex == -1)
