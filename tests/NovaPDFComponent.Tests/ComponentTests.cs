@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.Linq;
 using System.Reflection;
 using System.Resources;
@@ -17,6 +18,7 @@ using NovaPDFComponent.MergeComponentNamespace;
 using NovaPDFComponent.MetadataComponentNamespace;
 using NovaPDFComponent.OpenViewerComponentNamespace;
 using NovaPDFComponent.TextWatermarksComponentNamespace;
+using NovaPDFComponent.UserTagsComponentNamespace;
 using NovaPDFComponent.ViewerOptionsComponentNamespace;
 using NovaPDFUtils.NovaUtil;
 using WAFramework;
@@ -109,6 +111,23 @@ namespace NovaPDFComponent.Tests
             foreach (PropertyInfo p in passwords)
                 p.SetValue(preset, NovaCryptUtil.DecryptString((string)p.GetValue(preset), NovaCryptUtil.STRING_ENCRYPTION_PASSWORD));
             Assert.Equal(expected, PresetTests.Xml(preset));
+        }
+
+        [Fact]
+        public void Removing_the_only_user_tag_stores_a_preset_that_loads_again()
+        {
+            UserTagsComponent page = new UserTagsComponent { FontListView = new ObservableCollection<FontData> { new FontData("Arial", FontType.Normal) },
+                TagsView = new ObservableCollection<TagDefinition>() }; // InitView would read the installed fonts
+            UserTagsPreset preset = (UserTagsPreset)page.CreateDefaultPresetInstance();
+            preset.Tags.Add(new TagDefinition { Name = "Tag1" });
+            preset.SelectedTagIndex = 0;
+            page.CurrentPreset = preset;
+
+            page.RemoveTag();
+            page.CurrentPreset = preset;
+
+            Assert.Empty(page.TagsView);
+            Assert.Null(page.SelectedTagView);
         }
 
         [Fact]
