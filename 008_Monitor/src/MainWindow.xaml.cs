@@ -388,7 +388,18 @@ namespace Monitor
                                         WindowStyle = System.Diagnostics.ProcessWindowStyle.Hidden
                                     };
 
-                                    System.Diagnostics.Process serverRestart = System.Diagnostics.Process.Start(startInfo);
+                                    System.Diagnostics.Process serverRestart;
+                                    try
+                                    {
+                                        serverRestart = System.Diagnostics.Process.Start(startInfo);
+                                    }
+                                    catch (System.ComponentModel.Win32Exception)
+                                    {
+                                        // Declining the elevation prompt ends startup, as
+                                        // cancelling the restart dialog does.
+                                        Environment.Exit(0);
+                                        return;
+                                    }
                                     serverRestart.WaitForExit();
 
                                     if (serverRestart.ExitCode == 1)
