@@ -145,7 +145,7 @@ namespace Startup
                     // merging can't be chosen.
                     mergeAllDocsRadioButton.IsEnabled = false;
                 }
-                else if (printerData.ShowSelectProfile == true && printerData.AllowHideDialog == false)
+                else if (printerData != null && printerData.ShowSelectProfile == true && printerData.AllowHideDialog == false)
                 {
                     Utils.WriteLog(App.LogMonitor.LogModules, App.LogMonitor.ModuleID, App.LogMonitor.IsEnabled, Utils.LogClient,
                        System.IO.Path.GetFileName(new System.Diagnostics.StackFrame(true).GetFileName()), new System.Diagnostics.StackFrame(true).GetFileLineNumber(), "INFO",
@@ -154,7 +154,7 @@ namespace Startup
                     showSelectProfileRadioButton.IsEnabled = true;
                     HintLabel.Visibility = Visibility.Visible;
                 }
-                else if ((printerData.ShowSelectProfile == true && printerData.AllowHideDialog == true) || printerData.ShowSelectProfile == false)
+                else if (printerData == null || (printerData.ShowSelectProfile == true && printerData.AllowHideDialog == true) || printerData.ShowSelectProfile == false)
                 {
                     Utils.WriteLog(App.LogMonitor.LogModules, App.LogMonitor.ModuleID, App.LogMonitor.IsEnabled, Utils.LogClient,
                         System.IO.Path.GetFileName(new System.Diagnostics.StackFrame(true).GetFileName()), new System.Diagnostics.StackFrame(true).GetFileLineNumber(), "INFO",
