@@ -213,6 +213,8 @@ namespace Startup
             // file-name preview from the selected profile's stored data.
             if (profilesComboBox.SelectedItem != null)
             {
+                try
+                {
                 SettingsViewModel viewModel = (this.DataContext as SettingsViewModel);
                 // This is a reverse lookup by display name. If two profiles share a name, the
                 // first match wins.
@@ -231,6 +233,8 @@ namespace Startup
                 // ShowName is true only when PromptSaveType is "none", ignoring case and
                 // surrounding spaces.
                 viewModel.ShowName = profileData.Substring(startPos, endPos - startPos).Trim().ToLower().Equals("none");
+                }
+                catch(Exception ex) { Utils.WriteLog(App.LogMonitor.LogModules, App.LogMonitor.ModuleID, App.LogMonitor.IsEnabled, Utils.LogClient, Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "ERROR", "profilesComboBox_SelectionChanged : Error: " + ex.Message); }
             }
         }
 
