@@ -678,8 +678,8 @@ namespace ActivationClient
                        Utils.LogClient, Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "INFO",
                        "Application_Startup: Bringing to front the already existing instance of this application");
 
-                // With no matching process, this branch only closes and exits.
-                Process[] instances = Process.GetProcessesByName("ActivationClient");
+                // With no other matching process, this branch only closes and exits.
+                Process[] instances = Array.FindAll(Process.GetProcessesByName("ActivationClient"), p => p.Id != Process.GetCurrentProcess().Id);
                 if (instances.Length != 0)
                 {
                     IntPtr hWnd = FindWindow(null, instances[0].MainWindowTitle);
