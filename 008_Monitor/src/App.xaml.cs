@@ -298,10 +298,10 @@ namespace Monitor
             else
             {
                 Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, Utils.LogClient, System.IO.Path.GetFileName(new System.Diagnostics.StackFrame(true).GetFileName()), new System.Diagnostics.StackFrame(true).GetFileLineNumber(), "INFO", "OnStartup: Bringing to front the already existing instance of this application");
-                Process[] procs = Process.GetProcessesByName("Monitor");
+                Process[] procs = Array.FindAll(Process.GetProcessesByName("Monitor"), p => p.Id != Process.GetCurrentProcess().Id);
                 if (procs.Length > 0)
                 {
-                    // FindWindow is given only a title, taken from the first process named
+                    // FindWindow is given only a title, taken from the first other process named
                     // "Monitor"; it returns a zero handle if no window matches.
                     IntPtr hUniqueWnd = FindWindow(null, procs[0].MainWindowTitle);
                     // The tab request carries startTab, which is -1 when no /tab was given.
