@@ -582,9 +582,9 @@ namespace PrintersManager
                     {
                         Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, Utils.LogClient, Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "INFO", "Application_Startup: Bringing to front the already existing instance of this application");
 
-                        // Only the first process with this name is used, and its window is found
+                        // Only the first other process with this name is used, and its window is found
                         // by its main window title.
-                        Process[] processes = Process.GetProcessesByName("PrintersManager");
+                        Process[] processes = Array.FindAll(Process.GetProcessesByName("PrintersManager"), p => p.Id != Process.GetCurrentProcess().Id);
 
                         if (processes.Length > 0)
                         {
