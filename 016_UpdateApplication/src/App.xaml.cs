@@ -114,12 +114,12 @@ namespace UpdateApplication
         {
             if (oemID != null)
             {
-                // Only one instance runs per OEM ID. A second one brings the first process named
+                // Only one instance runs per OEM ID. A second one brings the first other process named
                 // UpdateApplication to the foreground and exits.
                 SingleClient singleClient = new SingleClient(oemID + "UpdateApplication");
                 if (singleClient.existingClient)
                 {
-                    Process[] p = Process.GetProcessesByName("UpdateApplication");
+                    Process[] p = Array.FindAll(Process.GetProcessesByName("UpdateApplication"), q => q.Id != Process.GetCurrentProcess().Id);
                     if (p.Length > 0)
                         SetForegroundWindow(p[0].MainWindowHandle);
                     Environment.Exit(0);
