@@ -637,7 +637,7 @@ namespace Monitor
                     foreach (MonitoringData jobToDelete in activeListView.SelectedItems)
                     {
                         itemsToDelete.Add(jobToDelete);
-                        realTimeData.Remove(jobToDelete);
+                        realTimeData?.Remove(jobToDelete);
                     }
 
                     if (RealTimeMonitoringDataList == null)
@@ -694,7 +694,7 @@ namespace Monitor
 
             if (msgRes.Result == MessageBoxWindow.ActualResult.Yes)
             {
-                realTimeData.Clear();
+                realTimeData?.Clear();
                 if (RealTimeMonitoringDataList == null)
                 {
                     RealTimeMonitoringDataList = new CollectionViewSource();
