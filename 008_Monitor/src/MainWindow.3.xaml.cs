@@ -85,7 +85,7 @@ namespace Monitor
                         // Every loaded EntryIndex is kept and sent with the next request, so the
                         // list passed to the service grows by one entry per record loaded.
                         existingIndexes.Add(item.EntryIndex);
-                        historyData.Add(item);
+                        historyData?.Add(item);
                     }
                 }
                 //
@@ -99,7 +99,7 @@ namespace Monitor
                 //
                 // Update the label next to the search box with how many records are shown and whether more can be shown
                 //
-                if (historyData.Count() == 0)
+                if (historyData == null || historyData.Count() == 0)
                 {
                     // Shown when no records are loaded.
                     HistoryShowingLabel.Content = App._resources["NothingToShowLabel"].ToString();
