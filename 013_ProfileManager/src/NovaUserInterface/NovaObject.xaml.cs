@@ -301,7 +301,6 @@ namespace NovaUserInterface
 								(panel.Children[i] as NovaWork).Visibility = Visibility.Collapsed;
 							}
 						}
-						UpdateRemoveButtons(panel);
 
 						// Only the first z children are shown and given presets. This relies on
 						// any collapsed spares sitting after the visible ones in the panel.
@@ -313,6 +312,7 @@ namespace NovaUserInterface
 							//Chiamata Ricorsiva sulle Nova Work utilizzate in quella di livello superiore
 							sub.SetPreset(preset.References[groupName][i], recursive);
 						}
+						UpdateRemoveButtons(panel);
 					}
 				}
 			}
