@@ -103,5 +103,20 @@ namespace WAFServiceNamespace.Tests
             Assert.Equal(vendorDefault, service.GetDefaultPresetByTypeGuid(OAuthType, Oem).Id);
             Assert.Null(service.GetUser(tree.User.Id, Oem));
         }
+
+        [Fact]
+        public void ResetDeletesTheTokensOfOnlyThisUsersPresets()
+        {
+            PresetTreeData mine = NewTree(user), other = NewTree(new User { Name = "bob", Domain = "office" });
+            service.SavePresetTree(mine, Oem);
+            service.SavePresetTree(other, Oem);
+            service.SetPresetTokens(Oem, mine.Presets[1].Id, "a", "r");
+            service.SetPresetTokens(Oem, other.Presets[1].Id, "b", "s");
+
+            Assert.Equal("", service.ResetDefaults(user, new System.Collections.Generic.List<string> { mine.Presets[0].Id.ToString("N") }, Oem));
+
+            Assert.Null(service.GetPresetTokens(Oem, mine.Presets[1].Id));
+            Assert.Equal("b", service.GetPresetTokens(Oem, other.Presets[1].Id).Value.Key);
+        }
     }
 }
