@@ -90,6 +90,16 @@ namespace WAFServiceNamespace.Tests
         }
 
         [Fact]
+        public void SavingTheProxyKeepsTheHttpConnectionSetting()
+        {
+            service.SetUseHttpSetting(Oem, true);
+            Assert.Equal("", service.SetProxySettings(Oem, new ProxyData { Server = "proxy.lan", Port = 3128 }));
+
+            Assert.True(service.GetUseHttpSetting(Oem));
+            Assert.Equal("proxy.lan", service.GetProxySettings(Oem).Server);
+        }
+
+        [Fact]
         public void TelemetryStaysUntilSentOrTooOld()
         {
             DateTime now = DateTime.Today.AddHours(DateTime.Now.Hour);
