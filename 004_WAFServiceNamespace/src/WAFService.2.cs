@@ -312,9 +312,8 @@ namespace WAFServiceNamespace
         #region removepreset
         /// <summary>
         /// Deletes pair.ParentId and moves every link that pointed to it as a child onto
-        /// pair.ChildId. Errors inside the transaction are rolled back and logged only, so the
-        /// method still returns an empty string for them. Only failures outside the transaction,
-        /// such as opening the connection, return the exception message.
+        /// pair.ChildId. Errors inside the transaction are rolled back and, like failures outside
+        /// it such as opening the connection, return the exception message.
         /// </summary>
         public string RemovePreset(Link pair, String oemID)
         {
@@ -378,6 +377,7 @@ namespace WAFServiceNamespace
                             Utils.WriteLog(LogRegistryMonitor.LogModules, LogRegistryMonitor.ModuleID, LogRegistryMonitor.IsEnabled, Utils.LogClient, Path.GetFileName((new StackFrame(true)).GetFileName()),
                              (new StackFrame(true)).GetFileLineNumber(), "ERROR", "RemovePreset: Exception removing preset from db - " + e.Message);
                             transaction.Rollback();
+                            result = e.Message;
                         }
                     }
                     connection.Close();
@@ -398,8 +398,8 @@ namespace WAFServiceNamespace
         #region removepresetnoreplacement
         /// <summary>
         /// Deletes the preset together with every link that names it, and gives no replacement.
-        /// Errors inside the transaction are rolled back and return an empty string. Only failures
-        /// outside the transaction return the exception message.
+        /// Errors inside the transaction are rolled back and, like failures outside it, return the
+        /// exception message.
         /// </summary>
         public string RemovePresetNoReplacement(Guid guid, String oemID)
         {
@@ -459,6 +459,7 @@ namespace WAFServiceNamespace
                             Utils.WriteLog(LogRegistryMonitor.LogModules, LogRegistryMonitor.ModuleID, LogRegistryMonitor.IsEnabled, Utils.LogClient, Path.GetFileName((new StackFrame(true)).GetFileName()),
                              (new StackFrame(true)).GetFileLineNumber(), "ERROR", "RemovePresetNoReplacement: Exception deleting from BD - " + e.Message);
                             transaction.Rollback();
+                            result = e.Message;
                         }
                     }
                     connection.Close();
