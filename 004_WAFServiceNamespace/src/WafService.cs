@@ -308,6 +308,7 @@ namespace WAFServiceNamespace
                  new StackFrame(true).GetFileLineNumber(),
                  "ERROR",
                  "ResetDefaults: Exception deleting when used presets" + ex.Message);
+                                result = ex.Message;
                             }
                         }
                         else
@@ -334,6 +335,7 @@ namespace WAFServiceNamespace
                  new StackFrame(true).GetFileLineNumber(),
                  "ERROR",
                  "ResetDefaults: Exception deleting when no used presets" + ex.Message);
+                                result = ex.Message;
                             }
                         }
                     }
@@ -610,6 +612,7 @@ namespace WAFServiceNamespace
                  "ERROR",
                  "RemoveUser: Exception removing user " + ex.Message);
                             trans.Rollback();
+                            result = ex.Message;
                         }
                     }
                     connection.Close();
