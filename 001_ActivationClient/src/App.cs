@@ -156,7 +156,7 @@ namespace ActivationClient
                         CalledBySetup = true;
                     }
                     // This port is only a fallback. The ServicePort registry value replaces it
-                    // whenever the key exists.
+                    // whenever it is set.
                     if (arg.StartsWith("/port"))
                         port = arg.Substring(arg.IndexOf('=') + 1);
                     if (arg.StartsWith("/silent"))
@@ -203,7 +203,7 @@ namespace ActivationClient
                 {
                     if (key != null)
                     {
-                        port = key.GetValue("ServicePort").ToString();
+                        port = key.GetValue("ServicePort", port).ToString();
                         key.Close();
                     }
                 }
