@@ -502,13 +502,12 @@ namespace Monitor
                 ServiceClient.Utils.WriteLog(App.LogMonitor.LogModules, App.LogMonitor.ModuleID, App.LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, System.IO.Path.GetFileName(new System.Diagnostics.StackFrame(true).GetFileName()), new System.Diagnostics.StackFrame(true).GetFileLineNumber(), "TRACE", "MainWindow: after GetPrintersByOEMID");
                 ServiceClient.Utils.WriteLog(App.LogMonitor.LogModules, App.LogMonitor.ModuleID, App.LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, System.IO.Path.GetFileName(new System.Diagnostics.StackFrame(true).GetFileName()), new System.Diagnostics.StackFrame(true).GetFileLineNumber(), "TRACE", "MainWindow: after selecting FirstPrinter");
 
-                // Falls back to 8501 when the registry key is missing. If the key exists but has no
-                // ServicePort value, GetValue returns null and ToString throws.
+                // Falls back to 8501 when the registry key or its ServicePort value is missing.
                 string port = "8501";
                 string path = @"SOFTWARE\Prilaria\novaPDF " + App.MajorVersion;
                 Microsoft.Win32.RegistryKey key = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(path);
                 if (key != null)
-                    port = key.GetValue("ServicePort").ToString();
+                    port = key.GetValue("ServicePort", port).ToString();
 
                 toolsControl.Port = Convert.ToInt32(port);
                 toolsControl.OemID = OEMID;
