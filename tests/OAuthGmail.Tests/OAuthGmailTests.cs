@@ -144,6 +144,18 @@ namespace OAuthGmail.Tests
         }
 
         [Fact]
+        public void SeveralCcAndBccAddressesAreAllSent()
+        {
+            new WafService().SetPresetTokens(oem, preset, "expired", "refresh-1");
+
+            Assert.Equal(0, Run(Request("ann@example.com\\carl@example.com; dora@example.com\\eve@example.com;finn@example.com", "")));
+
+            MimeMessage message = Delivered();
+            Assert.Equal(new[] { "carl@example.com", "dora@example.com" }, message.Cc.Mailboxes.Select(m => m.Address));
+            Assert.Equal(new[] { "eve@example.com", "finn@example.com" }, message.Bcc.Mailboxes.Select(m => m.Address));
+        }
+
+        [Fact]
         public void BadAddressOrMissingFileStopsBeforeSending()
         {
             Assert.Equal(12, Run(Request("ann@example.com;not an address\\\\", "")));
