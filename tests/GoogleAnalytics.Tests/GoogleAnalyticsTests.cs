@@ -109,6 +109,20 @@ namespace GoogleAnalytics.Tests
         }
 
         [Fact]
+        public void RecordsFromAnOversizedHitOnStayStored()
+        {
+            DateTime now = DateTime.Now;
+            DateTime second = new DateTime(now.Year, now.Month, now.Day, now.Hour, now.Minute, now.Second);
+            List<KeyValuePair<string, DateTime>> rows = new[] { "Window1", new string('x', 8200), "Window3" }
+                .Select(key => new KeyValuePair<string, DateTime>(key, second)).ToList();
+            new WafService().AddTelemetryData(oem, rows);
+
+            Run("/oem=" + oem);
+
+            Assert.Equal(rows.Skip(1), new WafService().GetTelemetryData(oem));
+        }
+
+        [Fact]
         public void WithoutOemArgumentNothingIsSentOrDeleted()
         {
             List<KeyValuePair<string, DateTime>> rows = AddTelemetry(3);
