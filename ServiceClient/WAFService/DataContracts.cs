@@ -9,7 +9,7 @@ using System.Runtime.Serialization;
 namespace ServiceClient.WAFService
 {
     // The data types of the WAF service's contract, member for member as the server declares them
-    // (WAFServiceNamespace, WAFService.13.cs).
+    // (WAFServiceNamespace, WafService.DataContracts.cs).
     [DataContract]
     public class Blob
     {
