@@ -73,7 +73,7 @@ namespace ProfileManager
                 ContentComponent.ContentPreset content = null;
                 LayoutComponent.LayoutsPreset layout = null;
                 BordersComponent.BordersPreset layoutBorders = null;
-                AfterSaveActionComponent.AfterSaveActionPreset habitatRun = null;
+                AfterSaveActionComponent.AfterSaveActionPreset run = null;
                 ActionComponent.ActionPreset action = null;
                 EmailMapiComponent.EmailMapiPreset emailMAPI = null;
                 EmailSmtpComponent.EmailSmtpPreset emailSmtp = null;
@@ -423,7 +423,7 @@ namespace ProfileManager
                     // Reset for each profile. useDefault stays false whenever "Post Save Open" is
                     // not 1. Later, the template's OPEN action is then marked not to execute.
                     bool useDefault = false;
-                    habitatRun = null;
+                    run = null;
                     action = null;
                     // A custom run action is built only when opening after save is on and the
                     // default viewer is not used. This preset is not temporary and is named after
@@ -433,26 +433,26 @@ namespace ProfileManager
                         useDefault = parser.GetSetting(profileName, "Use Default Viewer") == "0" ? false : true;
                         if (!useDefault)
                         {
-                            habitatRun = new AfterSaveActionComponent.AfterSaveActionPreset() { IsDefault = false, IsTemporary = false, IsPrivate = profile.IsPrivate, Creator = profile.Creator, Id = Guid.NewGuid() };
-                            habitatRun.Default();
-                            habitatRun.Metadata.Name = profile.Metadata.Name + " " + App._resources["ImportFrom7RunName"].ToString();
+                            run = new AfterSaveActionComponent.AfterSaveActionPreset() { IsDefault = false, IsTemporary = false, IsPrivate = profile.IsPrivate, Creator = profile.Creator, Id = Guid.NewGuid() };
+                            run.Default();
+                            run.Metadata.Name = profile.Metadata.Name + " " + App._resources["ImportFrom7RunName"].ToString();
 
-                            habitatRun.ApplicationFile = parser.GetSetting(profileName, "Action Application");
-                            habitatRun.CommandLineParameters = parser.GetSetting(profileName, "Action Arguments");
-                            habitatRun.UserName = parser.GetSetting(profileName, "Action Net User Name");
+                            run.ApplicationFile = parser.GetSetting(profileName, "Action Application");
+                            run.CommandLineParameters = parser.GetSetting(profileName, "Action Arguments");
+                            run.UserName = parser.GetSetting(profileName, "Action Net User Name");
                             Utils.WriteLog(App.LogMonitor.LogModules, App.LogMonitor.ModuleID, App.LogMonitor.IsEnabled, Utils.LogClient, System.IO.Path.GetFileName(new System.Diagnostics.StackFrame(true).GetFileName()), new System.Diagnostics.StackFrame(true).GetFileLineNumber(), "INFO", "ReadProfiles: before reading string Action Net Password");
-                            habitatRun.Password = CryptUtil.NovaCryptUtil.EncryptString(String.Empty, CryptUtil.NovaCryptUtil.STRING_ENCRYPTION_PASSWORD);
-                            habitatRun.RunAs = AfterSaveActionComponent.RunType.Normal;
+                            run.Password = CryptUtil.NovaCryptUtil.EncryptString(String.Empty, CryptUtil.NovaCryptUtil.STRING_ENCRYPTION_PASSWORD);
+                            run.RunAs = AfterSaveActionComponent.RunType.Normal;
                             Utils.WriteLog(App.LogMonitor.LogModules, App.LogMonitor.ModuleID, App.LogMonitor.IsEnabled, Utils.LogClient, System.IO.Path.GetFileName(new System.Diagnostics.StackFrame(true).GetFileName()), new System.Diagnostics.StackFrame(true).GetFileLineNumber(), "INFO", "ReadProfiles: after reading and encrypting string Action Net Password");
 
                             action = new ActionComponent.ActionPreset() { IsDefault = false, IsTemporary = true, IsPrivate = profile.IsPrivate, Creator = profile.Creator, Id = Guid.NewGuid(), Execute = true };
                             action.Default();
-                            action.ActionName = habitatRun.Metadata.Name;
+                            action.ActionName = run.Metadata.Name;
                             action.Metadata = action.Metadata;
 
                             // The run preset owns its action, and the ordering step below looks
                             // for it under the ACTION semantic.
-                            habitatRun.AddReference(WAFramework.Semantics.ACTION, action);
+                            run.AddReference(WAFramework.Semantics.ACTION, action);
                         }
                     }
 
@@ -967,9 +967,9 @@ namespace ProfileManager
                     // i + 1. For example, level 0 reads keys that start with "Heading1_".
                     for (int i = 0; i < value; i++)
                     {
-                        int bdFather = Convert.ToInt32(parser.GetSetting(profileName, "Heading" + (i + 1) + "_Bookmarks Number of Sub-Levels"));
+                        int definitionCount = Convert.ToInt32(parser.GetSetting(profileName, "Heading" + (i + 1) + "_Bookmarks Number of Sub-Levels"));
 
-                        for (int j = 1; j <= bdFather; j++)
+                        for (int j = 1; j <= definitionCount; j++)
                         {
                             BookmarksComponent.HeadingDefinitionData bdData = new BookmarksComponent.HeadingDefinitionData();
                             // The padding depends on j, but the number comes from index, which
@@ -1612,10 +1612,10 @@ namespace ProfileManager
                         NovaUtil.Instance.SavePreset(delete, true);
                     }
 
-                    if (habitatRun != null)
+                    if (run != null)
                     {
-                        profile.AddReference(WAFramework.Semantics.RUN, habitatRun);
-                        NovaUtil.Instance.SavePreset(habitatRun, true);
+                        profile.AddReference(WAFramework.Semantics.RUN, run);
+                        NovaUtil.Instance.SavePreset(run, true);
                     }
 
                     if (merge != null)
