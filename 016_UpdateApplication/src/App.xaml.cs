@@ -33,7 +33,7 @@ namespace UpdateApplication
 
         #endregion
 
-        #region interopBonus
+        #region interop
         /// <summary>
         /// Brings the main window of the instance passed into focus.
         /// </summary>
