@@ -127,10 +127,10 @@ namespace NovaPDFComponent.OverlaysComponentNamespace
             Grid gridPage = new Grid() { Background = Brushes.Honeydew, Height = Math.Max(0, (height / 1000.0) * 96 / 2.54 / 10), Width = Math.Max(0, (width / 1000.0) * 96 / 2.54 / 10) };
             // Expands macros in the file path for display. The result is used only when a path is
             // set; otherwise the "OverlayText" resource is shown.
-            string strtroppo = (new MacroPreviewConverter().Convert(new object[] { OverlayFileView, GlobalValues }, null, null, null)).ToString();
+            string expandedFile = (new MacroPreviewConverter().Convert(new object[] { OverlayFileView, GlobalValues }, null, null, null)).ToString();
             TextFormatter overlayTextFormatter = new TextFormatter()
             {
-                Text = (OverlayFileView != null && OverlayFileView != string.Empty) ? strtroppo : _resources["OverlayText"].ToString(),
+                Text = (OverlayFileView != null && OverlayFileView != string.Empty) ? expandedFile : _resources["OverlayText"].ToString(),
                 Font = new FontFamily("Arial"),
                 Stroke = Brushes.LightGray,                
             };
