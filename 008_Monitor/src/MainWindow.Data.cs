@@ -877,6 +877,13 @@ namespace Monitor
             if (sender != historyWorker)
                 return;
 
+            // A failed fetch is reported, and the grid keeps what it showed.
+            if (e.Error != null)
+            {
+                new MessageBoxWindow(CustomControls.MessageBoxWindow.MessageType.Error, CustomControls.MessageBoxWindow.BoxType.OK) { MessageCaption = string.Format(App._resources["MainWindowTitle"].ToString(), ProductName, App.MajorVersion), MessageText = App._resources["CannotConnectError"].ToString(), Icon = this.Icon, Owner = this, WindowStartupLocation = WindowStartupLocation.CenterOwner }.ShowDialog();
+                return;
+            }
+
             if (HistoryMonitoringDataList.Source != null)
             {
                 (HistoryMonitoringDataList.Source as Collection<MonitoringData>).Clear();

@@ -350,6 +350,8 @@ namespace Monitor
                 {
                     ServiceClient.Utils.WriteLog(App.LogMonitor.LogModules, App.LogMonitor.ModuleID, App.LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, System.IO.Path.GetFileName(new System.Diagnostics.StackFrame(true).GetFileName()), new System.Diagnostics.StackFrame(true).GetFileLineNumber(), "TRACE", "MainWindow: null client. Cannot connect to server");
                     new MessageBoxWindow(CustomControls.MessageBoxWindow.MessageType.Error, CustomControls.MessageBoxWindow.BoxType.OK) { MessageCaption = string.Format(App._resources["MainWindowTitle"].ToString(), ProductName, App.MajorVersion), MessageText = App._resources["CannotConnectError"].ToString(), Icon = this.Icon, WindowStartupLocation = WindowStartupLocation.CenterOwner }.ShowDialog();
+                    // Init and the tabs call the service through this client, so startup ends here.
+                    Environment.Exit(0);
                 }
                 else
                 {

@@ -102,7 +102,6 @@ namespace NovaPDFComponent.BookmarksComponentNamespace
 
             AllowMultilineBookmarksView = bookmarksPreset.AllowMultilineBookmarks;
             MatchBookmarksRegardlessOfLevelView = bookmarksPreset.MatchBookmarksRegardlessOfLevel;
-            UseLevelsView = bookmarksPreset.UseLevels;
 
             // Copies fields into the existing RootBookmarkView created in InternalInitView, so
             // bindings to it stay attached.
@@ -159,6 +158,9 @@ namespace NovaPDFComponent.BookmarksComponentNamespace
 
                 HeadingDefinitionListView.Add(headingDefinition);
             }
+            // Set once the loaded definitions are listed, so its clamp compares against their
+            // highest level and not the previous list's.
+            UseLevelsView = bookmarksPreset.UseLevels;
             // The index is set before the definition because GetDefaultHeadingDefinition reads it.
             // An index of -1 on a non-empty list selects the first entry.
             SelectedHeadingIndexView = bookmarksPreset.SelectedHeadingIndex;

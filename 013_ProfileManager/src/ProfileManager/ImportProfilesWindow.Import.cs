@@ -146,8 +146,9 @@ namespace ProfileManager
                                         hasModifiedProfiles = true;
                                 }
                                 // Set when any selected profile is new or belongs to a different
-                                // user. That is enough to import without a Yes answer.
-                                if (!isCreateNewUser && preset.IsProfile)
+                                // user, or a selected preset is new. When nothing is overwritten,
+                                // that is enough to import without a prompt.
+                                if (!isCreateNewUser && (preset.IsProfile || preset.Status == Status.New))
                                 {
                                     if (preset.Status == Status.New || IsDifferentUser(preset))
                                         isCreateNewUser = true;
@@ -176,8 +177,8 @@ namespace ProfileManager
 
                         // Defaults to No so that when none of the three prompts below is shown,
                         // the import runs only because isCreateNewUser is set. If no prompt is
-                        // shown and isCreateNewUser is false, the "nothing to import" message
-                        // appears instead.
+                        // shown and isCreateNewUser is false, or the user answers No, the
+                        // "nothing to import" message appears instead.
                         result = CustomControls.MessageBoxWindow.ActualResult.No;
 
                         // Three prompt texts: presets only, profiles and presets, or profiles
@@ -219,11 +220,10 @@ namespace ProfileManager
                             }; msbox.ShowDialog();
                             result = msbox.Result;
                         }
-                        // The import goes ahead either when a profile is new or belongs to another
-                        // user, or when the user answered Yes. A new or foreign profile therefore
-                        // skips the confirmation outcome, so even a No answer imports everything
-                        // that was selected.
-                        if (isCreateNewUser || result == CustomControls.MessageBoxWindow.ActualResult.Yes)
+                        // The import goes ahead when the user answered Yes, or when no prompt was
+                        // shown and a profile is new or belongs to another user, or a preset is
+                        // new. A No answer imports nothing.
+                        if (result == CustomControls.MessageBoxWindow.ActualResult.Yes || (isCreateNewUser && !hasModifiedProfiles && separator == string.Empty))
                         {
                             modifiedPresets = new Dictionary<Guid, Guid>();
                             foreach (ImportProfile preset in ProfilesList)
@@ -283,10 +283,12 @@ namespace ProfileManager
                                                     // Record old Id to new Id so
                                                     // UpdateLinksModifiedPresets can repoint links
                                                     // outside this tree after all rows are processed.
-                                                    // Unlike the Version8 branch, this Add is not
-                                                    // guarded, so it throws if an earlier row's tree
-                                                    // already mapped the same vendor preset.
-                                                    modifiedPresets.Add(modified, importedPreset.Id);
+                                                    // As in the Version8 branch, only the first row
+                                                    // that copies a vendor preset records it.
+                                                    if (!modifiedPresets.Keys.Contains(modified))
+                                                    {
+                                                        modifiedPresets.Add(modified, importedPreset.Id);
+                                                    }
                                                 }
                                             }
                                         }
@@ -364,7 +366,7 @@ namespace ProfileManager
                                     if (preset.Status == Status.Unchanged || preset.Status == Status.Older)
                                         hasModifiedProfiles = true;
                                 }
-                                if (!isCreateNewUser && preset.IsProfile)
+                                if (!isCreateNewUser && (preset.IsProfile || preset.Status == Status.New))
                                 {
                                     if (preset.Status == Status.New || IsDifferentUser(preset))
                                         isCreateNewUser = true;
@@ -425,7 +427,7 @@ namespace ProfileManager
                                     }; msbox.ShowDialog();
                                     result = msbox.Result;
                                 }
-                                if (isCreateNewUser || result == CustomControls.MessageBoxWindow.ActualResult.Yes)
+                                if (result == CustomControls.MessageBoxWindow.ActualResult.Yes || (isCreateNewUser && !hasModifiedProfiles && separator == string.Empty))
                                 {
                                     modifiedPresets = new Dictionary<Guid, Guid>();
                                     foreach (ImportProfile preset in ProfilesList)
@@ -466,10 +468,11 @@ namespace ProfileManager
                                                                 }
                                                             }
                                                             // Same old-to-new mapping as in the Version10
-                                                            // branch. This Add is not guarded either, so a
-                                                            // vendor preset already remapped by an earlier row
-                                                            // makes it throw.
-                                                            modifiedPresets.Add(modified, importedPreset.Id);
+                                                            // branch, recorded by the first row only.
+                                                            if (!modifiedPresets.Keys.Contains(modified))
+                                                            {
+                                                                modifiedPresets.Add(modified, importedPreset.Id);
+                                                            }
                                                         }
                                                     }
                                                 }
@@ -547,7 +550,7 @@ namespace ProfileManager
                                     if (preset.Status == Status.Unchanged || preset.Status == Status.Older)
                                         hasModifiedProfiles = true;
                                 }
-                                if (!isCreateNewUser && preset.IsProfile)
+                                if (!isCreateNewUser && (preset.IsProfile || preset.Status == Status.New))
                                 {
                                     if (preset.Status == Status.New || IsDifferentUser(preset))
                                         isCreateNewUser = true;
@@ -608,7 +611,7 @@ namespace ProfileManager
                                     }; msbox.ShowDialog();
                                     result = msbox.Result;
                                 }
-                                if (isCreateNewUser || result == CustomControls.MessageBoxWindow.ActualResult.Yes)
+                                if (result == CustomControls.MessageBoxWindow.ActualResult.Yes || (isCreateNewUser && !hasModifiedProfiles && separator == string.Empty))
                                 {
                                     modifiedPresets = new Dictionary<Guid, Guid>();
                                     Guid defaultProfileGuid;

@@ -1548,8 +1548,8 @@ namespace ProfileManager
                             iWMLayout.LeftAnchor.Offset = 0;
                             iWMLayout.RightAnchor.Offset = 0;
                             iWMLayout.TopAnchor.Offset = 0;
-                            iWMLayout.BoundingWidth = (Math.Abs(Math.Cos(iWMLayout.Rotation * Math.PI / 180)) * iWMLayout.Width * LayoutEditor.LayoutEditorControl.PageWidth + Math.Abs(Math.Sin(iWMLayout.Rotation * Math.PI / 180)) * iWMLayout.Height * LayoutEditor.LayoutEditorControl.PageHeight) / LayoutEditor.LayoutEditorControl.PageWidth;
-                            iWMLayout.BoundingHeight = (Math.Abs(Math.Sin(iWMLayout.Rotation * Math.PI / 180)) * iWMLayout.Width * LayoutEditor.LayoutEditorControl.PageWidth + Math.Abs(Math.Cos(iWMLayout.Rotation * Math.PI / 180)) * iWMLayout.Height * LayoutEditor.LayoutEditorControl.PageHeight) / LayoutEditor.LayoutEditorControl.PageHeight;
+                            iWMLayout.BoundingWidth = (Math.Abs(Math.Cos(iWMLayout.Rotation)) * iWMLayout.Width * LayoutEditor.LayoutEditorControl.PageWidth + Math.Abs(Math.Sin(iWMLayout.Rotation)) * iWMLayout.Height * LayoutEditor.LayoutEditorControl.PageHeight) / LayoutEditor.LayoutEditorControl.PageWidth;
+                            iWMLayout.BoundingHeight = (Math.Abs(Math.Sin(iWMLayout.Rotation)) * iWMLayout.Width * LayoutEditor.LayoutEditorControl.PageWidth + Math.Abs(Math.Cos(iWMLayout.Rotation)) * iWMLayout.Height * LayoutEditor.LayoutEditorControl.PageHeight) / LayoutEditor.LayoutEditorControl.PageHeight;
                             // The initial bounding values are the original size converted to the
                             // editor page's coordinates.
                             iWMLayout.InitialBoundingHeight = iWMLayout.TempInitialBoundingHeight = iWMLayout.OriginalHeight * LayoutEditor.LayoutEditorControl.PageHeight / iWMLayout.FormHeight;
